@@ -7,7 +7,7 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using EvviTro;
 
-public partial class RefreshOutTime : System.Web.UI.Page
+public partial class RefreshOutTime_Page : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {

@@ -55,7 +55,7 @@ public partial class Admin_ExamLog_UserGrade : System.Web.UI.Page
         System.IO.FileInfo fi = new System.IO.FileInfo(dbPath);
         if (fi.Exists)
         {
-            EvviTro.ExamLogTestdb db = new ExamLogTestdb(dbPath);
+            EvviTro.ExamLogTestdb db = new EvviTro.ExamLogTestdb(dbPath);
             string strdbName = EvviTro.ExamLogdb.GetExamDbName(ExamLogID, ExamReplyLogID);
             string strsql = "SELECT ExamReplyDetailLogID,AllTestid,TableName,Tableid,ChildTableid,Answer,Reply,Score,UserScore,Styleid FROM ExamReplyDetailLog WHERE ExamReplyLogID={0} ORDER BY Styleid,AllTestid";
             strsql = string.Format(strsql, ExamReplyLogID);
@@ -286,7 +286,7 @@ public partial class Admin_ExamLog_UserGrade : System.Web.UI.Page
             System.IO.FileInfo fi = new System.IO.FileInfo(dbPath);
             if (fi.Exists)
             {
-                EvviTro.ExamLogTestdb db = new ExamLogTestdb(dbPath);
+                EvviTro.ExamLogTestdb db = new EvviTro.ExamLogTestdb(dbPath);
                 DataTable dtStyle = db.CreateDataTable(string.Format("SELECT Score FROM Style WHERE StyleID={0}", Styleid));
                 double scorefull = Convert.ToDouble(dtStyle.Rows[0][0].ToString());
                 if (score > scorefull)

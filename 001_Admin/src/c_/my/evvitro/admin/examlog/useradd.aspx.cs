@@ -232,6 +232,7 @@ public partial class Admin_ExamLog_UserAdd : System.Web.UI.Page
     private void CreatePage(int ExamLogID)
     {
         ClearTable();
+        string sql;
         //-----------显示该试卷所有 （符合条件 和部门）的用户--------
         //权限是4级的只能看到本部门的用户
         string sUserPower = Session["UserPower"].ToString();
@@ -245,7 +246,6 @@ public partial class Admin_ExamLog_UserAdd : System.Web.UI.Page
 
         if (UserCount == -1)
         {
-            string sql;
             sql = "SELECT COUNT(*) FROM TestUser WHERE";
 
             if (Session["UserPower"].ToString() == "4")
@@ -280,7 +280,6 @@ public partial class Admin_ExamLog_UserAdd : System.Web.UI.Page
 
         lt_MultiPage.Text = sText;
 
-        string sql;
         if (CurPage == 1)
         {
             sql = "SELECT A.[UserID], A.[UserNO], A.[UserName],A.[UserPower], A.[IsLock],A.[Birthday],A.[UserIdCard], " + 

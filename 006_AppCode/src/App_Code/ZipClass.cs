@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Text;
+using ICSharpCode.SharpZipLib.Zip;
+
+/// <summary>
+/// ZipClass 压缩文件或目录（目录名保留在压缩包的路径中）
+/// </summary>
+public class ZipClass
+{
+    public static bool Zip(string FileToZip, string ZipedFile, string Password)
+    {
+        try
+        {
+            if (Directory.Exists(FileToZip))
+            {
+                string sDir = FileToZip.TrimEnd('/', '\\');
+                string sName = Path.GetFileName(sDir);
+                using (ZipOutputStream zs = new ZipOutputStream(File.Create(ZipedFile)))
+                {
+                    if (Password != "")
+                    {
+                        zs.Password = Password;
+                    }
+                    foreach (string sFile in Directory.GetFiles(sDir, "*", SearchOption.AllDirectories))
+                    {
+                        AddEntry(zs, sFile, sName + "/" + sFile.Substring(sDir.Length + 1).Replace('\\', '/'));
+                    }
+                }
+            }
+            else
+            {
+                using (ZipOutputStream zs = new ZipOutputStream(File.Create(ZipedFile)))
+                {
+                    if (Password != "")
+                    {
+                        zs.Password = Password;
+                    }
+                    AddEntry(zs, FileToZip, Path.GetFileName(FileToZip));
+                }
+            }
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
+    }
+
+    private static void AddEntry(ZipOutputStream zs, string FileName, string EntryName)
+    {
+        ZipEntry entry = new ZipEntry(EntryName);
+        entry.DateTime = File.GetLastWriteTime(FileName);
+        entry.IsUnicodeText = true;
+        zs.PutNextEntry(entry);
+        byte[] buffer = File.ReadAllBytes(FileName);
+        zs.Write(buffer, 0, buffer.Length);
+        zs.CloseEntry();
+    }
+}
+
+/// <summary>
+/// UnZipClass 解压缩文件到目录
+/// </summary>
+public class UnZipClass
+{
+    public static void UnZip(string ZipFile, string TargetDir, string Password)
+    {
+        FastZip fz = new FastZip();
+        if (Password != "")
+        {
+            fz.Password = Password;
+        }
+        fz.ExtractZip(ZipFile, TargetDir, null);
+    }
+}

@@ -1,0 +1,144 @@
+CREATE TABLE AllTest (
+    AllTestid    INTEGER PRIMARY KEY,
+    TableName    VARCHAR(20) NOT NULL,
+    TableID      INTEGER NOT NULL,
+    StyleID      INTEGER NOT NULL,
+    Cptid        INTEGER NOT NULL DEFAULT -1,
+    EplID        INTEGER NOT NULL DEFAULT -1,
+    Imgid        INTEGER NOT NULL DEFAULT -1,
+    New          INTEGER NOT NULL DEFAULT -1,
+    OrderID      INTEGER NOT NULL DEFAULT 1,
+    TestedNum    INTEGER NOT NULL DEFAULT 0,
+    IsFav        TEXT    NOT NULL DEFAULT 'FALSE',
+    Star         INTEGER NOT NULL DEFAULT 0,
+    UserNoteID   INTEGER NOT NULL DEFAULT -1,
+    IsRight      TEXT    NOT NULL DEFAULT 'FALSE',
+    Sbjid        INTEGER NOT NULL DEFAULT -1,
+    SrcID        INTEGER NOT NULL DEFAULT -1,
+    BookInfoID   INTEGER NOT NULL DEFAULT -1,
+    OldTestNum   INTEGER NOT NULL DEFAULT -1,
+    BeginPageNum INTEGER NOT NULL DEFAULT -1,
+    Difficulty   VARCHAR(20) DEFAULT '',
+    BaseCptID    INTEGER NOT NULL DEFAULT -1
+);
+CREATE INDEX AllTest_TableID ON AllTest (TableID);
+CREATE INDEX AllTest_Style   ON AllTest (StyleID);
+CREATE INDEX AllTest_Cptid   ON AllTest (Cptid);
+CREATE TABLE Style (
+    StyleID INTEGER PRIMARY KEY,
+    Style   VARCHAR(40) NOT NULL,
+    Explain VARCHAR(400) DEFAULT '',
+    Score   REAL    NOT NULL DEFAULT 1,
+    Type    VARCHAR(20) NOT NULL CHECK (Type IN ('ATEST','XTEST','A3TEST','BTEST','PDTEST','JDTEST','TKTEST')),
+    Sortid  INTEGER NOT NULL DEFAULT 1,
+    Enabled TEXT    NOT NULL DEFAULT 'TRUE'
+);
+CREATE TABLE Explain (
+    Eplid     INTEGER PRIMARY KEY,
+    Explain   TEXT,
+    Imgid     INTEGER NOT NULL DEFAULT -1,
+    TableName VARCHAR(20) NOT NULL DEFAULT '',
+    TableID   INTEGER NOT NULL DEFAULT -1
+);
+CREATE TABLE ATest (
+    ATestid   INTEGER PRIMARY KEY,
+    Maintitle TEXT,
+    A VARCHAR(400), B VARCHAR(400), C VARCHAR(400), D VARCHAR(400), E VARCHAR(400), F VARCHAR(400),
+    Answer    VARCHAR(1) NOT NULL,
+    ItemNum   INTEGER NOT NULL DEFAULT 5
+);
+CREATE TABLE XTest (
+    XTestid   INTEGER PRIMARY KEY,
+    Maintitle TEXT,
+    A VARCHAR(400), B VARCHAR(400), C VARCHAR(400), D VARCHAR(400), E VARCHAR(400), F VARCHAR(400),
+    Answer    VARCHAR(6) NOT NULL,
+    ItemNum   INTEGER NOT NULL DEFAULT 5
+);
+CREATE TABLE BTest (
+    BTestID   INTEGER PRIMARY KEY,
+    MainTitle VARCHAR(400),
+    A VARCHAR(400), B VARCHAR(400), C VARCHAR(400), D VARCHAR(400), E VARCHAR(400), F VARCHAR(400),
+    ItemNum   INTEGER NOT NULL DEFAULT 5
+);
+CREATE TABLE BTestItem (
+    BTestItemID INTEGER PRIMARY KEY,
+    BTestID     INTEGER NOT NULL,
+    BTitle      VARCHAR(400) NOT NULL,
+    ItemOrder   INTEGER NOT NULL,
+    Answer      VARCHAR(1) NOT NULL,
+    Imgid       INTEGER NOT NULL DEFAULT -1,
+    EplID       INTEGER NOT NULL DEFAULT -1,
+    OrderID     INTEGER NOT NULL DEFAULT 1,
+    OldTestNum  INTEGER NOT NULL DEFAULT -1
+);
+CREATE TABLE A3Test (
+    A3Testid   INTEGER PRIMARY KEY,
+    FrontTitle TEXT
+);
+CREATE TABLE A3TestItem (
+    A3TestItemID INTEGER PRIMARY KEY,
+    A3TestID     INTEGER NOT NULL,
+    MainTitle    VARCHAR(400),
+    ItemOrder    INTEGER NOT NULL,
+    A VARCHAR(400), B VARCHAR(400), C VARCHAR(400), D VARCHAR(400), E VARCHAR(400),
+    F VARCHAR(400), G VARCHAR(400), H VARCHAR(400), I VARCHAR(400), J VARCHAR(400),
+    K VARCHAR(400), L VARCHAR(400), M VARCHAR(400), N VARCHAR(400), O VARCHAR(400),
+    Answer       VARCHAR(15) NOT NULL,
+    ItemNum      INTEGER NOT NULL DEFAULT 5,
+    Imgid        INTEGER NOT NULL DEFAULT -1,
+    EplID        INTEGER NOT NULL DEFAULT -1,
+    OrderID      INTEGER NOT NULL DEFAULT 1,
+    OldTestNum   INTEGER NOT NULL DEFAULT -1
+);
+CREATE TABLE JDTest (JDTestid INTEGER PRIMARY KEY, MainTitle TEXT, Answer TEXT);
+CREATE TABLE TKTest (TKTestid INTEGER PRIMARY KEY, MainTitle TEXT, Answer TEXT);
+CREATE TABLE PDTest (
+    PDTestid  INTEGER PRIMARY KEY,
+    MainTitle VARCHAR(400),
+    A VARCHAR(10), B VARCHAR(10),
+    Answer    VARCHAR(1) NOT NULL
+);
+CREATE TABLE Source (
+    Srcid   INTEGER PRIMARY KEY,
+    Source  VARCHAR(100) NOT NULL,
+    Sortid  INTEGER NOT NULL DEFAULT 0,
+    Enabled TEXT NOT NULL DEFAULT 'TRUE'
+);
+CREATE TABLE Subject (
+    Sbjid   INTEGER PRIMARY KEY,
+    Subject VARCHAR(100) NOT NULL,
+    Sortid  INTEGER NOT NULL DEFAULT 0,
+    Enabled TEXT NOT NULL DEFAULT 'TRUE'
+);
+CREATE TABLE Chapter (
+    Cptid     INTEGER PRIMARY KEY,
+    Chapter   VARCHAR(200) NOT NULL,
+    Sbjid     INTEGER NOT NULL DEFAULT -1,
+    Srcid     INTEGER NOT NULL DEFAULT -1,
+    Sortid    INTEGER NOT NULL DEFAULT 0,
+    Enabled   TEXT NOT NULL DEFAULT 'TRUE',
+    TestCount INTEGER NOT NULL DEFAULT 0,
+    TestedNum INTEGER NOT NULL DEFAULT 0,
+    S         TEXT DEFAULT '',
+    E         TEXT DEFAULT ''
+);
+CREATE TABLE Images (
+    Imgid     INTEGER PRIMARY KEY,
+    TableName VARCHAR(20),
+    TableID   INTEGER,
+    ImgFN     VARCHAR(200),
+    Picwgoal  INTEGER,
+    Pichgoal  INTEGER,
+    ImgData   BLOB
+);
+INSERT INTO Source  (Srcid, Source, Sortid, Enabled) VALUES (1, '默认来源', 1, 'TRUE');
+INSERT INTO Subject (Sbjid, Subject, Sortid, Enabled) VALUES (1, '默认科目', 1, 'TRUE');
+INSERT INTO Chapter (Cptid, Chapter, Sbjid, Srcid, Sortid) VALUES (1000, '第一章', 1, 1, 1);
+INSERT INTO Style (StyleID, Style, Explain, Score, Type, Sortid, Enabled) VALUES
+ (1, 'A1/A2型题', '单选题', 1, 'ATEST', 1, 'TRUE'),
+ (2, 'B1型题', '配伍题', 1, 'BTEST', 2, 'TRUE'),
+ (3, 'A3/A4型题', '病例组型题', 1, 'A3TEST', 3, 'TRUE'),
+ (4, 'X型题', '多选题', 1, 'XTEST', 4, 'TRUE'),
+ (5, '简答题', '', 5, 'JDTEST', 5, 'TRUE'),
+ (6, '填空题', '', 1, 'TKTEST', 6, 'TRUE'),
+ (7, '判断题', '', 1, 'PDTEST', 7, 'TRUE');
