@@ -55,7 +55,7 @@ namespace EvviTro
                 if (DbKind == 1)
                 {
                     string SourceDir = Environment.SystemDirectory + "\\" + AppInfo.GetAppEName() + AppInfo.GetVersion() + "MainDb\\";
-                    string SourceFullFileName = SourceDir + AppName + ".dll";
+                    string SourceFullFileName = DbHelper.GetTKFileName(TKID);
 
                     if (File.Exists(SourceFullFileName))
                     {
