@@ -7,8 +7,8 @@ root=$(cd "$(dirname "$0")" && pwd)
 port=${1:-${PORT:-8080}}
 site=$(cd "${SITE:-$root/site}" && pwd)
 bash "$root/scripts/setup.sh"
-python3 "$root/scripts/initdb.py" "$site"
-fcgi=$(python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",0)); print(s.getsockname()[1])')
+/usr/bin/python3 "$root/scripts/initdb.py" "$site"
+fcgi=$(/usr/bin/python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",0)); print(s.getsockname()[1])')
 run=$(mktemp -d /tmp/examonline.XXXXXX)
 cat > "$run/nginx.conf" <<CONF
 daemon off;

@@ -4,4 +4,4 @@ set -euo pipefail
 root=$(cd "$(dirname "$0")/.." && pwd)
 bash "$root/scripts/setup.sh"
 cd "$root"
-python3 -m pytest -q tests "$@"
+/usr/bin/python3 -m pytest -q tests "$@"

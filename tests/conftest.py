@@ -23,6 +23,12 @@ def free_port():
     return port
 
 
+def utf8(r, *args, **kwargs):
+    # Mono 不在 Content-Type 中给出 charset；页面按 UTF-8 输出（导出 Word 的页面另设 gb2312）
+    if 'charset' not in r.headers.get('Content-Type', ''):
+        r.encoding = 'utf-8'
+
+
 class Site:
     def __init__(self, base, path):
         self.base = base
@@ -32,12 +38,14 @@ class Site:
         return self.base + '/' + page
 
     def session(self):
-        return requests.Session()
+        s = requests.Session()
+        s.hooks['response'].append(utf8)
+        return s
 
     def login(self, user_no='admin', password='admin', page='Admin_Login.aspx'):
         """经 Admin_Login.aspx 登录，返回已登录的会话与应答。"""
         s = self.session()
-        r = post_form(s, self.url(page), {'tbxUserNo': user_no, 'tbxPassword': password}, 'btnLogin')
+        r = post_form(s, self.url(page), {'tbxUserNo': user_no, 'txtPassword': password}, 'btnLogin')
         return s, r
 
     def db(self, name='Userdb.db'):
