@@ -70,10 +70,6 @@ namespace ASP
 			
 		}
 
-		private void Session_OnEnd(Object sender, EventArgs e)
-		{
-		}
-
 		protected System.Web.Profile.DefaultProfile Profile{
 			get{
 				return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));

@@ -23,6 +23,6 @@ public partial class User_Left : System.Web.UI.Page
         Page.Session["UserPower"] = null;
         Page.Session.Abandon();
 
-        Response.Write("<script>window.open('Index.aspx','_top')</script>");
+        Response.Write("<script>window.open('index.aspx','_top')</script>");
     }
 }
