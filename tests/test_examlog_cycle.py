@@ -153,8 +153,11 @@ def test_all_exam_lists_open_exams_only(site):
     uid = add_examinee(site, 'ks03', '考生丙')
     admin, _ = site.login()
     enrol(site, admin, exam_id, uid)
-    s, _ = site.login('ks03', '123')
-    r = s.get(site.url('AllExam.aspx'))
+    s = site.session()
+    assert "Login.aspx?ComeUrl=AllExam.aspx" in s.get(site.url('AllExam.aspx')).text
+    # 从题库菜单进入考生登录（TKID、TKName），登录后到 AllExam
+    r = post_form(s, site.url('Login.aspx?TKID=1&TKName=YXJC'), {'tbxUserNo': 'ks03', 'txbUserPSW': '123'}, 'btnLogin')
+    assert '/AllExam.aspx?TKID=1' in r.url
     assert "Exam_Test.aspx?ExamLogID=%d" % exam_id in r.text and '外科考试' in r.text
     # 限定 IP 段之外的考生看到受限提示；考试结束后不再列出
     con = site.db()

@@ -35,8 +35,8 @@ namespace EvviTro
                 lnkRandTest.NavigateUrl = string.Format("RandTest_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
 
 
-                imgExam.NavigateUrl = string.Format("AllExam_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
-                lnkExam.NavigateUrl = string.Format("AllExam_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                imgExam.NavigateUrl = string.Format("AllExam.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                lnkExam.NavigateUrl = string.Format("AllExam.aspx?TKID={0}&TKName={1}", TKID, TKName);
 
                 Top T = (Top)this.FindControl("Top");
                 T.SetTK("返回首页", "index.aspx");

@@ -167,7 +167,7 @@ namespace EvviTro
                 string tkid = Request.QueryString["TKID"].ToString();
                 string tkname = Request.QueryString["TKName"].ToString();
 
-                ComeUrl = string.Format("AllExam_Menu.aspx?TKID={0}&TKName={1}", tkid, tkname);//判断是跳去哪个页面的
+                ComeUrl = string.Format("AllExam.aspx?TKID={0}&TKName={1}", tkid, tkname);//判断是跳去哪个页面的
             }
 
             if (ComeUrl == "AllExam.aspx")
