@@ -119,9 +119,14 @@ def cycle(site):
 def test_enrol_examinee(site):
     exam_id = make_exam(site, '报名考试')
     uid = add_examinee(site, 'ks02', '考生乙')
+    add_examinee(site, 'xx09', '旁人')
     admin, _ = site.login()
-    r = enrol(site, admin, exam_id, uid)
-    assert '成功添加指定的考生' in r.text
+    # 按编号查询后勾选添加；添加后按原查询条件刷新名单
+    url = site.url('Admin_ExamLog_UserAdd.aspx?ExamLogID=%d' % exam_id)
+    found = post_form(admin, url, {'txbUserNO': 'ks02'}, 'btnFind')
+    assert '查询到1条符合条件的数据' in found.text and 'cbbUserID_%d' % uid in found.text and '旁人' not in found.text
+    r = post_form(admin, url, {'cbbUserID_%d' % uid: str(uid)}, 'btnAddSelectUser', page=found)
+    assert '成功添加指定的考生' in r.text and '查询到0条符合条件的数据' in r.text
     assert reply_row(site, exam_id, uid)[2] == 'FALSE'
     r = admin.get(site.url('Admin_ExamLog_User.aspx?ExamLogID=%d' % exam_id))
     assert '报名考试' in r.text and '考生乙' in r.text and '考生交卷后才能察看其答题情况' in r.text
