@@ -113,7 +113,7 @@ def cycle(site):
     enrol(site, admin, exam_id, uid)
     s, _ = site.login('ks01', '123')
     page, result = hand_in(site, s, exam_id, uid, {1: 'A', 2: 'B', 3: 'A'})
-    return dict(exam_id=exam_id, uid=uid, admin=admin, page=page, result=result)
+    return dict(exam_id=exam_id, uid=uid, admin=admin, page=page, result=result, examinee=s)
 
 
 def test_enrol_examinee(site):
@@ -143,6 +143,8 @@ def test_sit_and_hand_in(site, cycle):
     assert '恭喜' not in result.text and '遗憾，您的考试成绩如下' in result.text
     row = reply_row(site, cycle['exam_id'], cycle['uid'])
     assert row[1] == 5.0 and row[2] == 'TRUE'  # 3（第1题）+ 2（第3题）
+    # 交卷后考生已退出登录
+    assert 'Login.aspx?ComeUrl=AllExam.aspx' in cycle['examinee'].get(site.url('AllExam.aspx')).text
     # 答题库写在 ExamLog/ 下，各题对错与得分按标准答案评定
     import sqlite3
     path = os.path.join(site.path, 'ExamLog', 'ExamLog_%d_%d.db' % (cycle['exam_id'], row[0]))
