@@ -141,6 +141,8 @@ def test_sit_and_hand_in(site, cycle):
     assert '正常成人体温约为' in page.text and '心脏有四个腔' in page.text
     assert result.status_code == 200, result.text
     assert '恭喜' not in result.text and '遗憾，您的考试成绩如下' in result.text
+    total = re.search(r'<td[^>]*>合计</td>(.*?)</tr>', result.text, re.S).group(1)
+    assert re.findall(r'<td[^>]*>([^<]*)</td>', total)[:4] == ['4', '2', '10', '5']
     row = reply_row(site, cycle['exam_id'], cycle['uid'])
     assert row[1] == 5.0 and row[2] == 'TRUE'  # 3（第1题）+ 2（第3题）
     # 交卷后考生已退出登录
