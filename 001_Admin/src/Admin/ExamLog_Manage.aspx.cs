@@ -82,7 +82,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
             return;
         }
         string mappingPath = Server.MapPath("ExamMaindb");
-        if (!System.IO.File.Exists(mappingPath + string.Format("\\ExamLogTest_{0}.db", examlogid)))
+        if (!System.IO.File.Exists(mappingPath + string.Format("/ExamLogTest_{0}.db", examlogid)))
         {
             EvviTro.prg.ShowMSG(this, "试卷数据库不存在！");
             return;
@@ -98,9 +98,9 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
             distExamName = string.Format(distExamName_Format, distIndex);
             dtDist = EvviTro.Userdb.CreateDataTable(string.Format("Select ExamName from ExamLog where ExamName='{0}'", distExamName.Replace("'", "''")));
         } while (dtDist.Rows.Count > 0);
-        if (System.IO.File.Exists(mappingPath+string.Format("\\ExamLogTest_{0}.db",examlogid_new)))
+        if (System.IO.File.Exists(mappingPath+string.Format("/ExamLogTest_{0}.db",examlogid_new)))
         {
-            System.IO.File.Delete(mappingPath + string.Format("\\ExamLogTest_{0}.db", examlogid_new));
+            System.IO.File.Delete(mappingPath + string.Format("/ExamLogTest_{0}.db", examlogid_new));
         }
         string newtkfilename = string.Format("ExamLogTest_{0}.db", examlogid_new);
         string cmdsql = "Insert into ExamLog(ExamLogID,TKFileName,ExamName,TestNum,Score,ExamStartTime,ExamEndTime,ExamMinutes,IsExamEnd,AddUserID,AddTime,readMe,IsOpenScore,ISConfuse,ISViewDetailTest) "
@@ -109,8 +109,8 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
         cmdsql = string.Format(cmdsql, examlogid_new, newtkfilename, distExamName.Replace("'", "''"), Session["UserID"], examlogid);
         EvviTro.Userdb.ExecuteSQL(cmdsql);
         System.IO.File.Copy(
-            mappingPath + string.Format("\\ExamLogTest_{0}.db", examlogid),
-            mappingPath + string.Format("\\ExamLogTest_{0}.db", examlogid_new)
+            mappingPath + string.Format("/ExamLogTest_{0}.db", examlogid),
+            mappingPath + string.Format("/ExamLogTest_{0}.db", examlogid_new)
             );
     }
 
@@ -412,7 +412,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
                 strOperates += string.Format("&nbsp;<a href='Admin_ExamLog_Test.aspx?ExamLogID={0}'>抽取试题</a>", strID);
                 strOperates += string.Format("&nbsp;<a href='Admin_ExamLog_User.aspx?ExamLogID={0}'>参考人员</a>", strID);
                 strOperates += "<br />";
-                strOperates += string.Format("<a href='Admin_ExamLog_ShowAllTest2.aspx?ExamLogID={0}'>试题打印</a>", strID);
+                strOperates += string.Format("<a href='Admin_ExamLog_ShowAllTest.aspx?ExamLogID={0}'>试题打印</a>", strID);
                 strOperates += string.Format("&nbsp;<a href='Admin_ExamStyle.aspx?ExamLogID={0}'>题型管理</a>", strID);
                 strOperates += string.Format("&nbsp;<a href='Admin_ExamLog_Score.aspx?ExamLogID={0}'>成绩管理</a>", strID);
                 strOperates += "<br />";
@@ -425,7 +425,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
                     if (isExamEnd)
                     {
                         strOperates = string.Format("<a href='Admin_ExamLog_User.aspx?ExamLogID={0}'>参考人员</a>", strID);
-                        strOperates += string.Format("&nbsp;<a href='Admin_ExamLog_ShowAllTest2.aspx?ExamLogID={0}'>试题打印</a>", strID);
+                        strOperates += string.Format("&nbsp;<a href='Admin_ExamLog_ShowAllTest.aspx?ExamLogID={0}'>试题打印</a>", strID);
                         strOperates += "<br />";
                         strOperates += string.Format("<a href='Admin_ExamStyle.aspx?ExamLogID={0}'>题型管理</a>", strID);
                         strOperates += string.Format("&nbsp;<a href='Admin_ExamLog_Score.aspx?ExamLogID={0}'>成绩管理</a>", strID);
@@ -435,7 +435,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
                 }
             }
             string mappingPath = Server.MapPath("ExamMaindb");
-            if (!System.IO.File.Exists(mappingPath + string.Format("\\ExamLogTest_{0}.db", strID)))
+            if (!System.IO.File.Exists(mappingPath + string.Format("/ExamLogTest_{0}.db", strID)))
             {
                 strOperates = "数据文件已损坏";
                 if (UserID == AddUserID)
@@ -446,7 +446,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
             }
             else
             {
-                System.IO.FileInfo xFile = new System.IO.FileInfo(mappingPath + string.Format("\\ExamLogTest_{0}.db", strID));
+                System.IO.FileInfo xFile = new System.IO.FileInfo(mappingPath + string.Format("/ExamLogTest_{0}.db", strID));
                 if (xFile.Length == 0)
                 {
                     strOperates = "数据文件已损坏";

@@ -1,0 +1,7 @@
+
+
+public partial class Admin_ExamStyle {
+
+    protected global::System.Web.UI.WebControls.GridView grvStyle;
+
+}
