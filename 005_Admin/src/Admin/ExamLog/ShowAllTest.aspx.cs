@@ -30,7 +30,7 @@ public partial class Admin_ExamLog_ShowAllTest : System.Web.UI.Page
     //得到一道完整题目
     private string GetOneTest(int TKID, string StyleType, int AllTestid)
     {
-        CreateTest creatTest = new CreateTest();
+        CreateExamLogTest creatTest = new CreateExamLogTest(Server.MapPath(string.Format("ExamMaindb\\ExamLogTest_{0}.db", int.Parse(Request.QueryString["ExamLogID"].ToString()))));
         switch (StyleType)
         {
             //得到一个单选题目
@@ -61,9 +61,9 @@ public partial class Admin_ExamLog_ShowAllTest : System.Web.UI.Page
             lblCaption.Text = row["ExamName"].ToString();
             int TKID = int.Parse(row["TKID"].ToString());
             string AllTestIDs = row["AllTestIDs"].ToString();
-            strSql = "SELECT A.[AllTestID],B.[Type] FROM [AllTest] A INNER JOIN [Style] B ON A.[Styleid]=B.[Styleid] WHERE A.[AllTestID] IN ({0}) ORDER BY B.Sortid,B.StyleID";
+            strSql = "SELECT A.[AllTestID],A.[TKID],B.[Type] FROM [AllTest] A INNER JOIN [Style] B ON A.[Styleid]=B.[Styleid] ORDER BY B.Sortid,B.StyleID";
             strSql = string.Format(strSql, AllTestIDs);
-            DataTable rsTb = db.CreateDataTable(strSql, TKID);
+            DataTable rsTb = new ExamLogTestdb(TKID, ExamLogID).CreateDataTable(strSql);
             int i = 1;
             foreach (DataRow dr in rsTb.Rows)
             {
@@ -72,7 +72,7 @@ public partial class Admin_ExamLog_ShowAllTest : System.Web.UI.Page
                 TdClien.Attributes.Add("class", "forumRowHighlight");
                 string StyleType = dr["Type"].ToString().Trim();
                 int AllTestid = int.Parse(dr["AllTestID"].ToString());
-                TdClien.InnerHtml = string.Format("<b>{0}.</b>", i) + GetOneTest(TKID, StyleType, AllTestid);
+                TdClien.InnerHtml = string.Format("<b>{0}.</b>", i) + GetOneTest(int.Parse(dr["TKID"].ToString()), StyleType, AllTestid);
                 TrClient.Cells.Add(TdClien);
                 tblTest.Rows.Add(TrClient);
                 i++;
@@ -96,9 +96,9 @@ public partial class Admin_ExamLog_ShowAllTest : System.Web.UI.Page
             lblCaption.Text = row["ExamName"].ToString();
             int TKID = int.Parse(row["TKID"].ToString());
             string AllTestIDs = row["AllTestIDs"].ToString();
-            strSql = "SELECT A.[AllTestID],B.[Type] FROM [AllTest] A INNER JOIN [Style] B ON A.[Styleid]=B.[Styleid] WHERE A.[AllTestID] IN ({0}) ORDER BY B.Sortid,B.StyleID";
+            strSql = "SELECT A.[AllTestID],A.[TKID],B.[Type] FROM [AllTest] A INNER JOIN [Style] B ON A.[Styleid]=B.[Styleid] ORDER BY B.Sortid,B.StyleID";
             strSql = string.Format(strSql, AllTestIDs);
-            DataTable rsTb = db.CreateDataTable(strSql, TKID);
+            DataTable rsTb = new ExamLogTestdb(TKID, ExamLogID).CreateDataTable(strSql);
             int i = 1;
             foreach (DataRow dr in rsTb.Rows)
             {
@@ -107,7 +107,7 @@ public partial class Admin_ExamLog_ShowAllTest : System.Web.UI.Page
                 TdClien.Attributes.Add("class", "forumRowHighlight");
                 string StyleType = dr["Type"].ToString().Trim();
                 int AllTestid = int.Parse(dr["AllTestID"].ToString());
-                TdClien.InnerHtml = string.Format("<b>{0}.</b>", i) + GetOneTest(TKID, StyleType, AllTestid);
+                TdClien.InnerHtml = string.Format("<b>{0}.</b>", i) + GetOneTest(int.Parse(dr["TKID"].ToString()), StyleType, AllTestid);
                 TrClient.Cells.Add(TdClien);
                 tblTest.Rows.Add(TrClient);
                 i++;

@@ -1110,7 +1110,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
                 {
                     HtmlInputCheckBox chk = (HtmlInputCheckBox)gr.Cells[0].Controls[0];
                     //如果选定
-                    if (chk != null && chk.Checked)
+                    if (chk != null && (chk.Checked || Request.Form[chk.UniqueID] != null))
                     {
                         int AllTestid = int.Parse(gr.Cells[1].Text);
                         int TKID = int.Parse(gr.Cells[2].Text);
