@@ -36,7 +36,15 @@ http {
   }
 }
 CONF
-fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$run/fastcgi.log" 2>&1 &
+# 用自带配置运行 FastCGI 服务器：未处理的终结器异常（Linux 上没有 Jet，OleDbConnection 构造失败）不结束进程
+cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe "$run/"
+cat > "$run/fastcgi-mono-server4.exe.config" <<CONF
+<configuration>
+  <dllmap dll="fpm_helper" target="libfpm_helper.so" />
+  <runtime><legacyUnhandledExceptionPolicy enabled="1" /></runtime>
+</configuration>
+CONF
+mono "$run/fastcgi-mono-server4.exe" /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$run/fastcgi.log" 2>&1 &
 fpid=$!
 trap 'kill $fpid 2>/dev/null; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM
