@@ -106,7 +106,7 @@ namespace EvviTro
             string strMsg = null;
             if (psw != psw2)
             {
-                strMsg = @"<script language=javascript>alert('两次密码输入不一致，请重新输入！')';</script>";
+                strMsg = "两次密码输入不一致，请重新输入！";
                 prg.ShowMSG(this.Page, strMsg);
                 return;
             }

@@ -68,6 +68,7 @@ public class ApiProccess : Page
 
     public void Proccess(object sender, EventArgs e)
     {
+        Response.ContentEncoding = Encoding.GetEncoding("gb2312");
         _output = Response.Output;
         _params.Add(Request.QueryString);
         _params.Add(Request.Form);
