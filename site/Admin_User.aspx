@@ -9,10 +9,8 @@
     <form id="form1" runat="server">
         <h3><asp:Label ID="lblCption" runat="server" /></h3>
         <table>
-            <tr><td>编号：</td><td><asp:TextBox ID="txbUserNO" runat="server" />
-                <asp:RequiredFieldValidator ID="rqUserNO" runat="server" ControlToValidate="txbUserNO" ErrorMessage="请填写编号" /></td></tr>
-            <tr><td>姓名：</td><td><asp:TextBox ID="txbUserName" runat="server" />
-                <asp:RequiredFieldValidator ID="rqUserName" runat="server" ControlToValidate="txbUserName" ErrorMessage="请填写姓名" /></td></tr>
+            <tr><td>编号：</td><td><asp:TextBox ID="txbUserNO" runat="server" /></td></tr>
+            <tr><td>姓名：</td><td><asp:TextBox ID="txbUserName" runat="server" /></td></tr>
             <tr><td>权限：</td><td><asp:RadioButtonList ID="rblUserPower" runat="server" RepeatDirection="Horizontal">
                 <asp:ListItem Value="1">超级用户</asp:ListItem>
                 <asp:ListItem Value="2" Selected="True">普通用户</asp:ListItem>
