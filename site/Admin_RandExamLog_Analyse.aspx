@@ -1,0 +1,21 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Admin_RandExamLog_Analyse" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+    <meta charset="utf-8" />
+    <title>随机试卷成绩分析</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <div>
+            及格线：<asp:TextBox ID="txbJGX" runat="server" Text="60" />
+            <asp:Button ID="btnAnalyse" runat="server" Text="分析" OnClick="btnAnalyse_Click" />
+            <asp:Button ID="btnExportToWord" runat="server" Text="导出到Word" Enabled="false" OnClick="btnExportToWord_Click" />
+        </div>
+        <table id="tblTest" runat="server" border="1">
+            <tr><td colspan="9"><asp:Label ID="lblCption" runat="server" /></td></tr>
+            <tr><td>科室</td><td>参考人数</td><td>不及格人数</td><td>不及格率</td><td>及格人数</td><td>及格率</td><td>最高分</td><td>最低分</td><td>平均分</td></tr>
+        </table>
+    </form>
+</body>
+</html>

@@ -1,0 +1,19 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="EvviTro.RandExam_Test_Deal" %>
+<%@ Register Src="Top.ascx" TagName="Top" TagPrefix="uc1" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title>交卷</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <uc1:Top ID="Top" runat="server" />
+        <h2><asp:Label ID="lblResultCaption" runat="server" /></h2>
+        <table id="Table1" runat="server" border="1">
+            <tr><td>题型</td><td>题数</td><td>答对题数</td><td>总分</td><td>得分</td><td>得分率</td></tr>
+        </table>
+        <asp:Button ID="btnReTest" runat="server" Text="退出" OnClick="btnReTest_Click" />
+    </form>
+</body>
+</html>
