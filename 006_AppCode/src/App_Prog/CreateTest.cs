@@ -718,6 +718,8 @@ namespace EvviTro
             {
                 da.Fill(ds, "thc");
                 conn.Close();
+                //必选题按题库中的原编号出题，交卷时才能在题库中取到它的标准答案
+                foreach (DataRow dr in ds.Tables["thc"].Rows) { dr["AllTestid"] = dr["OldAllTestid"]; dr["TableID"] = dr["OldTableID"]; }
                 return ds.Tables["thc"];
             }
             catch (Exception ex)
