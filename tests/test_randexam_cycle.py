@@ -196,12 +196,13 @@ def test_reply_and_manual_marking_change_the_total(site, exam):
     rows = re.findall(r'<tr>(.*?)</tr>', page.text, re.S)
     idx = [i for i, row in enumerate(rows[1:]) if '判断题' in row and '<td>0</td>' in row][0]
     edit = post_form(admin, url, {}, page=page, event_target='grvTest', event_argument='Edit$%d' % idx)
-    box = re.search(r'<input name="([^"]+)" type="text" value="0"', edit.text).group(1)
+    box = re.search(r'<input type="text" value="0" name="([^"]+)"', edit.text).group(1)
+    update = re.search(r"__doPostBack\(&#39;(grvTest\$[^&]+)&#39;,&#39;&#39;\)\">确定", edit.text).group(1)
     # 超过题型分值的分数被拒绝
-    r = post_form(admin, url, {box: str(PD_SCORE + 5)}, page=edit, event_target='grvTest', event_argument='Update$%d' % idx)
+    r = post_form(admin, url, {box: str(PD_SCORE + 5)}, page=edit, event_target=update)
     assert '分值太大' in r.text
     assert reply_row(site, exam, 'ks01')[1] == total - PD_SCORE
-    r = post_form(admin, url, {box: str(PD_SCORE)}, page=edit, event_target='grvTest', event_argument='Update$%d' % idx)
+    r = post_form(admin, url, {box: str(PD_SCORE)}, page=edit, event_target=update)
     assert '用户得分：%g' % total in r.text
     assert reply_row(site, exam, 'ks01')[1] == total
     exam['total'] = total
