@@ -79,7 +79,7 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
         }
         
         string strPath = Server.MapPath("ExamMaindb");
-        if (!File.Exists(strPath + string.Format("\\RandExamLogTest_{0}.db", randexamlogid)))
+        if (!File.Exists(strPath + string.Format("/RandExamLogTest_{0}.db", randexamlogid)))
         {
             prg.ShowMSG(this, "试卷数据库不存在！");
             return;
@@ -102,9 +102,9 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
             }
         } while (true);
 
-        if (File.Exists(strPath + string.Format("\\RandExamLogTest_{0}.db", NewRandExamLogID)))
+        if (File.Exists(strPath + string.Format("/RandExamLogTest_{0}.db", NewRandExamLogID)))
         {
-            File.Delete(strPath + string.Format("\\RandExamLogTest_{0}.db", NewRandExamLogID));
+            File.Delete(strPath + string.Format("/RandExamLogTest_{0}.db", NewRandExamLogID));
         }
 
         string strSQL2 = @"Insert into RandExamLog(RandExamLogID,ExamName,ExamStartTime,ExamEndTime,ExamMinutes,IsExamEnd,AddUserID,AddTime,readMe,IsOpenScore,ISViewDetailTest) Select {0},'{1}',ExamStartTime,ExamEndTime,ExamMinutes,IsExamEnd,'{2}',AddTime,readMe,IsOpenScore,ISViewDetailTest From RandExamLog where RandExamLogID={3}";
@@ -120,7 +120,7 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
         Userdb.ExecuteSQL(strSQL2);
 
 
-        File.Copy(strPath + string.Format("\\RandExamLogTest_{0}.db", randexamlogid), strPath+ string.Format("\\RandExamLogTest_{0}.db", NewRandExamLogID));
+        File.Copy(strPath + string.Format("/RandExamLogTest_{0}.db", randexamlogid), strPath+ string.Format("/RandExamLogTest_{0}.db", NewRandExamLogID));
         
 
     }
@@ -510,7 +510,7 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
             }
 
             string dbpath = Server.MapPath("ExamMaindb");
-            if (!File.Exists(dbpath + string.Format("\\RandExamLogTest_{0}.db", sRandExamLogID)))
+            if (!File.Exists(dbpath + string.Format("/RandExamLogTest_{0}.db", sRandExamLogID)))
             {
                 hs = "数据文件已损坏";
                 if (UserID == iAddUserID)
@@ -520,7 +520,7 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
             }
             else
             {
-                FileInfo myfileinfo = new FileInfo(dbpath + string.Format("\\RandExamLogTest_{0}.db", sRandExamLogID));
+                FileInfo myfileinfo = new FileInfo(dbpath + string.Format("/RandExamLogTest_{0}.db", sRandExamLogID));
                 if (myfileinfo.Length == 0)
                 {
                      hs = "数据文件已损坏";
