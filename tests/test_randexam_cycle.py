@@ -126,7 +126,9 @@ def test_admin_enrols_within_the_trial_limit(site, exam):
 
 def test_examinee_sits_the_drawn_paper_and_hands_in(site, exam):
     s = examinee(site)
-    paper = s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % exam['id']))
+    link = "RandExam_Test.aspx?RandExamLogID=%d" % exam['id']
+    assert "href='%s'" % link in s.get(site.url('AllExam.aspx')).text   # 我的考试列出这场随机考试
+    paper = s.get(site.url(link))
     assert '随机测验一' in paper.text and 'var Seconds=' in paper.text
     assert "action='RandExam_Test_Deal.aspx?RandExamLogID=%d&UserID=%d'" % (exam['id'], exam['users']['ks01']) in paper.text
     qs = questions(paper.text)
@@ -190,6 +192,11 @@ def test_reply_and_manual_marking_change_the_total(site, exam):
     r = admin.get(site.url('Admin_RandExamLog_UserReply.aspx?RandExamLogID=%d&RandExamReplyLogID=%d' % (eid, rid)))
     assert '试卷总分：%g，用户得分：%g' % (total, total - PD_SCORE) in r.text
     assert MANDATORY in r.text and "<font color=red>" in r.text
+    # 导出试卷：考生的卷子（含必选题）与其回答
+    r = post_form(admin, site.url('Admin_ExamLog_ShowTest.aspx?RandExamLogID=%d&RandExamReplyLogID=%d' % (eid, rid)),
+                  {'rdBtnLines': '1'}, 'btnLine')
+    assert '随机测验一' in r.text and '考生ks01' in r.text
+    assert re.search(MANDATORY + r'.*?用户答案：</B>D', r.text, re.S)
 
     url = site.url('Admin_RandExamLog_UserGrade.aspx?RandExamLogID=%d&RandExamReplyLogID=%d' % (eid, rid))
     page = admin.get(url)
