@@ -202,7 +202,7 @@ public partial class Admin_ShowTKStyleTestCount : System.Web.UI.Page
 
 
                             int StyleNum = int.Parse(drStyle["Num"].ToString());
-                            int StyleID = int.Parse(drStyle["A.StyleID"].ToString());
+                            int StyleID = int.Parse(drStyle["StyleID"].ToString());
                             string StyleType = drStyle["Type"].ToString();
                             if ((StyleType == "BTEST") || (StyleType == "A3TEST"))//如果题型是：‘阶段测试’或是‘A3/A4题’，则统计其包含的题数量。
                                 StyleNum = GetStyleCount(TKID, StyleType, StyleID, Sbjid);

@@ -298,14 +298,14 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                 tbxAnswer_XTEST.Text = txtAnswer;
 
                 //得到试题的解析
-                tbxExplain_ATEST.Text = "";
+                tbxExplain_XTEST.Text = "";
                 if (EplID > -1)
                 {
                     selectsql = string.Format("SELECT [Explain] FROM [Explain] WHERE [Eplid]={0}",
                                                                 EplID);
                     DataTable dt2 = EvviTro.db.CreateDataTable(selectsql, TKID);
                     if (dt2.Rows.Count > 0)
-                        tbxExplain_ATEST.Text = dt2.Rows[0]["Explain"].ToString();
+                        tbxExplain_XTEST.Text = dt2.Rows[0]["Explain"].ToString();
                 }
 
                 //显示添加/修改Panel面板

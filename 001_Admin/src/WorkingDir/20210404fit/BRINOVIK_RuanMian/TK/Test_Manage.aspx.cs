@@ -98,7 +98,7 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                 int RowIndex, nAllTestid, nCptID, nTableid;
 
                 RowIndex = int.Parse(ViewState["RowIndex"].ToString());
-                nCptID = int.Parse(GridView1.Rows[RowIndex].Cells[(int)eColumnIndex.Cptid].Text);
+                nCptID = int.Parse(GridView1.Rows[RowIndex].Cells[(int)eColumnIndex.TKID].Text);
 
                 nAllTestid = int.Parse(ViewState["AllTestid"].ToString());
 
@@ -440,7 +440,7 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                 int RowIndex, nCptID;
 
                 RowIndex = int.Parse(ViewState["RowIndex"].ToString());
-                nCptID = int.Parse(GridView1.Rows[RowIndex].Cells[(int)eColumnIndex.Cptid].Text);
+                nCptID = int.Parse(GridView1.Rows[RowIndex].Cells[(int)eColumnIndex.TKID].Text);
 
                 nBTestid = int.Parse(ViewState["BTestid"].ToString());
                 AllTestid = int.Parse(ViewState["AllTestid"].ToString());

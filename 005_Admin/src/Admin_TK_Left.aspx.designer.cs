@@ -1,0 +1,3 @@
+public partial class Admin_TK_Left {
+    protected global::System.Web.UI.WebControls.Literal ltMenu;
+}

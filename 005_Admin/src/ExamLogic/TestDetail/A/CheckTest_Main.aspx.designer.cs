@@ -1,0 +1,3 @@
+public partial class CheckTest_Main {
+    protected global::System.Web.UI.WebControls.Table tblAllTest;
+}

@@ -1,0 +1,3 @@
+public partial class Admin_ShowOneTest {
+    protected global::System.Web.UI.WebControls.Literal lt_Test;
+}

@@ -1,0 +1,14 @@
+public partial class Admin_TK_Style_Manage {
+    protected global::System.Web.UI.WebControls.Label lbName;
+    protected global::System.Web.UI.WebControls.Label lblCaption;
+    protected global::System.Web.UI.WebControls.Literal lt_MultiPage;
+    protected global::System.Web.UI.WebControls.GridView GridView1;
+    protected global::System.Web.UI.HtmlControls.HtmlTable tableAdd;
+    protected global::System.Web.UI.HtmlControls.HtmlTable tableDatas;
+    protected global::System.Web.UI.HtmlControls.HtmlTable tablePrompt;
+    protected global::System.Web.UI.WebControls.TextBox tbxSort;
+    protected global::System.Web.UI.WebControls.TextBox tbxStyle;
+    protected global::System.Web.UI.WebControls.TextBox tbxExplain;
+    protected global::System.Web.UI.WebControls.TextBox tbxScore;
+    protected global::System.Web.UI.WebControls.DropDownList ddlType;
+}

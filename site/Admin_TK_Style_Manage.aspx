@@ -1,0 +1,41 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="Admin_TK_Style_Manage" %>
+<!DOCTYPE html>
+<html>
+<head>
+    <meta charset="utf-8" />
+    <title>题型管理</title>
+</head>
+<body>
+    <form id="form1" runat="server">
+        <table id="tablePrompt" runat="server"><tr><td>请在左侧选择题库。</td></tr></table>
+        <table id="tableDatas" runat="server" style="display:none">
+            <tr><td>题库：<asp:Label ID="lbName" runat="server" /> 题型管理 <asp:Button ID="btnAdd" runat="server" Text="添加题型" OnClick="btnAdd_Click" /></td></tr>
+            <tr><td>
+                <asp:GridView ID="GridView1" runat="server" AutoGenerateColumns="false" OnRowEditing="GridView1_RowEditing" OnRowDeleting="GridView1_RowDeleting" OnRowDataBound="GridView1_RowDataBound" OnRowCreated="GridView1_RowCreated">
+                    <Columns>
+                        <asp:TemplateField HeaderText="序号"><ItemTemplate><asp:Label ID="lblNo" runat="server" /></ItemTemplate></asp:TemplateField>
+                        <asp:BoundField DataField="StyleID" HeaderText="编号" />
+                        <asp:BoundField DataField="Style" HeaderText="题型" />
+                        <asp:BoundField DataField="Explain" HeaderText="说明" />
+                        <asp:BoundField DataField="Type" HeaderText="类型" />
+                        <asp:BoundField DataField="Score" HeaderText="分数" />
+                        <asp:BoundField DataField="Sortid" HeaderText="排序" />
+                        <asp:CommandField ShowEditButton="true" EditText="修改" ButtonType="Button" />
+                        <asp:CommandField ShowDeleteButton="true" DeleteText="删除" ButtonType="Button" />
+                    </Columns>
+                </asp:GridView>
+                <asp:Literal ID="lt_MultiPage" runat="server" />
+            </td></tr>
+        </table>
+        <table id="tableAdd" runat="server" style="display:none">
+            <tr><td colspan="2"><asp:Label ID="lblCaption" runat="server" /></td></tr>
+            <tr><td>题型名称：</td><td><asp:TextBox ID="tbxStyle" runat="server" /></td></tr>
+            <tr><td>类型：</td><td><asp:DropDownList ID="ddlType" runat="server" /></td></tr>
+            <tr><td>说明：</td><td><asp:TextBox ID="tbxExplain" runat="server" /></td></tr>
+            <tr><td>分数：</td><td><asp:TextBox ID="tbxScore" runat="server" /></td></tr>
+            <tr><td>排序：</td><td><asp:TextBox ID="tbxSort" runat="server" /></td></tr>
+            <tr><td></td><td><asp:Button ID="btnOK" runat="server" Text="确定" OnClick="btnOK_Click" /> <asp:Button ID="btnCancel" runat="server" Text="取消" OnClick="btnCancel_Click" /></td></tr>
+        </table>
+    </form>
+</body>
+</html>
