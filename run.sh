@@ -10,6 +10,7 @@ bash "$root/scripts/setup.sh"
 /usr/bin/python3 "$root/scripts/initdb.py" "$site"
 fcgi=$(/usr/bin/python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",0)); print(s.getsockname()[1])')
 run=$(mktemp -d /tmp/examonline.XXXXXX)
+chmod 755 "$run"  # nginx 以 root 启动时工作进程为 nobody：大于缓冲的请求体/应答要写入 $run 下的临时目录
 cat > "$run/nginx.conf" <<CONF
 daemon off;
 worker_processes 1;

@@ -163,7 +163,7 @@ namespace EvviTro
             DataTable dt = Userdb.CreateDataTable(mySQL);
             string AppEName = dt.Rows[0]["AppEName"].ToString();
             string Version = dt.Rows[0]["Version"].ToString();
-            string ImgDir = "ImgDir_" + AppEName + Version;
+            string ImgDir = "ImgDir_" + AppEName;
             return ImgDir;
         }
         /// <summary>
