@@ -10,7 +10,7 @@ bash "$root/scripts/setup.sh"
 /usr/bin/python3 "$root/scripts/initdb.py" "$site"
 fcgi=$(/usr/bin/python3 -c 'import socket; s=socket.socket(); s.bind(("127.0.0.1",0)); print(s.getsockname()[1])')
 run=$(mktemp -d /tmp/examonline.XXXXXX)
-chmod 755 "$run"  # root 启动时 nginx 工作进程为 nobody，须能写入请求体临时目录（大于 8K 的回发）
+chmod 755 "$run"  # nginx 以 root 启动时工作进程为 nobody：大于缓冲的请求体/应答要写入 $run 下的临时目录
 cat > "$run/nginx.conf" <<CONF
 daemon off;
 worker_processes 1;
@@ -37,7 +37,15 @@ http {
   }
 }
 CONF
-fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$run/fastcgi.log" 2>&1 &
+# 用自带配置运行 FastCGI 服务器：未处理的终结器异常（Linux 上没有 Jet，OleDbConnection 构造失败）不结束进程
+cp /usr/lib/mono/4.5/fastcgi-mono-server4.exe "$run/"
+cat > "$run/fastcgi-mono-server4.exe.config" <<CONF
+<configuration>
+  <dllmap dll="fpm_helper" target="libfpm_helper.so" />
+  <runtime><legacyUnhandledExceptionPolicy enabled="1" /></runtime>
+</configuration>
+CONF
+mono "$run/fastcgi-mono-server4.exe" /applications=/:"$site" /socket=tcp:127.0.0.1:$fcgi > "$run/fastcgi.log" 2>&1 &
 fpid=$!
 trap 'kill $fpid 2>/dev/null; rm -rf "$run"' EXIT
 trap 'exit 0' INT TERM
