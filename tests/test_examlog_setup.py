@@ -3,6 +3,7 @@
 Admin_ExamLog_TestInfo、Admin_ExamStyle（题型分值）、Admin_ExamLog_ShowAllTest（打印、导出 Word）。
 
 make_exam() 经这些页面建立一份含两种题型的试卷，供其它测试模块导入使用。"""
+import html
 import os
 import re
 
@@ -286,6 +287,11 @@ def test_add_rules_and_search(site):
     assert '请填写查询条件' in alert(post_form(s, url, {}, 'btnFind'))
     r = post_form(s, url, {'txbExamName': '外科'}, 'btnFind')
     assert '外科试卷' in r.text and '重名试卷' not in r.text and '查询到1条符合条件的数据' in r.text
+    # 查询结果中的操作链接带着查询条件回到本页
+    link = html.unescape(re.search(r"href='(Admin_ExamLog_Manage.aspx\?Action=endtest[^']*)'", r.text).group(1))
+    r = s.get(site.url(link))
+    assert r.status_code == 200 and '查询到1条符合条件的数据' in r.text and 'value="外科"' in r.text
+    assert exam_row(site, exam_id(site, '外科试卷'))[3] == 'TRUE'
     r = post_form(s, url, {'ddlYear': '2031', 'ddlMonth': '05'}, 'btnFind')
     assert '外科试卷' in r.text and '重名试卷' not in r.text
     # 未登录不能进入

@@ -506,8 +506,8 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
         key += string.Format("ExamName={0}&", ExamName);
         key += string.Format("AddUser={0}&", AddUser);
         key += string.Format("sYear={0}&", sYear);
-        key += string.Format("sMonth={0}&", EvviTro.ChangeDatetime.ChangeTime(int.Parse(sMonth)));
-        key += string.Format("sDay={0}&", EvviTro.ChangeDatetime.ChangeTime(int.Parse(sDay)));
+        key += string.Format("sMonth={0}&", sMonth);
+        key += string.Format("sDay={0}&", sDay);
         key += "Key=true";
         return key;
     }
