@@ -206,3 +206,13 @@ def test_api_answers_user_data(site):
     assert user_row(site, '7002')[0][1] == '郑导入'
     r = s.get(api, params=dict(API, method='GetUserInfo', UserID=str(uid)))
     assert '<UserName>郑接口</UserName>' in r.content.decode('gb2312')
+
+
+def test_excel_import_without_jet_fails_and_the_site_keeps_serving(site):
+    # Linux 上没有 Jet：导入按原样报错，但 OleDbConnection 的终结器异常不能结束站点进程
+    import time
+    s, _ = site.login()
+    r = post_form(s, site.url('Admin_UserKind.aspx'), {}, 'btnExcel_In', files={'fileup': ('k.xls', b'not excel')})
+    assert r.status_code == 500 and 'OleDb' in r.text
+    time.sleep(3)
+    assert s.get(site.url('Admin_UserKind_Manage.aspx')).status_code == 200
