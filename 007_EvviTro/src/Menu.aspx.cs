@@ -28,15 +28,15 @@ namespace EvviTro
                 string TKName = Request.QueryString["TKName"].ToString();
 
                 //超链接标签1
-                imgTrain_SourceMenu.NavigateUrl = string.Format("Train_SourceMenu.aspx?TKID={0}&TKName={1}", TKID, TKName);
-                lnkTrain_SourceMenu.NavigateUrl = string.Format("Train_SourceMenu.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                imgTrain_SourceMenu.NavigateUrl = string.Format("SourceMenu.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                lnkTrain_SourceMenu.NavigateUrl = string.Format("SourceMenu.aspx?TKID={0}&TKName={1}", TKID, TKName);
 
-                imgRandTest.NavigateUrl = string.Format("RandTest_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
-                lnkRandTest.NavigateUrl = string.Format("RandTest_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                imgRandTest.NavigateUrl = string.Format("RandTest.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                lnkRandTest.NavigateUrl = string.Format("RandTest.aspx?TKID={0}&TKName={1}", TKID, TKName);
 
 
-                imgExam.NavigateUrl = string.Format("AllExam_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
-                lnkExam.NavigateUrl = string.Format("AllExam_Menu.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                imgExam.NavigateUrl = string.Format("AllExam.aspx?TKID={0}&TKName={1}", TKID, TKName);
+                lnkExam.NavigateUrl = string.Format("AllExam.aspx?TKID={0}&TKName={1}", TKID, TKName);
 
                 Top T = (Top)this.FindControl("Top");
                 T.SetTK("返回首页", "index.aspx");

@@ -33,7 +33,7 @@ namespace EvviTro
                 Top oTop = (Top)this.FindControl("Top");
                 oTop.SetTK("返回首页", "index.aspx");
                 oTop.SetTrain("主菜单", string.Format("Menu.aspx?TKID={0}&TKName={1}", TKID, TKName));
-                oTop.SetSubject(Source, string.Format("Train_SourceMenu.aspx?TKID={0}&TKName={1}", TKID,TKName));
+                oTop.SetSubject(Source, string.Format("SourceMenu.aspx?TKID={0}&TKName={1}", TKID,TKName));
             }
         }
 

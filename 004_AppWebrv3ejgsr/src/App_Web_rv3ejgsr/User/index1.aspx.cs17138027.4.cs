@@ -187,14 +187,14 @@ namespace EvviTro
                         if (Request.QueryString["TestType"] != null && Request.QueryString["TestType"].ToString() == "3")
                         {
                             newNavigateUrl = string.Format("<a href='#' style='text-decoration: none;' " +
-                              "onclick='MyOpenTest(\"RandTest_Menu.aspx?TKID={0}&TestType={1}\",\"{2}\")'>",
+                              "onclick='MyOpenTest(\"RandTest.aspx?TKID={0}&TestType={1}\",\"{2}\")'>",
                                     dr["TKID"].ToString(), Server.UrlEncode(Request.QueryString["TestType"].ToString()),
                                     "TKName" + dr["TKID"].ToString());
                         }
                         else
                         {
                             newNavigateUrl = string.Format("<a href='#' style='text-decoration: none;' " +
-                                   "onclick='MyOpenTest(\"RandTest_Menu.aspx?TKID={0}\",\"{1}\")'>",
+                                   "onclick='MyOpenTest(\"RandTest.aspx?TKID={0}\",\"{1}\")'>",
                                          dr["TKID"].ToString(),
                                           "TKName" + dr["TKID"].ToString());
                         }

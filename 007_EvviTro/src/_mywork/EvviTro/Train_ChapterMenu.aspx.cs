@@ -26,8 +26,8 @@ namespace EvviTro
                 Top Top1 = (Top)this.FindControl("Top");
                 Top1.SetTK("返回首页", "index.aspx");
                 Top1.SetTrain("主菜单", "Menu.aspx?TKID=" + TKID + "&TKName=" + TKName);
-                Top1.SetSubject(Source, "Train_SourceMenu.aspx?TKID=" + TKID + "&TKName=" + TKName);
-                Top1.SetChapter(Subject, "Train_SubjectMenu.aspx?Srcid=" + Srcid + "&Source=" + Source + "&TKID=" + TKID + "&TKNAME=" + TKName);
+                Top1.SetSubject(Source, "SourceMenu.aspx?TKID=" + TKID + "&TKName=" + TKName);
+                Top1.SetChapter(Subject, "Train_Subject.aspx?Srcid=" + Srcid + "&Source=" + Source + "&TKID=" + TKID + "&TKNAME=" + TKName);
             }
         }
 
