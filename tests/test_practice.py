@@ -215,3 +215,25 @@ def test_practice_needs_login_when_set(bank):
         assert 'index1.aspx' in r.url and '医学基础' in r.text
     finally:
         setting(bank, 'IsTrainTestNeedLogin', 'FALSE')
+
+
+def test_practice_and_mock_refused_during_official_exam(bank):
+    import datetime
+    now = datetime.datetime.now()
+    fmt = '%Y-%m-%d %H:%M:%S'
+    con = bank.db()
+    con.execute("INSERT INTO ExamLog (ExamLogID, ExamName, ExamStartTime, ExamEndTime, IsExamEnd) VALUES (900, '正式考试', ?, ?, 'FALSE')",
+                ((now - datetime.timedelta(hours=1)).strftime(fmt), (now + datetime.timedelta(hours=1)).strftime(fmt)))
+    con.commit()
+    try:
+        s = bank.session()
+        r = s.get(bank.url('Train_Test.aspx?Srcid=1&Sbjid=1&Cptid=1000&TKID=1'))
+        assert '不能进行章节练习' in r.text and "location.href='index.aspx'" in r.text
+        s.get(bank.url('RandTest.aspx?TKID=1'))
+        r = s.post(bank.url('RandTest_Start.aspx'), data=[('Sbjid', '1'), ('Style1', '3')])
+        assert '不能进行模拟考试' in r.text and "location.href='index.aspx'" in r.text
+        assert s.get(bank.url('index.aspx')).status_code == 200
+    finally:
+        con.execute("DELETE FROM ExamLog WHERE ExamLogID=900")
+        con.commit()
+        con.close()

@@ -31,7 +31,7 @@ namespace EvviTro {
             if (!Page.IsPostBack) {
                 if (prg.IsOnExam()) {
                     string strWarn = "<script language=javascript>alert('您正在进行正式考试，不能进行模拟考试。');"
-                        + "location.href='Index.aspx';</script>";
+                        + "location.href='index.aspx';</script>";
                     Response.Write(strWarn);
                 }
 

@@ -584,7 +584,7 @@ namespace EvviTro
 				string strError;
 				if (prg.IsOnExam())
 				{
-					strError="<script language=javascript>alert('您正在进行正式考试，不能进行章节练习。');location.href='Index.aspx';</script>";
+					strError="<script language=javascript>alert('您正在进行正式考试，不能进行章节练习。');location.href='index.aspx';</script>";
 					Response.Write(strError);
 				}
 				MyCreateTest=new CreateTest();

@@ -228,7 +228,7 @@ public class RandTest_Start2 : System.Web.UI.Page
         {
             if (prg.IsOnExam() == true)
             {
-                string setScript = "<script language=javascript>alert('您正在进行正式考试，不能进行模拟考试。');location.href='Index.aspx';</script>";
+                string setScript = "<script language=javascript>alert('您正在进行正式考试，不能进行模拟考试。');location.href='index.aspx';</script>";
                 Response.Write(setScript);
             }
 
