@@ -1,0 +1,214 @@
+"""随机命题（RandExamLog）的设置：建卷、抽题规则、题型分值、必选题，以及列表中的修改、复制、删除、开放与结束。
+
+create_rand_exam(site, s) 经这些页面建立一份带两条抽题规则与一道必选题的随机试卷，供考试流程的测试导入使用。"""
+import os
+import re
+
+from conftest import hidden_fields, post_form
+
+ATEST_STYLE, PDTEST_STYLE = 1, 7
+
+
+def add_bank_questions(site, n=4):
+    """在测试副本的题库文件 TKdb/YXJC.dll 中放入 A1/A2 型题与判断题各 n 道（第一章，科目 1，来源 1）；已有则不再放。"""
+    con = site.db('TKdb/YXJC.dll')
+    have = con.execute("SELECT COUNT(*) FROM AllTest WHERE TableName IN ('ATEST','PDTEST')").fetchone()[0]
+    if have < 2 * n:
+        for k in range(1, n + 1):
+            aid = con.execute("SELECT IFNULL(MAX(ATestid),0)+1 FROM ATest").fetchone()[0]
+            con.execute("INSERT INTO ATest (ATestid, Maintitle, A, B, C, D, E, Answer, ItemNum) VALUES (?,?,?,?,?,?,?,?,5)",
+                        (aid, '单选题干%d' % k, '甲', '乙', '丙', '丁', '戊', 'ABCDE'[k % 5]))
+            con.execute("INSERT INTO AllTest (TableName, TableID, StyleID, Cptid, Sbjid, SrcID) VALUES ('ATEST',?,?,1000,1,1)",
+                        (aid, ATEST_STYLE))
+            pid = con.execute("SELECT IFNULL(MAX(PDTestid),0)+1 FROM PDTest").fetchone()[0]
+            con.execute("INSERT INTO PDTest (PDTestid, MainTitle, A, B, Answer) VALUES (?,?,'对','错',?)",
+                        (pid, '判断题干%d' % k, 'AB'[k % 2]))
+            con.execute("INSERT INTO AllTest (TableName, TableID, StyleID, Cptid, Sbjid, SrcID) VALUES ('PDTEST',?,?,1000,1,1)",
+                        (pid, PDTEST_STYLE))
+        con.commit()
+    con.close()
+
+
+def callback(s, url, page, arg):
+    """以 ASP.NET 客户端回调的方式（__CALLBACKID/__CALLBACKPARAM）向页面发出 arg，返回应答正文。"""
+    fields = hidden_fields(page.text)
+    fields.update({'__CALLBACKID': '__Page', '__CALLBACKPARAM': arg})
+    r = s.post(url, data=fields, headers={'Referer': url})
+    assert r.status_code == 200, r.text[:2000]
+    return r.text
+
+
+def rand_exam_id(site, name):
+    con = site.db()
+    row = con.execute("SELECT RandExamLogID FROM RandExamLog WHERE ExamName=?", (name,)).fetchone()
+    con.close()
+    return row and row[0]
+
+
+def add_rand_exam(site, s, name, start='2020-01-01 08:00:00', end='2099-12-31 18:00:00', minutes='90', **extra):
+    """经 Admin_RandExamLog.aspx（添加，与列表页的“添加试卷”同一链接）建卷，返回应答与新卷编号。"""
+    url = site.url('Admin_RandExamLog.aspx?GoUrl=Admin_RandExamLog.aspx')
+    values = {'txbExamName': name, 'txbExamStartTime': start, 'txbExamEndTime': end, 'txbExamMinutes': minutes,
+              'txbReadMe': '考试说明', 'cbIsOpenScore': 'on'}
+    values.update(extra)
+    r = post_form(s, url, values, 'btnOK')
+    return r, rand_exam_id(site, name)
+
+
+def add_rules(site, s, exam_id, rules):
+    """经 Admin_RandExamLog_TestAdd.aspx 的“添加”回调一次加入多组抽题规则：rules 为 (TKID, Sbjid, Cptid, Styleid, 题量)。"""
+    url = site.url('Admin_RandExamLog_TestAdd.aspx?ExamLogID=%d' % exam_id)
+    page = s.get(url)
+    arg = 'button' + ''.join('#%d@%d@%d@%d@%d@%d' % (r + (i + 1,)) for i, r in enumerate(rules))
+    return callback(s, url, page, arg)
+
+
+def add_mandatory(site, s, exam_id, styleid=ATEST_STYLE, num=1, query=''):
+    """经 Admin_RandExamLog_Test1 → Admin_RandExamLog_TestAdd1 抽取 num 道题并全部加为必选题。"""
+    test1 = site.url('Admin_RandExamLog_Test1.aspx?RandExamLogID=%d' % exam_id)
+    r = post_form(s, test1, {}, 'btnAdd')
+    assert 'Admin_RandExamLog_TestAdd1.aspx' in r.url
+    url = site.url('Admin_RandExamLog_TestAdd1.aspx?RandExamLogID=%d' % exam_id + query)
+    choice = {'ddlTKClass1': '-1', 'ddlTK1': '1', 'ddlSubject1': '1', 'ddlChapter1': '1000',
+              'ddlStyle1': str(styleid), 'tbxTestNum1': str(num)}
+    r = post_form(s, url, choice, 'btnCreatTest', page=s.get(url))
+    drawn = re.findall(r'name="cbbAllTestid" value=\'?"?(\d+)', r.text)
+    r = post_form(s, url, {}, 'btnAddAll', page=r)
+    return r, drawn
+
+
+def create_rand_exam(site, s, name='随机测验'):
+    """建立一份随机试卷：A1/A2 型题 2 道与判断题 3 道两条规则，另加 1 道 A1/A2 型必选题。返回试卷编号。"""
+    add_bank_questions(site)
+    r, exam_id = add_rand_exam(site, s, name)
+    assert exam_id, r.text[:2000]
+    add_rules(site, s, exam_id, [(1, 1, 1000, ATEST_STYLE, 2), (1, 1, 1000, PDTEST_STYLE, 3)])
+    add_mandatory(site, s, exam_id)
+    return exam_id
+
+
+def exam_row(site, exam_id, cols='*'):
+    con = site.db()
+    con.row_factory = __import__('sqlite3').Row
+    row = con.execute('SELECT %s FROM RandExamLog WHERE RandExamLogID=?' % cols, (exam_id,)).fetchone()
+    con.close()
+    return row
+
+
+def ranges(site, exam_id):
+    con = site.db()
+    rows = con.execute('SELECT Sbjid, Cptid, Styleid, TestNum, Score FROM RandExamRange WHERE RandExamLogID=? ORDER BY Styleid',
+                       (exam_id,)).fetchall()
+    con.close()
+    return rows
+
+
+def paper_file(site, exam_id):
+    return os.path.join(site.path, 'ExamMaindb', 'RandExamLogTest_%d.db' % exam_id)
+
+
+def mandatory(site, exam_id):
+    con = site.db(paper_file(site, exam_id))
+    rows = con.execute('SELECT A.OldAllTestid, A.TableName, B.Style, B.Score FROM AllTest A JOIN Style B ON A.StyleID=B.StyleID').fetchall()
+    con.close()
+    return rows
+
+
+def manage_row(text, exam_id):
+    """列表页中某试卷一行的各格文字：编号、名称、题量、总分、开始、结束、时长、已结束、操作…"""
+    for row in re.findall(r'<tr>(.*?)</tr>', text, re.S):
+        cells = [re.sub(r'<[^>]+>', '', c).strip() for c in re.findall(r'<td class="forumrow"[^>]*>(.*?)</td>', row, re.S)]
+        if len(cells) > 2 and cells[1] == str(exam_id):
+            return cells[1:]
+    return []
+
+
+# ---- 各项工作 ----
+
+def test_admin_creates_rand_exam_and_it_is_listed(site):
+    s, _ = site.login()
+    add_bank_questions(site)
+    r, exam_id = add_rand_exam(site, s, '内科随机考试', minutes='45')
+    assert '试卷添加成功' in r.text
+    row = exam_row(site, exam_id)
+    assert (row['ExamStartTime'], row['ExamEndTime'], row['ExamMinutes']) == ('2020-01-01 08:00:00', '2099-12-31 18:00:00', 45)
+    assert (row['IsExamEnd'], row['IsOpenScore'], row['IsViewDetailTest'], row['AddUserID'], row['ReadMe']) == \
+        ('FALSE', 'TRUE', 'FALSE', 1, '考试说明')
+    assert os.path.getsize(paper_file(site, exam_id)) > 0  # 必选题数据库随卷建立
+    text = s.get(site.url('Admin_RandExamLog_Manage.aspx')).text
+    line = manage_row(text, exam_id)
+    assert line[1].startswith('内科随机考试') and line[4:8] == ['2020-01-01 08:00:00', '2099-12-31 18:00:00', '45分钟', '否']
+    assert '数据文件已损坏' not in line[-1] and 'Admin_RandExamLog.aspx?Action=modi&RandExamLogID=%d' % exam_id in text
+
+
+def test_two_draw_rules_are_listed_with_counts_and_scores(site):
+    s, _ = site.login()
+    add_bank_questions(site)
+    _, exam_id = add_rand_exam(site, s, '抽题规则试卷')
+    result = add_rules(site, s, exam_id, [(1, 1, 1000, ATEST_STYLE, 2), (1, 1, 1000, PDTEST_STYLE, 3)])
+    assert '第 1 组，第 2 组，添加成功' in result
+    assert ranges(site, exam_id) == [(1, 1000, ATEST_STYLE, 2, 1.0), (1, 1000, PDTEST_STYLE, 3, 1.0)]
+    text = s.get(site.url('Admin_RandExamLog_Test.aspx?RandExamLogID=%d' % exam_id)).text
+    cells = [re.sub(r'<[^>]+>', '', c) for c in re.findall(r'<td class="forumrow"[^>]*>(.*?)</td>', text)]
+    assert cells[2:7] == ['医学基础题库_默认科目_第一章', 'A1/A2型题', 'A1/A2型题', '2', '2']
+    assert cells[10:15] == ['医学基础题库_默认科目_第一章', '判断题', '判断题', '3', '3']
+    # 列表页的题量与总分来自规则（加上必选题）
+    line = manage_row(s.get(site.url('Admin_RandExamLog_Manage.aspx')).text, exam_id)
+    assert line[2:4] == ['5', '5']
+
+
+def test_mandatory_question_is_kept_in_the_exam_file(site):
+    s, _ = site.login()
+    add_bank_questions(site)
+    _, exam_id = add_rand_exam(site, s, '必选题试卷')
+    r, drawn = add_mandatory(site, s, exam_id)
+    assert len(drawn) == 1 and 'Admin_RandExamLog_Test1.aspx' in r.url
+    assert mandatory(site, exam_id) == [(int(drawn[0]), 'ATEST', 'A1/A2型题', 1.0)]
+    assert 'A1/A2型题' in r.text and '单选题干' in r.text  # Test1 列出它
+    assert tuple(exam_row(site, exam_id, 'TestNum, Score')) == (1, 1.0)
+    info = s.get(site.url('Admin_RandExamLog_TestInfo.aspx?RandExamLogID=%d' % exam_id)).text
+    assert re.search(r'A1/A2型题</td>\s*<td[^>]*>1</td>\s*<td[^>]*>1</td>', info)
+
+
+def test_type_score_set_in_rand_exam_style(site):
+    s, _ = site.login()
+    exam_id = create_rand_exam(site, s, '题型分值试卷')
+    url = site.url('Admin_RandExamStyle.aspx?RandExamLogID=%d' % exam_id)
+    r = post_form(s, url, {}, event_target='grvStyle', event_argument='Edit$0')
+    score = re.search(r'value="1" name="(grvStyle\$ctl02\$ctl\d+)" title="每题分值"', r.text).group(1)
+    r = post_form(s, url, {score: '2.5'}, page=r, event_target='grvStyle$ctl02$ctl00')
+    assert r.status_code == 200 and '2.5' in r.text
+    assert ranges(site, exam_id)[0][4] == 2.5
+    text = s.get(site.url('Admin_RandExamLog_Test.aspx?RandExamLogID=%d' % exam_id)).text
+    assert re.search(r'A1/A2型题</td><td class="forumrow" align="center">2</td><td class="forumrow" align="center">5</td>', text)
+
+
+def test_edit_copy_and_delete_a_rand_exam(site):
+    s, _ = site.login()
+    exam_id = create_rand_exam(site, s, '待编辑试卷')
+    # 修改
+    url = site.url('Admin_RandExamLog.aspx?Action=modi&RandExamLogID=%d' % exam_id)
+    page = s.get(url)
+    assert 'value="待编辑试卷"' in page.text
+    r = post_form(s, url, {'txbExamName': '已编辑试卷', 'txbExamMinutes': '30', 'cbIsViewDetailTest': 'on'}, 'btnOK', page=page)
+    assert '试卷修改成功' in r.text
+    row = exam_row(site, exam_id)
+    assert (row['ExamName'], row['ExamMinutes'], row['IsViewDetailTest'], row['TestNum']) == ('已编辑试卷', 30, 'TRUE', 1)
+    # 复制：新卷带着规则与必选题库
+    manage = site.url('Admin_RandExamLog_Manage.aspx')
+    r = s.get(manage + '?Action=copy&RandExamLogID=%d' % exam_id)
+    copy_id = rand_exam_id(site, '已编辑试卷拷贝1')
+    assert copy_id and '已编辑试卷拷贝1' in r.text
+    assert ranges(site, copy_id) == ranges(site, exam_id)
+    assert mandatory(site, copy_id) == mandatory(site, exam_id)
+    assert manage_row(r.text, copy_id)[2:4] == ['6', '6'] and '数据文件已损坏' not in manage_row(r.text, copy_id)[-1]
+    # 删除：考试进行中不能删；结束后删除试卷、规则与必选题库
+    r = s.get(manage + '?Action=del&RandExamLogID=%d' % copy_id)
+    assert '正在考试中,无法删除' in r.text and exam_row(site, copy_id)
+    s.get(manage + '?Action=endtest&RandExamLogID=%d' % copy_id)
+    assert exam_row(site, copy_id, 'IsExamEnd')[0] == 'TRUE'
+    r = s.get(manage + '?Action=del&RandExamLogID=%d' % copy_id)
+    assert exam_row(site, copy_id) is None and ranges(site, copy_id) == []
+    assert not os.path.exists(paper_file(site, copy_id)) and '必选题数据库不存在' not in r.text
+    assert os.path.exists(paper_file(site, exam_id))
+    s.get(manage + '?Action=opentest&RandExamLogID=%d' % copy_id)
