@@ -29,7 +29,7 @@
             var ddl = $g(ctlName[name], i);
             ddl.options.length = 0;
             var items = parts[2].split(';');
-            for (var k = 0; k < items.length; k++) {
+            for (var k = 0; k != items.length; k++) {
                 var p = items[k].split('@');
                 ddl.options.add(new Option(p[0], p[1]));
             }
@@ -48,7 +48,7 @@
         }
         function AddGroups() {
             var arg = 'button';
-            for (var i = 1; i <= 15; i++) {
+            for (var i = 1; i != 16; i++) {
                 var n = $g('tbxTestNum', i).value;
                 if ($g('trGroup', i).style.display == 'none' || n == '') continue;
                 arg += '#' + $g('ddlTK', i).value + '@' + $g('ddlSubject', i).value + '@' + $g('ddlChapter', i).value

@@ -29,7 +29,7 @@
             var ddl = $g(ctlName[name], i);
             ddl.options.length = 0;
             var items = parts[2].split(';');
-            for (var k = 0; k < items.length; k++) {
+            for (var k = 0; k != items.length; k++) {
                 var p = items[k].split('@');
                 ddl.options.add(new Option(p[0], p[1]));
             }

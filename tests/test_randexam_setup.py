@@ -212,3 +212,95 @@ def test_edit_copy_and_delete_a_rand_exam(site):
     assert not os.path.exists(paper_file(site, copy_id)) and '必选题数据库不存在' not in r.text
     assert os.path.exists(paper_file(site, exam_id))
     s.get(manage + '?Action=opentest&RandExamLogID=%d' % copy_id)
+
+
+# ---- 这些工作所依赖的规则与出错路径 ----
+
+def test_exam_form_refuses_bad_input(site):
+    s, _ = site.login()
+    r, exam_id = add_rand_exam(site, s, '')
+    assert '请输入试卷名称' in r.text and exam_id is None
+    r, exam_id = add_rand_exam(site, s, '时间颠倒', start='2030-01-02 08:00:00', end='2030-01-01 08:00:00')
+    assert '结束时间必须晚于开始时间' in r.text and exam_id is None
+    r, exam_id = add_rand_exam(site, s, '时长不对', minutes='半小时')
+    assert '考试时长' in r.text and exam_id is None
+
+
+def test_draw_rules_merge_conflict_cap_modify_and_delete(site):
+    s, _ = site.login()
+    add_bank_questions(site)
+    _, exam_id = add_rand_exam(site, s, '规则校验试卷')
+    add_rules(site, s, exam_id, [(1, 1, 1000, ATEST_STYLE, 2)])
+    # 同一范围再加：题量累加，不另起一行
+    add_rules(site, s, exam_id, [(1, 1, 1000, ATEST_STYLE, 1)])
+    assert ranges(site, exam_id) == [(1, 1000, ATEST_STYLE, 3, 1.0)]
+    # 已有某科目的规则，不能再加同题型的“全部科目”
+    result = add_rules(site, s, exam_id, [(1, -1, -1, ATEST_STYLE, 1)])
+    assert '已经添加了科目“默认科目”的试题，不能再添加此科目的全部科目的试题' in result
+    # 全卷不超过 500 题；没有题量时提示
+    assert '不能超过500题' in add_rules(site, s, exam_id, [(1, 1, 1000, PDTEST_STYLE, 498)])
+    assert '请输入题量' in add_rules(site, s, exam_id, [])
+    add_rules(site, s, exam_id, [(1, 1, 1000, PDTEST_STYLE, 0)])
+    assert ranges(site, exam_id) == [(1, 1000, ATEST_STYLE, 3, 1.0)]
+    # 修改一条规则的题量
+    con = site.db()
+    range_id = con.execute('SELECT RandExamRangeID FROM RandExamRange WHERE RandExamLogID=?', (exam_id,)).fetchone()[0]
+    con.close()
+    url = site.url('Admin_RandExamLog_TestAdd.aspx?Action=modi&RandExamRangeID=%d&TKID=1&ExamLogID=%d' % (range_id, exam_id))
+    page = s.get(url)
+    assert 'value="3"' in page.text and '(4)' in page.text  # 现有题量与题库中的可抽数
+    r = post_form(s, url, {'tbxTestNum1': '1'}, 'btnOK', page=page)
+    assert 'Admin_RandExamLog_Test.aspx' in r.url
+    assert ranges(site, exam_id) == [(1, 1000, ATEST_STYLE, 1, 1.0)]
+    # 删除规则
+    con = site.db()
+    range_id = con.execute('SELECT RandExamRangeID FROM RandExamRange WHERE RandExamLogID=?', (exam_id,)).fetchone()[0]
+    con.close()
+    s.get(site.url('Admin_RandExamLog_Test.aspx?Action=del&RandExamLogID=%d&RandExamRangeID=%d' % (exam_id, range_id)))
+    assert ranges(site, exam_id) == []
+
+
+def test_mandatory_question_excluded_from_draw_replaced_and_deleted(site):
+    s, _ = site.login()
+    add_bank_questions(site)
+    _, exam_id = add_rand_exam(site, s, '必选题替换试卷')
+    _, drawn = add_mandatory(site, s, exam_id)
+    # 已选为必选题的试题不再计入可抽数
+    url = site.url('Admin_RandExamLog_TestAdd1.aspx?RandExamLogID=%d' % exam_id)
+    assert callback(s, url, s.get(url), 'TestNum#1#1#1#1000#%d' % ATEST_STYLE).endswith('TestNum#1#3')
+    # 替换：换上另一道同题型的题
+    con = site.db(paper_file(site, exam_id))
+    new_id = con.execute('SELECT AllTestid FROM AllTest').fetchone()[0]
+    con.close()
+    r, drawn2 = add_mandatory(site, s, exam_id, query='&TKID=1&StyleID=%d&AllTestid=%d' % (ATEST_STYLE, new_id))
+    assert drawn2 and drawn2 != drawn
+    assert mandatory(site, exam_id) == [(int(drawn2[0]), 'ATEST', 'A1/A2型题', 1.0)]
+    # 删除
+    con = site.db(paper_file(site, exam_id))
+    new_id = con.execute('SELECT AllTestid FROM AllTest').fetchone()[0]
+    con.close()
+    s.get(site.url('Admin_RandExamLog_Test1.aspx?Action=del&AllTestid=%d&RandExamLogID=%d' % (new_id, exam_id)))
+    assert mandatory(site, exam_id) == []
+
+
+def test_search_lists_matches_and_their_links_work(site):
+    s, _ = site.login()
+    _, exam_id = add_rand_exam(site, s, '查找用试卷', start='2021-03-04 08:00:00')
+    add_rand_exam(site, s, '别的试卷', start='2022-05-06 08:00:00')
+    manage = site.url('Admin_RandExamLog_Manage.aspx')
+    r = post_form(s, manage, {}, 'btnFind')
+    assert '请填写查询条件' in r.text
+    r = post_form(s, manage, {'txbExamName': '查找用'}, 'btnFind')
+    assert '查询到1条符合条件的数据' in r.text and manage_row(r.text, exam_id) and '别的试卷' not in r.text
+    r = post_form(s, manage, {'ddlYear': '2021'}, 'btnFind')
+    assert '查询到1条符合条件的数据' in r.text and manage_row(r.text, exam_id)
+    # 结果中的操作链接带着查询条件（月、日为“全部”），打开后仍是这次查询
+    link = html_unescape(re.search(r"href='(Admin_RandExamLog_Manage\.aspx\?Action=endtest[^']*)'", r.text).group(1))
+    r = s.get(site.url(link))
+    assert r.status_code == 200 and exam_row(site, exam_id, 'IsExamEnd')[0] == 'TRUE'
+    assert '查询到1条符合条件的数据' in r.text and manage_row(r.text, exam_id)[7] == '是'
+
+
+def html_unescape(text):
+    import html
+    return html.unescape(text)

@@ -603,8 +603,8 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
         KeyUrl += string.Format("ExamName={0}&", ExamName);
 		KeyUrl += string.Format("AddUser={0}&", AddUser);
         KeyUrl += string.Format("sYear={0}&", sYear);
-        KeyUrl += string.Format("sMonth={0}&", ChangeDatetime.ChangeTime(int.Parse(sMonth)));
-        KeyUrl += string.Format("sDay={0}&", ChangeDatetime.ChangeTime(int.Parse(sDay)));
+        KeyUrl += string.Format("sMonth={0}&", sMonth);
+        KeyUrl += string.Format("sDay={0}&", sDay);
         KeyUrl += "Key=true";   
         return KeyUrl;
     }

@@ -152,7 +152,7 @@ public class Admin_RandExamLog_TestAdd : System.Web.UI.Page, System.Web.UI.ICall
     {
         get
         {
-            return this.Page.ClientScript.GetCallbackEventReference(this, "arg", "btnReceiveServerData", "");
+            return this.Page.ClientScript.GetCallbackEventReference(this, "arg", "btnReceiveServerData", "null");
         }
     }
 
