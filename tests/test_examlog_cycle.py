@@ -9,16 +9,8 @@ import zipfile
 
 import pytest
 
-from conftest import ROOT, post_form
-
-# 试卷：两道 A1 型题（每题 3 分）与两道判断题（每题 2 分），满分 10 分
-QUESTIONS = [  # (AllTestid, 表, 题ID, StyleID, 题干, 答案)
-    (1, 'ATEST', 11, 1, '正常成人体温约为', 'A'),
-    (2, 'ATEST', 12, 1, '人体最大的器官是', 'C'),
-    (3, 'PDTEST', 21, 2, '心脏有四个腔', 'A'),
-    (4, 'PDTEST', 22, 2, '红细胞有细胞核', 'B'),
-]
-STYLE_SCORE = {1: 3.0, 2: 2.0}
+from conftest import post_form
+from test_examlog_setup import ATEST_KEY, PDTEST_KEY, make_exam as setup_exam, paper
 
 
 def now(delta_minutes=0):
@@ -26,41 +18,23 @@ def now(delta_minutes=0):
     return t.strftime('%Y-%m-%d %H:%M:%S')
 
 
-def paper_ddl():
-    """ExamLogdb.CreateExamLogTest 中建立试卷库的语句（代码自身的表结构）。"""
-    src = open(os.path.join(ROOT, '006_AppCode/src/App_Code/ExamLogDb.cs'), encoding='utf-8').read()
-    body = src[src.index('public static void CreateExamLogTest'):src.index('public static string GetConnectionString')]
-    return re.findall(r'creatSql = "(.*?)";', body)
+def make_exam(site, admin, name, start=-60, end=60, **extra):
+    """管理员经设置页面（test_examlog_setup.make_exam）建立试卷：单选题、判断题各 5 道。"""
+    return setup_exam(site, admin, name, start=now(start), end=now(end), **extra)
 
 
-def make_exam(site, name='内科三基考试', start=-60, end=60, minutes=60):
-    """按设置页面（issue5a）所写的那样，写一条 ExamLog 记录和它的试卷库 ExamMaindb/ExamLogTest_<id>.db。"""
-    con = site.db()
-    cur = con.execute(
-        "INSERT INTO ExamLog (ExamName, TestNum, Score, ExamStartTime, ExamEndTime, ExamMinutes, IsExamEnd, AddUserID,"
-        " AddTime, ReadMe, IsOpenScore, IsConfuse, IsViewDetailTest, IsExamLimitIP, ExamLimitIP, TKID)"
-        " VALUES (?, 4, 10, ?, ?, ?, 'FALSE', 1, ?, '请认真作答', 'TRUE', 'FALSE', 'TRUE', 'FALSE', '', -1)",
-        (name, now(start), now(end), minutes, now()))
-    exam_id = cur.lastrowid
-    con.commit()
+def paper_key(site, exam_id):
+    """试卷中的题：AllTestid -> (题型, 题干, 按题库答案表得出的正确答案)。"""
+    con = paper(site, exam_id)
+    rows = con.execute("SELECT A.AllTestid, A.TableName, IFNULL(B.Maintitle, C.MainTitle) FROM AllTest A"
+                       " LEFT JOIN ATest B ON A.TableName='ATEST' AND A.TableID=B.ATestid"
+                       " LEFT JOIN PDTest C ON A.TableName='PDTEST' AND A.TableID=C.PDTestid ORDER BY A.AllTestid").fetchall()
     con.close()
-    import sqlite3
-    paper = sqlite3.connect(os.path.join(site.path, 'ExamMaindb', 'ExamLogTest_%d.db' % exam_id))
-    for sql in paper_ddl():
-        paper.executescript(sql)
-    paper.execute("INSERT INTO Style VALUES (1, 'A1', 'A1型题：每道题有五个备选答案', 3, 'ATEST', 1, 'TRUE', 1, 1)")
-    paper.execute("INSERT INTO Style VALUES (2, '判断题', '判断下列说法是否正确', 2, 'PDTEST', 2, 'TRUE', 1, 7)")
-    for all_id, table, tid, style, title, answer in QUESTIONS:
-        paper.execute("INSERT INTO AllTest (AllTestid, TableName, TableID, StyleID, CptID, TKID, OldAllTestid, OldTableID)"
-                      " VALUES (?, ?, ?, ?, 1000, 1, ?, ?)", (all_id, table, tid, style, all_id, tid))
-        if table == 'ATEST':
-            paper.execute("INSERT INTO ATest VALUES (?, ?, '36.5℃', '38℃', '皮肤', '35℃', '40℃', '', ?, 5)",
-                          (tid, title, answer))
-        else:
-            paper.execute("INSERT INTO PDTest VALUES (?, ?, '对', '错', ?)", (tid, title, answer))
-    paper.commit()
-    paper.close()
-    return exam_id
+    key = {}
+    for all_id, table, title in rows:
+        n = int(re.search(r'\d+$', title).group(0))
+        key[all_id] = (table, title, (ATEST_KEY if table == 'ATEST' else PDTEST_KEY)[n - 1])
+    return key
 
 
 def add_examinee(site, no, name):
@@ -104,23 +78,43 @@ def hand_in(site, s, exam_id, uid, replies):
     return page, s.post(site.url(action), data=data, headers={'Referer': site.url('Exam_Test.aspx')})
 
 
+def wrong(table, answer):
+    return ('B' if answer == 'A' else 'A') if table == 'PDTEST' else ('E' if answer != 'E' else 'A')
+
+
 @pytest.fixture(scope='module')
 def cycle(site):
-    """一场进行中的考试、一名已经交卷的考生（两题对、两题错），供后续管理页面查看。"""
-    exam_id = make_exam(site)
-    uid = add_examinee(site, 'ks01', '考生甲')
+    """管理员建立试卷（单选题每题 3 分、判断题每题 1 分，满分 20）并添加考生；考生答对两道单选题、一道判断题，
+    答错其余（一道判断题不答）后交卷。"""
     admin, _ = site.login()
+    exam_id = make_exam(site, admin, '内科三基考试', cbIsOpenScore='on')
+    # 单选题分值改为 3，如 Admin_ExamStyle 所存（试卷库 Style.Score 与 ExamLog.Score）
+    con = paper(site, exam_id)
+    con.execute("UPDATE Style SET Score=3 WHERE Type='ATEST'")
+    con.commit()
+    con.close()
+    con = site.db()
+    con.execute("UPDATE ExamLog SET Score=20 WHERE ExamLogID=?", (exam_id,))
+    con.commit()
+    con.close()
+    key = paper_key(site, exam_id)
+    a_ids = [i for i in sorted(key) if key[i][0] == 'ATEST']
+    p_ids = [i for i in sorted(key) if key[i][0] == 'PDTEST']
+    replies = {i: key[i][2] for i in a_ids[:2] + p_ids[:1]}
+    replies.update({i: wrong(key[i][0], key[i][2]) for i in a_ids[2:] + p_ids[1:4]})
+    uid = add_examinee(site, 'ks01', '考生甲')
     enrol(site, admin, exam_id, uid)
     s, _ = site.login('ks01', '123')
-    page, result = hand_in(site, s, exam_id, uid, {1: 'A', 2: 'B', 3: 'A'})
-    return dict(exam_id=exam_id, uid=uid, admin=admin, page=page, result=result, examinee=s)
+    page, result = hand_in(site, s, exam_id, uid, replies)
+    return dict(exam_id=exam_id, uid=uid, admin=admin, page=page, result=result, examinee=s,
+                key=key, replies=replies, wrong_a=a_ids[2])
 
 
 def test_enrol_examinee(site):
-    exam_id = make_exam(site, '报名考试')
+    admin, _ = site.login()
+    exam_id = make_exam(site, admin, '报名考试')
     uid = add_examinee(site, 'ks02', '考生乙')
     add_examinee(site, 'xx09', '旁人')
-    admin, _ = site.login()
     # 按编号查询后勾选添加；添加后按原查询条件刷新名单
     url = site.url('Admin_ExamLog_UserAdd.aspx?ExamLogID=%d' % exam_id)
     found = post_form(admin, url, {'txbUserNO': 'ks02'}, 'btnFind')
@@ -136,15 +130,15 @@ def test_enrol_examinee(site):
 
 
 def test_sit_and_hand_in(site, cycle):
-    page, result = cycle['page'], cycle['result']
+    page, result, key, replies = cycle['page'], cycle['result'], cycle['key'], cycle['replies']
     assert '内科三基考试' in page.text and 'var Seconds=' in page.text
-    assert '正常成人体温约为' in page.text and '心脏有四个腔' in page.text
+    assert all(title in page.text for _, title, _ in key.values())
     assert result.status_code == 200, result.text
-    assert '恭喜' not in result.text and '遗憾，您的考试成绩如下' in result.text
+    assert '遗憾，您的考试成绩如下' in result.text
     total = re.search(r'<td[^>]*>合计</td>(.*?)</tr>', result.text, re.S).group(1)
-    assert re.findall(r'<td[^>]*>([^<]*)</td>', total)[:4] == ['4', '2', '10', '5']
+    assert re.findall(r'<td[^>]*>([^<]*)</td>', total)[:4] == ['10', '3', '20', '7']
     row = reply_row(site, cycle['exam_id'], cycle['uid'])
-    assert row[1] == 5.0 and row[2] == 'TRUE'  # 3（第1题）+ 2（第3题）
+    assert row[1] == 7.0 and row[2] == 'TRUE'  # 2 道单选题 x 3 分 + 1 道判断题 x 1 分
     # 交卷后考生已退出登录
     assert 'Login.aspx?ComeUrl=AllExam.aspx' in cycle['examinee'].get(site.url('AllExam.aspx')).text
     # 答题库写在 ExamLog/ 下，各题对错与得分按标准答案评定
@@ -153,14 +147,19 @@ def test_sit_and_hand_in(site, cycle):
     con = sqlite3.connect(path)
     got = con.execute("SELECT AllTestid, Answer, Reply, Score, UserScore, IsRight FROM ExamReplyDetailLog ORDER BY AllTestid").fetchall()
     con.close()
-    assert got == [(1, 'A', 'A', 3.0, 3.0, 'TRUE'), (2, 'C', 'B', 3.0, 0.0, 'FALSE'),
-                   (3, 'A', 'A', 2.0, 2.0, 'TRUE'), (4, 'B', '?', 2.0, 0.0, 'FALSE')]
+    want = []
+    for i in sorted(key):
+        table, _, answer = key[i]
+        score = 3.0 if table == 'ATEST' else 1.0
+        reply = replies.get(i, '?')
+        want.append((i, answer, reply, score, score if reply == answer else 0.0, 'TRUE' if reply == answer else 'FALSE'))
+    assert got == want
 
 
 def test_all_exam_lists_open_exams_only(site):
-    exam_id = make_exam(site, '外科考试')
-    uid = add_examinee(site, 'ks03', '考生丙')
     admin, _ = site.login()
+    exam_id = make_exam(site, admin, '外科考试')
+    uid = add_examinee(site, 'ks03', '考生丙')
     enrol(site, admin, exam_id, uid)
     s = site.session()
     assert "Login.aspx?ComeUrl=AllExam.aspx" in s.get(site.url('AllExam.aspx')).text
@@ -183,35 +182,35 @@ def test_all_exam_lists_open_exams_only(site):
 
 def test_admin_sees_answers_and_grades_by_hand(site, cycle):
     admin, exam_id = cycle['admin'], cycle['exam_id']
+    bad = cycle['replies'][cycle['wrong_a']]
+    title = cycle['key'][cycle['wrong_a']][1]
     rid = reply_row(site, exam_id, cycle['uid'])[0]
     r = admin.get(site.url('Admin_ExamLog_User.aspx?ExamLogID=%d' % exam_id))
     assert 'Admin_ExamLog_UserGrade.aspx?ExamReplyLogID=%d' % rid in r.text
     r = admin.get(site.url('Admin_ExamLog_UserReply.aspx?ExamReplyLogID=%d&ExamLogID=%d' % (rid, exam_id)))
-    assert '试卷总分：10，用户得分：5' in r.text
-    assert '<font color=red>B</font>' in r.text and '人体最大的器官是' in r.text
-    # 手工阅卷：第2题给 1 分，超过题型分值的分数被拒绝
+    assert '试卷总分：20，用户得分：7' in r.text
+    assert '<font color=red>%s</font>' % bad in r.text and title in r.text
+    # 手工阅卷：答错的第 3 道单选题（表格第 3 行）给 2 分；超过题型分值 3 分的分数被拒绝
     url = site.url('Admin_ExamLog_UserGrade.aspx?ExamReplyLogID=%d&ExamLogID=%d' % (rid, exam_id))
     page = admin.get(url)
     assert '考生甲' in page.text
-    page = post_form(admin, url, {}, page=page, event_target='grvTest', event_argument='Edit$1')
-    box = re.search(r'name="(grvTest\$[^"]*)" type="text" value="0"', page.text) or \
-        re.search(r'type="text" value="0" name="(grvTest\$[^"]*)"', page.text)
+    page = post_form(admin, url, {}, page=page, event_target='grvTest', event_argument='Edit$2')
+    assert re.search(r'<td>%s</td><td>%s</td><td>%s</td><td>3</td><td><input' % (title, cycle['key'][cycle['wrong_a']][2], bad), page.text)
+    box = re.search(r'type="text" value="0" name="(grvTest\$[^"]*)"', page.text)
     assert box, page.text
-    upd = re.search(r"__doPostBack\('([^']*)','Update\$1'\)", page.text)
-    target = upd.group(1) if upd else 'grvTest'
-    r = post_form(admin, url, {box.group(1): '9'}, page=page, event_target=target, event_argument='Update$1')
+    r = post_form(admin, url, {box.group(1): '9'}, page=page, event_target='grvTest', event_argument='Update$2')
     assert '分值太大' in r.text
-    assert reply_row(site, exam_id, cycle['uid'])[1] == 5.0
-    r = post_form(admin, url, {box.group(1): '1'}, page=page, event_target=target, event_argument='Update$1')
-    assert '用户得分：6' in r.text
-    assert reply_row(site, exam_id, cycle['uid'])[1] == 6.0
+    assert reply_row(site, exam_id, cycle['uid'])[1] == 7.0
+    r = post_form(admin, url, {box.group(1): '2'}, page=page, event_target='grvTest', event_argument='Update$2')
+    assert '用户得分：9' in r.text
+    assert reply_row(site, exam_id, cycle['uid'])[1] == 9.0
     # 考生的整张试卷（含考生答案）与 Word 导出
     url = site.url('Admin_ExamLog_ShowTest.aspx?ExamReplyLogID=%d&ExamLogID=%d' % (rid, exam_id))
     r = post_form(admin, url, {'rdBtnLines': '1'}, 'btnLine')
-    assert '考生甲' in r.text and '用户答案：</B>B' in r.text and '得分：<U>&nbsp;6&nbsp;' in r.text
+    assert '考生甲' in r.text and '用户答案：</B>%s' % bad in r.text and '得分：<U>&nbsp;9&nbsp;' in r.text
     w = post_form(admin, url, {}, 'btnExport2Word', page=r)
     assert 'ms-word' in w.headers.get('Content-Type', '')
-    assert '人体最大的器官是' in w.content.decode('gb2312', 'replace')
+    assert title in w.content.decode('gb2312', 'replace')
 
 
 def test_export_all_answer_sheets(site, cycle):
@@ -221,26 +220,28 @@ def test_export_all_answer_sheets(site, cycle):
     z = zipfile.ZipFile(io.BytesIO(r.content))
     names = z.namelist()
     assert len(names) == 1 and names[0].endswith('_ks01_考生甲.doc'), names
-    assert '用户答案：</B>B' in z.read(names[0]).decode('utf-8')
+    doc = z.read(names[0]).decode('utf-8')
+    assert '用户答案：</B>%s' % cycle['replies'][cycle['wrong_a']] in doc and cycle['key'][cycle['wrong_a']][1] in doc
 
 
 def test_score_list_and_analysis(site, cycle):
     admin, exam_id = cycle['admin'], cycle['exam_id']
     url = site.url('Admin_ExamLog_Score.aspx?ExamLogID=%d' % exam_id)
-    r = post_form(admin, url, {'txbJGX': '6'}, 'btnAnalyse')
-    assert '内科三基考试　(总分：10分)' in r.text
+    r = post_form(admin, url, {'txbJGX': '9'}, 'btnAnalyse')
+    assert '内科三基考试　(总分：20分)' in r.text
     row = re.search(r'<td[^>]*>ks01</td>.*?</tr>', r.text, re.S).group(0)
-    assert '>6<' in row and '及格' in row and '不及格' not in row
-    r = post_form(admin, url, {'txbJGX': '8'}, 'btnAnalyse')
+    assert '>9<' in row and '及格' in row and '不及格' not in row
+    r = post_form(admin, url, {'txbJGX': '10'}, 'btnAnalyse')
     row = re.search(r'<td[^>]*>ks01</td>.*?</tr>', r.text, re.S).group(0)
     assert '不及格' in row
-    w = post_form(admin, url, {'txbJGX': '8'}, 'btnExportToWord', page=r)
+    w = post_form(admin, url, {'txbJGX': '10'}, 'btnExportToWord', page=r)
     assert 'ms-word' in w.headers.get('Content-Type', '') and '考生甲' in w.content.decode('gb2312', 'replace')
     url = site.url('Admin_ExamLog_Analyse.aspx?ExamLogID=%d' % exam_id)
-    r = post_form(admin, url, {'txbJGX': '6'}, 'btnAnalyse')
+    r = post_form(admin, url, {'txbJGX': '9'}, 'btnAnalyse')
+    assert '内科三基考试　(总分：20分)' in r.text
     total = re.search(r'<td[^>]*>合计</td>(.*?)</tr>', r.text, re.S).group(1)
     cells = re.findall(r'<td[^>]*>([^<]*)</td>', total)
-    assert cells[:3] == ['1', '0', '0.00%'] and cells[3:5] == ['1', '100.00%'] and cells[5:] == ['6', '6', '6.00']
+    assert cells == ['1', '0', '0.00%', '1', '100.00%', '9', '9', '9.00']
 
 
 def test_examinee_reviews_own_answers(site, cycle):
@@ -249,52 +250,54 @@ def test_examinee_reviews_own_answers(site, cycle):
     s, _ = site.login('ks01', '123')
     url = site.url('User_ExamLog_UserReply.aspx?ExamReplyLogID=%d&ExamLogID=%d' % (rid, exam_id))
     r = s.get(url, headers={'Referer': site.url('User_Index.aspx')})
-    assert '考生甲' in r.text and '<font color=red>B</font>' in r.text and '心脏有四个腔' in r.text
+    assert '考生甲' in r.text and '<font color=red>%s</font>' % cycle['replies'][cycle['wrong_a']] in r.text
+    assert cycle['key'][cycle['wrong_a']][1] in r.text
 
 
 def test_hand_in_refused(site, cycle):
     exam_id = cycle['exam_id']
+    answer = {'Score_1_ATEST_1_0_1_ATEST_1': '3', 'Reply_1_ATEST_1_0_1_ATEST_1': 'A'}
     # 已交卷后不能再交
     s, _ = site.login('ks01', '123')
-    r = s.post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (exam_id, cycle['uid'])),
-               data={'Score_1_ATEST_11_0_1_ATEST_1': '3', 'Reply_1_ATEST_11_0_1_ATEST_1': 'A'})
+    r = s.post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (exam_id, cycle['uid'])), data=answer)
     assert '你已经交卷，不能再进行考试' in r.text
     # 未被加入考试的考生
     uid = add_examinee(site, 'ks04', '考生丁')
     s, _ = site.login('ks04', '123')
-    r = s.post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (exam_id, uid)),
-               data={'Score_1_ATEST_11_0_1_ATEST_1': '3', 'Reply_1_ATEST_11_0_1_ATEST_1': 'A'})
+    r = s.post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (exam_id, uid)), data=answer)
     assert '您不在此次考试的允许名单中' in r.text
     assert reply_row(site, exam_id, uid) is None
     # 考试结束 5 分钟之后交卷：此次考试无效，不记成绩
-    late = make_exam(site, '已结束的考试', start=-120, end=-6)
     admin, _ = site.login()
+    late = make_exam(site, admin, '已结束的考试', start=-120, end=-6)
     uid5 = add_examinee(site, 'ks05', '考生戊')
     enrol(site, admin, late, uid5)
     s, _ = site.login('ks05', '123')
-    r = s.post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (late, uid5)),
-               data={'Score_1_ATEST_11_0_1_ATEST_1': '3', 'Reply_1_ATEST_11_0_1_ATEST_1': 'A'})
+    r = s.post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (late, uid5)), data=answer)
     assert '您已经超过了交卷时间，此次考试无效' in r.text
-    assert reply_row(site, late, uid5)[1:] == (0.0, 'FALSE')
-    assert not os.path.exists(os.path.join(site.path, 'ExamLog', 'ExamLog_%d_%d.db' % (late, reply_row(site, late, uid5)[0])))
+    rid, score, done = reply_row(site, late, uid5)
+    assert (score, done) == (0.0, 'FALSE')
+    assert not os.path.exists(os.path.join(site.path, 'ExamLog', 'ExamLog_%d_%d.db' % (late, rid)))
     # 开考页面同样拒绝
     r = s.get(site.url('Exam_Test.aspx?ExamLogID=%d' % late))
     assert '您已经超过了交卷时间，不能进行考试' in r.text
 
 
-def test_retest_clears_the_answers(site, cycle):
-    admin, exam_id = cycle['admin'], cycle['exam_id']
-    exam2 = make_exam(site, '重考考试')
+def test_retest_and_delete_candidate(site):
+    admin, _ = site.login()
+    exam_id = make_exam(site, admin, '重考考试')
+    key = paper_key(site, exam_id)
     uid = add_examinee(site, 'ks06', '考生己')
-    enrol(site, admin, exam2, uid)
+    enrol(site, admin, exam_id, uid)
     s, _ = site.login('ks06', '123')
-    hand_in(site, s, exam2, uid, {1: 'A', 2: 'C', 3: 'A', 4: 'B'})
-    rid, score, done = reply_row(site, exam2, uid)
+    _, r = hand_in(site, s, exam_id, uid, {i: key[i][2] for i in key})
+    assert '考试结束，您的考试成绩提交成功。' in r.text and '合计' not in r.text  # 不公开成绩
+    rid, score, done = reply_row(site, exam_id, uid)
     assert (score, done) == (10.0, 'TRUE')
-    answers = os.path.join(site.path, 'ExamLog', 'ExamLog_%d_%d.db' % (exam2, rid))
+    answers = os.path.join(site.path, 'ExamLog', 'ExamLog_%d_%d.db' % (exam_id, rid))
     assert os.path.exists(answers)
-    r = admin.get(site.url('Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID=%d&page=1&ExamLogID=%d' % (rid, exam2)))
+    r = admin.get(site.url('Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID=%d&page=1&ExamLogID=%d' % (rid, exam_id)))
     assert r.status_code == 200
-    assert reply_row(site, exam2, uid)[1:] == (0.0, 'FALSE') and not os.path.exists(answers)
-    r = admin.get(site.url('Admin_ExamLog_User.aspx?Action=del&ExamReplyLogID=%d&page=1&ExamLogID=%d' % (rid, exam2)))
-    assert reply_row(site, exam2, uid) is None and '考生己' not in r.text
+    assert reply_row(site, exam_id, uid)[1:] == (0.0, 'FALSE') and not os.path.exists(answers)
+    r = admin.get(site.url('Admin_ExamLog_User.aspx?Action=del&ExamReplyLogID=%d&page=1&ExamLogID=%d' % (rid, exam_id)))
+    assert reply_row(site, exam_id, uid) is None and '考生己' not in r.text
