@@ -40,7 +40,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
         string[] files = Directory.GetFiles(ServerPath + "/ExamMaindb");
         foreach (string MainPath in files)
         {
-            string str = MainPath.Substring(MainPath.LastIndexOf("\\") + 1);
+            string str = MainPath.Substring(MainPath.LastIndexOf("/") + 1);
             string desfile = ServerPath + "/DbBackup/ExamMaindb/" + str;
             if (!File.Exists(desfile))
             {
@@ -56,7 +56,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
         files = Directory.GetFiles(ServerPath + "/ExamLog");
         foreach (string LogPath in files)
         {
-            string str = LogPath.Substring(LogPath.LastIndexOf("\\"));
+            string str = LogPath.Substring(LogPath.LastIndexOf("/"));
             string desfile = ServerPath + "/DbBackup/ExamLog/" + str;
             if (!File.Exists(desfile))
             {
@@ -157,7 +157,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
                 string[] files = Directory.GetFiles(ServerPath + "/DbBackup/ExamLog");
                 foreach (string PathLog in files)
                 {
-                    string str = PathLog.Substring(PathLog.LastIndexOf("\\"));
+                    string str = PathLog.Substring(PathLog.LastIndexOf("/"));
                     string desfile = ServerPath + "/ExamLog/" + str;
                     if (!File.Exists(desfile))
                     {
@@ -177,7 +177,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
                     string[] files = Directory.GetFiles(ServerPath + "/DbBackup/ExamMaindb");
                     foreach (string PathMain in files)
                     {
-                        string str = PathMain.Substring(PathMain.LastIndexOf("\\"));
+                        string str = PathMain.Substring(PathMain.LastIndexOf("/"));
                         string desfile = ServerPath + "/ExamMaindb/" + str;
                         if (!File.Exists(desfile))
                         {
