@@ -6,7 +6,7 @@ import re
 import sqlite3
 import zipfile
 
-from conftest import post_form
+from conftest import hidden_fields, post_form
 
 TODAY = datetime.date.today().strftime('%Y-%m-%d')
 NOW = datetime.datetime.now().strftime('%Y-%m-%d %H:%M:%S')
@@ -110,3 +110,75 @@ def test_statistics_avg_by_office_and_kind(site):
     # 未填日期：提示
     r = post_form(s, url, stat_values(tbxStartTime=''), 'btnSearch')
     assert alert(r) == '请设置日期'
+
+
+# ---------- 系统设置 ----------
+
+def test_setting_saved_read_back_and_index_asks_login(site):
+    s, _ = site.login()
+    url = site.url('Admin_UserSetting.aspx')
+    r = post_form(s, url, {'rblIsTrainTestNeedLogin': 'TRUE'}, 'btnOK')
+    assert alert(r) == '数据保存成功'
+    con = site.db()
+    assert con.execute('SELECT IsTrainTestNeedLogin FROM UserSetting').fetchone()[0] == 'TRUE'
+    con.close()
+    r = s.get(url)
+    assert hidden_fields(r.text)['rblIsTrainTestNeedLogin'] == 'TRUE'
+    # 未登录的访客打开首页被送去登录
+    r = site.session().get(site.url('index.aspx'), allow_redirects=False)
+    assert 'Login.aspx' in r.headers.get('Location', '') + r.text
+    # 改回不需要登录：访客看到首页
+    post_form(s, url, {'rblIsTrainTestNeedLogin': 'FALSE'}, 'btnOK')
+    r = site.session().get(site.url('index.aspx'), allow_redirects=False)
+    assert r.status_code == 200 and 'Login.aspx' not in r.headers.get('Location', '')
+
+    r = post_form(s, url, {'rblShowTestAnser': 'FALSE'}, 'btnAnserOK')
+    assert '数据保存成功' in text(r)
+    con = site.db()
+    assert con.execute('SELECT ShowTestAnswer FROM UserSetting').fetchone()[0] == 'FALSE'
+    con.close()
+
+
+def test_setting_background_image_upload(site):
+    s, _ = site.login()
+    url = site.url('Admin_UserSetting.aspx')
+    png = b'\x89PNG\r\n\x1a\n' + b'test-image'
+    r = post_form(s, url, {}, 'btnBrowse', files={'FileUpload1': ('bg.png', png, 'image/png')})
+    assert alert(r) == '设置成功!'
+    with open(site.path + '/image/userlogin-background-image.gif', 'rb') as f:
+        assert f.read() == png
+    r = post_form(s, url, {}, 'btnBrowse', files={'FileUpload1': ('bg.txt', b'x', 'text/plain')})
+    assert '文件类型有误' in alert(r)
+    with open(site.path + '/image/userlogin-background-image.gif', 'rb') as f:
+        assert f.read() == png
+
+
+def test_setting_practice_open_percent_marks_questions(site):
+    bank = site.db('TKdb/YXJC.dll')
+    for i in range(1, 11):
+        bank.execute("INSERT INTO AllTest(AllTestid,TableName,TableID,StyleID,IsFav) "
+                     "VALUES(?, 'ATEST', ?, ?, 'FALSE')", (i, i, 1 if i <= 6 else 2))
+    bank.commit()
+    bank.close()
+    # 第二个题库的文件不存在：跳过，不报错
+    con = site.db()
+    con.execute("INSERT INTO TK(TKID,TKName,AppEName) VALUES(2,'缺文件题库','NOFILE')")
+    con.commit()
+    con.close()
+    s, _ = site.login()
+    r = post_form(s, site.url('Admin_UserSetting.aspx'), {'tbxEP': '50'}, 'btnEP')
+    assert alert(r) == '题库练习开放百分比设置完成！'
+    bank = site.db('TKdb/YXJC.dll')
+    counts = dict(bank.execute("SELECT StyleID, sum(IsFav='FALSE') FROM AllTest GROUP BY StyleID"))
+    total = bank.execute("SELECT count(*) FROM AllTest WHERE IsFav='TRUE'").fetchone()[0]
+    bank.close()
+    assert counts == {1: 3, 2: 2} and total == 5
+    con = site.db()
+    assert con.execute('SELECT TKOpenPercent FROM UserSetting').fetchone()[0] in ('50', 50)
+    con.execute('DELETE FROM TK WHERE TKID=2')
+    con.commit()
+    con.close()
+    r = site.session().get(site.url('Admin_UserSetting.aspx'))
+    assert 'tbxEP' not in r.text  # 未登录看不到设置
+    r = s.get(site.url('Admin_UserSetting.aspx'))
+    assert hidden_fields(r.text)['tbxEP'] == '50'
