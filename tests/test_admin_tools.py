@@ -2,6 +2,7 @@
 import datetime
 import html
 import io
+import os
 import re
 import sqlite3
 import zipfile
@@ -182,3 +183,96 @@ def test_setting_practice_open_percent_marks_questions(site):
     assert 'tbxEP' not in r.text  # 未登录看不到设置
     r = s.get(site.url('Admin_UserSetting.aspx'))
     assert hidden_fields(r.text)['tbxEP'] == '50'
+
+
+# ---------- 备份与还原 ----------
+
+def user_exists(site, user_no):
+    con = site.db()
+    n = con.execute('SELECT count(*) FROM TestUser WHERE UserNO=?', (user_no,)).fetchone()[0]
+    con.close()
+    return n == 1
+
+
+def delete_user(site, user_no):
+    con = site.db()
+    con.execute('DELETE FROM TestUser WHERE UserNO=?', (user_no,))
+    con.commit()
+    con.close()
+
+
+def test_backup_zip_holds_databases_and_restore_brings_back_user(site):
+    add_user(site, 21, 'bf001', '王备份')
+    for sub, name in (('ExamMaindb', 'ExamLogTest_7.db'), ('ExamLog', 'ExamLog_7.db')):
+        with open('%s/%s/%s' % (site.path, sub, name), 'wb') as f:
+            f.write(b'exam-data-' + sub.encode())
+    s, _ = site.login()
+    url = site.url('Admin_DbBackup.aspx')
+    r = post_form(s, url, {}, 'btnAll')
+    z = zipfile.ZipFile(io.BytesIO(r.content))
+    names = set(z.namelist())
+    assert {'DbBackup/Userdb/Userdb.db', 'DbBackup/ExamMaindb/ExamLogTest_7.db',
+            'DbBackup/ExamLog/ExamLog_7.db'} <= names
+    assert z.read('DbBackup/ExamLog/ExamLog_7.db') == b'exam-data-ExamLog'
+    backup = r.content
+    userdb = z.read('DbBackup/Userdb/Userdb.db')
+
+    # 删除用户与考试文件后，从备份还原
+    delete_user(site, 'bf001')
+    os.remove(site.path + '/ExamLog/ExamLog_7.db')
+    os.remove(site.path + '/ExamMaindb/ExamLogTest_7.db')
+    r = post_form(s, url, {}, 'btnReAll', files={'fileAll': ('DbBackup.zip', backup, 'application/zip')})
+    assert '还原成功' in r.text, text(r)[-500:]
+    assert user_exists(site, 'bf001')
+    with open(site.path + '/ExamLog/ExamLog_7.db', 'rb') as f:
+        assert f.read() == b'exam-data-ExamLog'
+    assert os.path.exists(site.path + '/ExamMaindb/ExamLogTest_7.db')
+    assert not os.path.exists(site.path + '/DbBackup')
+
+    # 导入旧用户库（Admin_InputOldDB）：旧版只有用户、科室、职称、类别与设置几张表
+    delete_user(site, 'bf001')
+    old = old_userdb(site, userdb)
+    url = site.url('Admin_InputOldDB.aspx')
+    r = post_form(s, url, {}, 'btnCover', files={'FileUpload2': ('old.txt', old, 'text/plain')})
+    assert '文件类型有误' in alert(r) and not user_exists(site, 'bf001')
+    r = post_form(s, url, {}, 'btnCover', files={'FileUpload2': ('old.db', old, 'application/octet-stream')})
+    assert alert(r) == '操作成功!'
+    assert user_exists(site, 'bf001') and not os.path.exists(site.path + '/image/old.db')
+
+
+def old_userdb(site, userdb):
+    """由备份中的 Userdb.db 做一个旧版用户库（小页面，上传体积小）。"""
+    src = site.path + '/old-src.db'
+    with open(src, 'wb') as f:
+        f.write(userdb)
+    dst = site.path + '/old-dst.db'
+    con = sqlite3.connect(dst)
+    con.execute('PRAGMA page_size=512')
+    con.execute("ATTACH ? AS src", (src,))
+    for t in ('Duty', 'Office', 'TestUser', 'UserKind', 'UserSetting'):
+        sql = con.execute("SELECT sql FROM src.sqlite_master WHERE name=?", (t,)).fetchone()[0]
+        con.execute(sql)
+        con.execute('INSERT INTO %s SELECT * FROM src.%s' % (t, t))
+    con.commit()
+    con.execute('DETACH src')
+    con.close()
+    data = open(dst, 'rb').read()
+    os.remove(src)
+    os.remove(dst)
+    return data
+
+
+def test_user_test_db_backup_and_restore(site):
+    con = site.db('UserTestdb/UserTestdb.db')
+    con.execute("INSERT INTO Source(Srcid,Source,Sortid,Enabled,TKID,OldSrcid) VALUES(1,'用户来源',1,'TRUE',1,55)")
+    con.commit()
+    con.close()
+    s, _ = site.login()
+    url = site.url('Admin_UserTestDbBackup.aspx')
+    r = post_form(s, url, {}, 'btnAll')
+    z = zipfile.ZipFile(io.BytesIO(r.content))
+    assert 'UserTestdb/UserTestdb.db' in z.namelist()
+    r = post_form(s, url, {}, 'btnReAll', files={'fileAll': ('UserTestdb.zip', r.content, 'application/zip')})
+    bank = site.db('TKdb/YXJC.dll')
+    assert bank.execute('SELECT Source FROM Source WHERE Srcid=55').fetchone() == ('用户来源',)
+    bank.close()

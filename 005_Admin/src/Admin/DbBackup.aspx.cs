@@ -221,7 +221,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
         Sqlcmd.CommandText = string.Format(@"select UserIdCard from TestUser");
         try
         {
-            Sqlcmd.ExecuteReader();
+            Sqlcmd.ExecuteReader().Close();
         }
         catch (SQLiteException)
         {
