@@ -7,10 +7,11 @@ import re
 import sqlite3
 import zipfile
 
+import pytest
+
 from conftest import hidden_fields, post_form
 
 TODAY = datetime.date.today().strftime('%Y-%m-%d')
-NOW = datetime.datetime.now().strftime('%Y-%m-%d %H:%M:%S')
 MD5_123 = '202cb962ac59075b964b07152d234b70'  # 密码 123
 
 
@@ -63,8 +64,12 @@ def stat_values(**kw):
     return v
 
 
-def test_statistics_show_results_and_export(site):
+@pytest.fixture(scope='module')
+def exam_results(site):
     arrange_exam_results(site)
+
+
+def test_statistics_show_results_and_export(site, exam_results):
     s, _ = site.login()
     url = site.url('Admin_Statistics.aspx')
     r = post_form(s, url, stat_values(), 'btnSearch')
@@ -96,7 +101,7 @@ def test_statistics_show_results_and_export(site):
     assert body.startswith('编号\t考生') and '张统计' in body and '平均成绩：85.0' in body
 
 
-def test_statistics_avg_by_office_and_kind(site):
+def test_statistics_avg_by_office_and_kind(site, exam_results):
     s, _ = site.login()
     url = site.url('Admin_Statistics_Avg.aspx')
     r = post_form(s, url, stat_values(), 'btnSearch')
@@ -276,3 +281,99 @@ def test_user_test_db_backup_and_restore(site):
     bank = site.db('TKdb/YXJC.dll')
     assert bank.execute('SELECT Source FROM Source WHERE Srcid=55').fetchone() == ('用户来源',)
     bank.close()
+
+
+# ---------- 登录日志 ----------
+
+def grid_rows(r):
+    """gvList 的数据行（去掉标签的单元格文字）。"""
+    table = re.search(r'<table[^>]*id="gvList".*?</table>', r.text, re.S).group(0)
+    rows = re.findall(r'<tr[^>]*>(.*?)</tr>', table, re.S)[1:]
+    return [[html.unescape(re.sub(r'<[^>]+>', '', c)).strip() for c in re.findall(r'<td[^>]*>(.*?)</td>', row, re.S)]
+            for row in rows]
+
+
+def test_login_log_counts_sign_ins(site):
+    add_user(site, 31, 'll001', '赵日志')
+    site.login('ll001', '123')
+    site.login('ll001', '123')
+    con = site.db()
+    con.execute("INSERT INTO AdminLogin(UserID,LoginTime,OnTime) VALUES(31,'2020-01-01 08:00:00',30)")
+    con.commit()
+    con.close()
+    s, _ = site.login()
+    url = site.url('Admin_LoginLog.aspx')
+    # 全部记录：三次登录，在线 30 分钟
+    r = post_form(s, url, {'txbUserNO': 'll001'}, 'btnSearch')
+    row = grid_rows(r)[0]
+    assert row[1:3] == ['ll001', '赵日志'] and row[7:9] == ['30', '3']
+    # 今天：两次登录
+    r = post_form(s, url, {'txbUserNO': 'll001', 'tbxBeginTime': TODAY, 'tbxEndTime': TODAY}, 'btnSearch')
+    assert grid_rows(r)[0][8] == '2'
+    # 导出 TXT
+    e = post_form(s, url, {}, 'btnexpr', page=r)
+    assert 'll001\t\t赵日志' in e.content.decode('utf-8')
+    # 查看个人登录记录
+    p = post_form(s, url, {}, None, page=r, event_target='gvList$ctl02$LinkButton1')
+    assert len(grid_rows(p)) == 2 and TODAY in text(p)
+    p = s.get(site.url('Admin_LoginLog_Person.aspx?UserID=31&BeginTime=&EndTime='))
+    assert len(grid_rows(p)) == 3
+    # 删除 2021 年以前的记录
+    r = post_form(s, url, {'tbxTimeDel': '2021-01-01'}, 'btnBatchDel')
+    assert alert(r) == '删除成功。'
+    con = site.db()
+    assert [t[:10] for (t,) in con.execute('SELECT LoginTime FROM AdminLogin WHERE UserID=31')] == [TODAY, TODAY]
+    con.close()
+    # 无条件查询：提示
+    r = post_form(s, url, {}, 'btnSearch')
+    assert alert(r) == '请至少设置一个查询条件'
+
+
+def test_login_log_second_page(site):
+    con = site.db()
+    for i in range(22):
+        con.execute("INSERT INTO TestUser(UserID,UserNO,UserName) VALUES(?,?,?)", (100 + i, 'pg%03d' % i, '翻页%d' % i))
+        con.execute("INSERT INTO AdminLogin(UserID,LoginTime,OnTime) VALUES(?,'2019-05-05 08:00:00',5)", (100 + i,))
+    con.commit()
+    con.close()
+    s, _ = site.login()
+    r = post_form(s, site.url('Admin_LoginLog.aspx'), {'tbxBeginTime': '2019-05-01', 'tbxEndTime': '2019-05-31'}, 'btnSearch')
+    assert len(grid_rows(r)) == 20
+    link = html.unescape(re.search(r'<a href="([^"]*page=2)"', r.text).group(1))
+    r = s.get(site.url(link))
+    rows = grid_rows(r)
+    assert len(rows) == 2 and rows[0][0] == '21' and rows[0][7:9] == ['5', '1']
+
+
+# ---------- 在线用户 ----------
+
+def online_users(r):
+    return re.findall(r"Action=Del&UserID=(\d+)", r.text)
+
+
+def test_user_online_lists_and_signs_out(site):
+    add_user(site, 41, 'on001', '钱在线')
+    add_user(site, 42, 'on002', '孙在线')
+    site.login('on001', '123')
+    site.login('on002', '123')
+    s, _ = site.login()
+    url = site.url('UserOnline.aspx')
+    r = s.get(url)
+    assert {'41', '42', '1'} <= set(online_users(r)) and '钱在线' in text(r)
+    # 注销一个用户
+    r = s.get(url + '?Action=Del&UserID=41')
+    assert '41' not in online_users(r) and '42' in online_users(r)
+    con = site.db()
+    assert con.execute('SELECT IsOnline FROM TestUser WHERE UserID=41').fetchone()[0] == 'FALSE'
+    con.close()
+    # 按条件查询
+    r = post_form(s, url, {'txbUserNO': 'on00'}, 'btnFind')
+    assert '查询到1条符合条件的数据' in text(r) and online_users(r) == ['42']
+    # 注销勾选的用户
+    r = post_form(s, url, {'cbbUserID_42': '42'}, 'btnCancelOnline', page=s.get(url))
+    assert '42' not in online_users(r) and '1' in online_users(r)
+    # 全部在线用户与导出
+    r = post_form(s, url, {}, 'btnShowAll')
+    assert '1' in online_users(r) and not {'41', '42'} & set(online_users(r))
+    e = post_form(s, url, {}, 'btnexpr')
+    assert '\tadmin\t管理员\t' in e.content.decode('utf-8') and '孙在线' not in e.content.decode('utf-8')

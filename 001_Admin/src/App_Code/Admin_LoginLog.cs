@@ -185,7 +185,7 @@ public class Admin_LoginLog : System.Web.UI.Page
         }
         else
         {
-            sql = "SELECT sum(E.OnTime) as Minutes,"+
+            sql = "SELECT count(E.AdminLoginID) as nums,sum(E.OnTime) as Minutes,"+
             "A.[UserID] as UserID, " +
             "A.[UserNO] as UserNO, " +
             "A.[UserName] as UserName," +
