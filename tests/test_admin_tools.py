@@ -157,6 +157,11 @@ def test_setting_background_image_upload(site):
     assert '文件类型有误' in alert(r)
     with open(site.path + '/image/userlogin-background-image.gif', 'rb') as f:
         assert f.read() == png
+    # 恢复默认图片
+    r = post_form(s, url, {}, 'btnBackOld')
+    assert alert(r) == '设置成功!'
+    with open(site.path + '/image/userlogin-background-image.gif', 'rb') as f:
+        assert f.read().startswith(b'GIF')
 
 
 def test_setting_practice_open_percent_marks_questions(site):
