@@ -382,3 +382,36 @@ def test_user_online_lists_and_signs_out(site):
     assert '1' in online_users(r) and not {'41', '42'} & set(online_users(r))
     e = post_form(s, url, {}, 'btnexpr')
     assert '\tadmin\t管理员\t' in e.content.decode('utf-8') and '孙在线' not in e.content.decode('utf-8')
+
+
+def test_heartbeat_keeps_a_user_online_and_silence_signs_him_off(site):
+    add_user(site, 43, 'on003', '李心跳')
+    s, _ = site.login('on003', '123')
+    admin, _ = site.login()
+    old = (datetime.datetime.now() - datetime.timedelta(minutes=10)).strftime('%Y-%m-%d %H:%M:%S')
+
+    def set_refresh(value):
+        con = site.db()
+        con.execute('UPDATE TestUser SET RefreshTime=? WHERE UserID=43', (value,))
+        con.commit()
+        con.close()
+
+    def is_online():
+        con = site.db()
+        v = con.execute('SELECT IsOnline FROM TestUser WHERE UserID=43').fetchone()[0]
+        con.close()
+        return v
+    # 心跳页刷新在线时间，之后的过期清理不会把他注销
+    for page in ('RefreshOutTime.aspx', 'IamOnline.aspx'):
+        set_refresh(old)
+        assert s.get(site.url(page)).status_code == 200
+        admin.get(site.url('UserOnline.aspx'))
+        assert is_online() == 'TRUE'
+    # 超时未刷新的用户被清理为离线，在线人数随之变化
+    set_refresh(old)
+    r = admin.get(site.url('Menu.aspx?TKID=1&TKName=x'))
+    assert is_online() == 'FALSE'
+    count = int(re.search(r'在线人数:(\d+)', r.text).group(1))
+    s.get(site.url('IamOnline.aspx'))
+    r = admin.get(site.url('Menu.aspx?TKID=1&TKName=x'))
+    assert int(re.search(r'在线人数:(\d+)', r.text).group(1)) == count + 1
