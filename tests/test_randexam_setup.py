@@ -304,3 +304,29 @@ def test_search_lists_matches_and_their_links_work(site):
 def html_unescape(text):
     import html
     return html.unescape(text)
+
+
+def test_exam_set_up_here_is_drawn_for_an_enrolled_examinee(site):
+    # 设置页面建的卷与考试流程相接：添加考生后，考生抽到的卷含必选题与每条规则的题量
+    import hashlib
+    s, _ = site.login()
+    exam_id = create_rand_exam(site, s, '随机联考')
+    con = site.db()
+    uid = con.execute("INSERT INTO TestUser (UserNO,UserName,UserPSW,UserPower) VALUES ('rk01','考生甲',?,2)",
+                      (hashlib.md5(b'123').hexdigest(),)).lastrowid
+    con.commit()
+    con.close()
+    url = site.url('Admin_RandExamLog_UserAdd.aspx?RandExamLogID=%d' % exam_id)
+    r = post_form(s, url, {'cbbUserID_%d' % uid: str(uid)}, 'btnAddSelectUser')
+    assert '成功添加指定的考生' in r.text
+    e = site.session()
+    post_form(e, site.url('Login.aspx'), {'tbxUserNo': 'rk01', 'txbUserPSW': '123'}, 'btnLogin')
+    paper = e.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % exam_id)).text
+    titles = re.findall(r"<span id=color_\S+ name=color_\S+ style='color: #000000'>(.*?)</span>", paper)
+    con = site.db('TKdb/YXJC.dll')
+    must = con.execute("SELECT B.Maintitle FROM AllTest A JOIN ATest B ON A.TableID=B.ATestid WHERE A.AllTestid=?",
+                       (mandatory(site, exam_id)[0][0],)).fetchone()[0]
+    con.close()
+    assert must in titles
+    assert len([t for t in titles if t.startswith('单选题干')]) == 2 + 1
+    assert len([t for t in titles if t.startswith('判断题干')]) == 3
