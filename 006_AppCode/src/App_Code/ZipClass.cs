@@ -11,31 +11,19 @@ public class ZipClass
     {
         try
         {
-            if (Directory.Exists(FileToZip))
+            //文件或目录都相对其所在目录命名，目录名因此保留在压缩包中
+            string sSource = FileToZip.TrimEnd('/', '\\');
+            string sBase = Path.GetDirectoryName(sSource);
+            string[] sFiles = Directory.Exists(sSource) ? Directory.GetFiles(sSource, "*", SearchOption.AllDirectories) : new string[] { sSource };
+            using (ZipOutputStream zs = new ZipOutputStream(File.Create(ZipedFile)))
             {
-                string sDir = FileToZip.TrimEnd('/', '\\');
-                string sName = Path.GetFileName(sDir);
-                using (ZipOutputStream zs = new ZipOutputStream(File.Create(ZipedFile)))
+                if (Password != "")
                 {
-                    if (Password != "")
-                    {
-                        zs.Password = Password;
-                    }
-                    foreach (string sFile in Directory.GetFiles(sDir, "*", SearchOption.AllDirectories))
-                    {
-                        AddEntry(zs, sFile, sName + "/" + sFile.Substring(sDir.Length + 1).Replace('\\', '/'));
-                    }
+                    zs.Password = Password;
                 }
-            }
-            else
-            {
-                using (ZipOutputStream zs = new ZipOutputStream(File.Create(ZipedFile)))
+                foreach (string sFile in sFiles)
                 {
-                    if (Password != "")
-                    {
-                        zs.Password = Password;
-                    }
-                    AddEntry(zs, FileToZip, Path.GetFileName(FileToZip));
+                    AddEntry(zs, sFile, sFile.Substring(sBase.Length + 1).Replace('\\', '/'));
                 }
             }
             return true;
