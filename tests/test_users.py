@@ -62,6 +62,12 @@ def test_reference_data_added_listed_edited_exported(site):
         r = post_form(s, site.url(add), {field: name, 'tbxSortID': '3'}, 'btnOK')
         assert '添加成功！' in alerts(r)
         assert name in plain(s.get(site.url(manage)))
+        # 同名再添加：页面的拒绝（唯一约束的错误），不多存一行
+        r = post_form(s, site.url(add), {field: name, 'tbxSortID': '3'}, 'btnOK')
+        assert '已经存在：%s，请不要重复添加！' % name in ''.join(alerts(r))
+        con = site.db()
+        assert con.execute('SELECT COUNT(*) FROM %s WHERE %s=?' % ((field[3:],) * 2), (name,)).fetchone()[0] == 1
+        con.close()
     # 列表页的表格内改名，经 SqlDataSource 存入
     url = site.url('Admin_Duty_Manage.aspx')
     con = site.db()
@@ -75,6 +81,13 @@ def test_reference_data_added_listed_edited_exported(site):
     assert '副主任护师' in plain(r)
     con = site.db()
     assert con.execute('SELECT Duty, SortID FROM Duty WHERE DutyID=?', (duty_id,)).fetchone() == ('副主任护师', 4)
+    con.close()
+    # 表格内改为已有的名称：留在编辑状态并提示
+    r = post_form(s, url, {}, event_target='grvDuty', event_argument='Edit$%d' % index)
+    r = post_form(s, url, {boxes[0]: '默认职务', boxes[1]: '4'}, page=r, event_target=update)
+    assert '此职称名称已经存在，请修改为别的名称！' in r.text
+    con = site.db()
+    assert con.execute('SELECT Duty FROM Duty WHERE DutyID=?', (duty_id,)).fetchone() == ('副主任护师',)
     con.close()
     r = post_form(s, site.url('Admin_Office_Manage.aspx'), {}, 'btnExcel_Out')
     assert_xls(r.content, ['科室', '默认科室', '心内科'])
@@ -173,11 +186,16 @@ def test_batch_add_from_pasted_lines(site):
              '6002，吴二，p6002，3',
              '6003,吴三,p6003,9',
              '6004,吴四,p6004,2,男,,,,,,无此科室',
-             '6005,吴五,p6005,2,未知']
+             '6005,吴五,p6005,2,未知',
+             'admin,吴六,p6006,2']
     r = post_form(s, site.url('Admin_UserBatchAdd.aspx'), {'tbxData': '\r\n'.join(lines)}, 'btnOK')
-    assert '2条数据录入成功,3条数据录入失败' in alerts(r)
+    assert '2条数据录入成功,4条数据录入失败' in alerts(r)
     f = hidden_fields(r.text)
     assert '权限只能填写1,2,3,4,5,6' in f['tbxBad'] and '没有该科室的数据' in f['tbxBad'] and '性别只能填写男或女' in f['tbxBad']
+    assert 'admin,吴六,p6006,2，原因：编号不能重复' in f['tbxBad']
+    assert len(user_row(site, 'admin')) == 1
+    _, r = site.login()
+    assert "location='Admin_Index.aspx'" in r.text
     (_, name, psw, k, o, d, lock, power), = user_row(site, '6001')
     assert (name, psw, k, o, d, lock, power) == ('吴一', md5('p6001'), kind, office, duty, 'FALSE', 2)
     assert user_row(site, '6002')[0][7] == 3
@@ -200,6 +218,9 @@ def test_api_answers_user_data(site):
     assert '添加用户成功！' in r.content.decode('gb2312')
     (uid, name, psw, k, o, d, lock, power), = user_row(site, '7001')
     assert (name, psw, o, d, power) == ('郑接口', md5('p7001'), 1, 1, 2)
+    r = s.post(api, data=dict(API, method='AddUser', UserNO='7001', UserName='郑重复', UserPwd='p', Sex='男',
+                              Office='默认科室', Duty='默认职务'))
+    assert '添加用户失败！' in r.content.decode('gb2312') and len(user_row(site, '7001')) == 1
     csv = '工号,用户名,密码,性别,科室,职称\r\n7002,郑导入,p7002,女,默认科室,默认职务\r\n'.encode('gb2312')
     r = s.post(api, data=dict(API, method='ImportUsers'), files={'file': ('u.csv', csv)})
     assert '成功导入1条数据。' in r.content.decode('gb2312')

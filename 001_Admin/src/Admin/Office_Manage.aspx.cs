@@ -27,7 +27,7 @@ public partial class Admin_Office_Manage : System.Web.UI.Page
     {
         if (e.Exception != null)
         {
-            if (e.Exception.Message.IndexOf("Office is not unique") != -1)
+            if (e.Exception.Message.IndexOf("UNIQUE constraint failed: Office.Office") != -1)
             {
                 lblErr.Text = "此科室名称已经存在，请修改为别的名称！";
             }

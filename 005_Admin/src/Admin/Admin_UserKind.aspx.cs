@@ -31,7 +31,7 @@ public partial class Admin_UserKind : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            if (ex.Message.IndexOf("UserKind is not unique") != -1)
+            if (ex.Message.IndexOf("UNIQUE constraint failed: UserKind.UserKind") != -1)
             {
                 EvviTro.prg.ShowMSG(this.Page,
                   string.Format("用户类别中已经存在：{0}，请不要重复添加！", UserKind));
@@ -182,7 +182,7 @@ public partial class Admin_UserKind : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            if (ex.Message.IndexOf("UserKind is not unique") >= 0)
+            if (ex.Message.IndexOf("UNIQUE constraint failed: UserKind.UserKind") >= 0)
             {
                 promat += "  第 " + rowIndex + " 行数据  原因：用户类别不能重复，数据库中已经有相同的用户类别\\n";
                 return false;

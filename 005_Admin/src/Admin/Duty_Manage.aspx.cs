@@ -25,7 +25,7 @@ public partial class Admin_Duty_Manage : System.Web.UI.Page
     {
         if (e.Exception != null)
         {
-            if (e.Exception.Message.IndexOf("Duty is not unique") != -1)
+            if (e.Exception.Message.IndexOf("UNIQUE constraint failed: Duty.Duty") != -1)
             {
                 this.lblErr.Text = "此职称名称已经存在，请修改为别的名称！";
             }

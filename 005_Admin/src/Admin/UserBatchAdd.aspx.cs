@@ -169,7 +169,7 @@ public partial class Admin_UserBatchAdd : System.Web.UI.Page
                 Bad++;
                 return;
             }
-            if (e.Message.IndexOf("UserNO is not unique") >= 0)
+            if (e.Message.IndexOf("UNIQUE constraint failed: TestUser.UserNO") >= 0)
             {
                 tbxBad.Text += Arr2String(arrData) + "，原因：编号不能重复，数据库中已经有相同的编号\r\n";
                 tbxData.Text += Arr2String(arrData) + "\r\n";
@@ -640,7 +640,7 @@ public partial class Admin_UserBatchAdd : System.Web.UI.Page
                     + " 行数据  原因：用户名不能重复，数据库中已经有相同的用户名\r\n";
                 return false;
             }
-            if (e.Message.IndexOf("UserNO is not unique") >= 0)
+            if (e.Message.IndexOf("UNIQUE constraint failed: TestUser.UserNO") >= 0)
             {
                 tbxBad.Text += Arr2String(arrData) + "  第 " + rowIndex
                     + " 行数据  原因：编号不能重复，数据库中已经有相同的编号\r\n";

@@ -65,7 +65,7 @@ public class Admin_Office : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            if (ex.Message.IndexOf("Office is not unique") != -1)
+            if (ex.Message.IndexOf("UNIQUE constraint failed: Office.Office") != -1)
             {
                 prg.ShowMSG(this.Page, string.Format("科室表中已经存在：{0}，请不要重复添加！", Office));
                 return;
@@ -220,7 +220,7 @@ public class Admin_Office : System.Web.UI.Page
         }
         catch (Exception exx)
         {
-            if (exx.Message.IndexOf("Office is not unique") >= 0)
+            if (exx.Message.IndexOf("UNIQUE constraint failed: Office.Office") >= 0)
             {
                 promat += "  第 " + rowIndex + " 行数据  原因：科室不能重复，数据库中已经有相同的科室\\n";
                 return false;

@@ -48,7 +48,7 @@ public partial class Admin_Duty : System.Web.UI.Page
         }
         catch (Exception ee)
         {
-            if (ee.Message.IndexOf("Duty is not unique") != -1)
+            if (ee.Message.IndexOf("UNIQUE constraint failed: Duty.Duty") != -1)
             {
                 EvviTro.prg.ShowMSG(this.Page, string.Format("职称表中已经存在：{0}，请不要重复添加！", Duty));
             }
@@ -189,7 +189,7 @@ public partial class Admin_Duty : System.Web.UI.Page
         }
         catch (Exception ee)
         {
-            if (ee.Message.IndexOf("Duty is not unique") >= 0)
+            if (ee.Message.IndexOf("UNIQUE constraint failed: Duty.Duty") >= 0)
             {
                 promat += "  第 " + rowIndex + " 行数据  原因：职称不能重复，数据库中已经有相同的职称\\n";
                 return false;

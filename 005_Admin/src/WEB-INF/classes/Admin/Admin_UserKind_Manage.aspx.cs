@@ -38,7 +38,7 @@ public partial class Admin_UserKind_Manage : System.Web.UI.Page
     {
         if (e.Exception != null)
         {
-            if (e.Exception.Message.IndexOf("UserKind is not unique") != -1)
+            if (e.Exception.Message.IndexOf("UNIQUE constraint failed: UserKind.UserKind") != -1)
             {
                 this.lblErr.Text = "此用户类别已经存在，请修改为别的名称！";
             }
