@@ -77,12 +77,23 @@ def add_mandatory(site, s, exam_id, styleid=ATEST_STYLE, num=1, query=''):
     return r, drawn
 
 
-def create_rand_exam(site, s, name='随机测验'):
-    """建立一份随机试卷：A1/A2 型题 2 道与判断题 3 道两条规则，另加 1 道 A1/A2 型必选题。返回试卷编号。"""
+def set_type_score(site, s, exam_id, score):
+    """经 Admin_RandExamStyle 的表格把第一种题型（A1/A2 型题）的每题分值改为 score，返回应答。"""
+    url = site.url('Admin_RandExamStyle.aspx?RandExamLogID=%d' % exam_id)
+    r = post_form(s, url, {}, event_target='grvStyle', event_argument='Edit$0')
+    field = re.search(r'value="1" name="(grvStyle\$ctl02\$ctl\d+)" title="每题分值"', r.text).group(1)
+    return post_form(s, url, {field: score}, page=r, event_target='grvStyle$ctl02$ctl00')
+
+
+def create_rand_exam(site, s, name='随机测验', score=None):
+    """建立一份随机试卷：A1/A2 型题 2 道与判断题 3 道两条规则（给出 score 时 A1/A2 型题每题改为该分值），
+    另加 1 道 A1/A2 型必选题。返回试卷编号。"""
     add_bank_questions(site)
     r, exam_id = add_rand_exam(site, s, name)
     assert exam_id, r.text[:2000]
     add_rules(site, s, exam_id, [(1, 1, 1000, ATEST_STYLE, 2), (1, 1, 1000, PDTEST_STYLE, 3)])
+    if score:
+        set_type_score(site, s, exam_id, score)
     add_mandatory(site, s, exam_id)
     return exam_id
 
@@ -173,10 +184,7 @@ def test_mandatory_question_is_kept_in_the_exam_file(site):
 def test_type_score_set_in_rand_exam_style(site):
     s, _ = site.login()
     exam_id = create_rand_exam(site, s, '题型分值试卷')
-    url = site.url('Admin_RandExamStyle.aspx?RandExamLogID=%d' % exam_id)
-    r = post_form(s, url, {}, event_target='grvStyle', event_argument='Edit$0')
-    score = re.search(r'value="1" name="(grvStyle\$ctl02\$ctl\d+)" title="每题分值"', r.text).group(1)
-    r = post_form(s, url, {score: '2.5'}, page=r, event_target='grvStyle$ctl02$ctl00')
+    r = set_type_score(site, s, exam_id, '2.5')
     assert r.status_code == 200 and '2.5' in r.text
     assert ranges(site, exam_id)[0][4] == 2.5
     text = s.get(site.url('Admin_RandExamLog_Test.aspx?RandExamLogID=%d' % exam_id)).text
@@ -264,9 +272,13 @@ def test_mandatory_question_excluded_from_draw_replaced_and_deleted(site):
     s, _ = site.login()
     add_bank_questions(site)
     _, exam_id = add_rand_exam(site, s, '必选题替换试卷')
+    url = site.url('Admin_RandExamLog_TestAdd1.aspx?RandExamLogID=%d' % exam_id)
+    # 只列出试卷抽题规则中有的题型：没有规则时无可选题型，有 A1/A2 型题规则时只列它（不列判断题）
+    assert callback(s, url, s.get(url), 'Style#1#1#1#1000').endswith('|Style#1#无@-2')
+    add_rules(site, s, exam_id, [(1, 1, 1000, ATEST_STYLE, 1)])
+    assert callback(s, url, s.get(url), 'Style#1#1#1#-1').endswith('|Style#1#A1/A2型题@%d' % ATEST_STYLE)
     _, drawn = add_mandatory(site, s, exam_id)
     # 已选为必选题的试题不再计入可抽数
-    url = site.url('Admin_RandExamLog_TestAdd1.aspx?RandExamLogID=%d' % exam_id)
     assert callback(s, url, s.get(url), 'TestNum#1#1#1#1000#%d' % ATEST_STYLE).endswith('TestNum#1#3')
     # 替换：换上另一道同题型的题
     con = site.db(paper_file(site, exam_id))
@@ -310,7 +322,9 @@ def test_exam_set_up_here_is_drawn_for_an_enrolled_examinee(site):
     # 设置页面建的卷与考试流程相接：添加考生后，考生抽到的卷含必选题与每条规则的题量
     import hashlib
     s, _ = site.login()
-    exam_id = create_rand_exam(site, s, '随机联考')
+    exam_id = create_rand_exam(site, s, '随机联考', score='2')
+    # 必选题带着试卷设的题型分值，试卷总分随之
+    assert mandatory(site, exam_id)[0][3] == 2.0 and exam_row(site, exam_id, 'Score')[0] == 2.0
     con = site.db()
     uid = con.execute("INSERT INTO TestUser (UserNO,UserName,UserPSW,UserPower) VALUES ('rk01','考生甲',?,2)",
                       (hashlib.md5(b'123').hexdigest(),)).lastrowid
@@ -330,3 +344,4 @@ def test_exam_set_up_here_is_drawn_for_an_enrolled_examinee(site):
     assert must in titles
     assert len([t for t in titles if t.startswith('单选题干')]) == 2 + 1
     assert len([t for t in titles if t.startswith('判断题干')]) == 3
+    assert '（共6分，每题2分）' in paper

@@ -229,12 +229,14 @@ public partial class Admin_RandExamLog_TestAdd1 : System.Web.UI.Page, ICallbackE
     {
         string sRtn = "";
         string sql;
+        //只列出试卷抽题规则（RandExamRange）中有的题型
+        string RangeIDs = GetRangeStyleIDs(TKID);
         if (Sbjid == -1 && Cptid == -1)
-            sql = "SELECT DISTINCT B.StyleID,B.Style FROM AllTest A,Style B,Chapter C WHERE A.StyleID=B.StyleID AND A.CptID=C.CptID ORDER BY B.SortID,B.StyleID";
+            sql = string.Format("SELECT DISTINCT B.StyleID,B.Style FROM AllTest A,Style B,Chapter C WHERE A.StyleID=B.StyleID AND A.CptID=C.CptID AND B.StyleID IN ({0}) ORDER BY B.SortID,B.StyleID", RangeIDs);
         else if (Cptid == -1)
-            sql = string.Format("SELECT DISTINCT B.StyleID,B.Style FROM AllTest A,Style B,Chapter C WHERE A.StyleID=B.StyleID AND A.CptID=C.CptID AND C.Sbjid={0} ORDER BY B.SortID,B.StyleID", Sbjid);
+            sql = string.Format("SELECT DISTINCT B.StyleID,B.Style FROM AllTest A,Style B,Chapter C WHERE A.StyleID=B.StyleID AND A.CptID=C.CptID AND C.Sbjid={0} AND B.StyleID IN ({1}) ORDER BY B.SortID,B.StyleID", Sbjid, RangeIDs);
         else
-            sql = string.Format("SELECT DISTINCT B.StyleID,B.Style FROM AllTest A,Style B WHERE A.StyleID=B.StyleID AND A.Cptid={0} ORDER BY B.SortID,B.StyleID", Cptid);
+            sql = string.Format("SELECT DISTINCT B.StyleID,B.Style FROM AllTest A,Style B WHERE A.StyleID=B.StyleID AND A.Cptid={0} AND B.StyleID IN ({1}) ORDER BY B.SortID,B.StyleID", Cptid, RangeIDs);
         DataTable dt = db.CreateDataTable(sql, TKID);
         if (dt.Rows.Count > 0)
         {
@@ -256,6 +258,22 @@ public partial class Admin_RandExamLog_TestAdd1 : System.Web.UI.Page, ICallbackE
                 sRtn = "无@-2";
         }
         return sRtn;
+    }
+
+    /// <summary>
+    /// 试卷抽题规则（RandExamRange）中该题库的题型
+    /// </summary>
+    private string GetRangeStyleIDs(int TKID)
+    {
+        string IDs = "";
+        DataTable dt = Userdb.CreateDataTable(string.Format("SELECT DISTINCT Styleid FROM RandExamRange WHERE RandExamLogID={0} AND TKID={1}", int.Parse(ViewState["RandExamLogID"].ToString()), TKID));
+        foreach (DataRow dr in dt.Rows)
+        {
+            IDs += dr["Styleid"].ToString() + ",";
+        }
+        if (IDs != "")
+            IDs = IDs.Substring(0, IDs.Length - 1);
+        return IDs;
     }
 
     private string GetTestCount(int TKID, int Sbjid, int Cptid, int Styleid)
@@ -332,6 +350,13 @@ public partial class Admin_RandExamLog_TestAdd1 : System.Web.UI.Page, ICallbackE
         {
             dScore = double.Parse(dtStyle.Rows[0]["Score"].ToString());
             Style = dtStyle.Rows[0]["Style"].ToString();
+        }
+        //试卷中该题型的分值与名称（Admin_RandExamStyle 设置，存在抽题规则 RandExamRange 中）
+        DataTable dtRange = Userdb.CreateDataTable(string.Format("SELECT Score, Style FROM RandExamRange WHERE RandExamLogID={0} AND TKID={1} AND Styleid={2}", int.Parse(ViewState["RandExamLogID"].ToString()), TKID, Styleid));
+        if (dtRange.Rows.Count > 0)
+        {
+            dScore = double.Parse(dtRange.Rows[0]["Score"].ToString());
+            Style = dtRange.Rows[0]["Style"].ToString();
         }
 
         string sReadField, sQuery;
