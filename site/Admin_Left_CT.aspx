@@ -15,8 +15,7 @@
             <tr><td><a href="Admin_TK_Index.aspx?GoUrl=Admin_TK_Chapter_Manage.aspx" target="_top">章节管理</a></td></tr>
             <tr><td><a href="Admin_TK_Index.aspx?GoUrl=Admin_TK_Style_Manage.aspx" target="_top">题型管理</a></td></tr>
             <tr><td><a href="Admin_TK_Index.aspx?GoUrl=Admin_TK_Test_Manage.aspx" target="_top">试题管理</a></td></tr>
-            <tr><td><a href="Admin_SelectTK.aspx" target="main">选择题库</a></td></tr>
-            <tr><td><a href="Admin_Score.aspx" target="main">题型分数</a></td></tr>
+            <tr><td><a href="Admin_SelectTK.aspx?GoUrl=Admin_Score.aspx" target="main">题型分数</a></td></tr>
             <tr><td><a href="Admin_ShowTKTestCount.aspx" target="main">题库试题数</a></td></tr>
             <tr><td><a href="Admin_ShowTKStyleTestCount.aspx" target="main">题型试题数</a></td></tr>
             <tr><td><a href="CheckTest.aspx" target="_blank">试题校对</a></td></tr>
