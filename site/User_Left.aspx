@@ -9,7 +9,7 @@
     <form id="form1" runat="server">
         <table>
             <tr><td><a href="AllExam.aspx" target="main">参加考试</a></td></tr>
-            <tr><td><a href="User_ExamLog_UserReply.aspx" target="main">查看答卷</a></td></tr>
+            <tr id="trReply" runat="server"><td><a id="aReply" runat="server" target="main">查看答卷</a></td></tr>
             <tr><td><a href="index1.aspx?TestType=1" target="_top">章节练习</a></td></tr>
             <tr><td><a href="index1.aspx?TestType=2" target="_top">模拟考场</a></td></tr>
             <tr><td><a href="User_AlterPSW.aspx" target="main">修改密码</a></td></tr>

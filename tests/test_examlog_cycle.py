@@ -87,7 +87,7 @@ def cycle(site):
     """管理员建立试卷（单选题每题 3 分、判断题每题 1 分，满分 20）并添加考生；考生答对两道单选题、一道判断题，
     答错其余（一道判断题不答）后交卷。"""
     admin, _ = site.login()
-    exam_id = make_exam(site, admin, '内科三基考试', cbIsOpenScore='on')
+    exam_id = make_exam(site, admin, '内科三基考试', cbIsOpenScore='on', cbIsViewDetailTest='on')
     # 单选题分值改为 3，如 Admin_ExamStyle 所存（试卷库 Style.Score 与 ExamLog.Score）
     con = paper(site, exam_id)
     con.execute("UPDATE Style SET Score=3 WHERE Type='ATEST'")
@@ -248,8 +248,11 @@ def test_examinee_reviews_own_answers(site, cycle):
     exam_id = cycle['exam_id']
     rid = reply_row(site, exam_id, cycle['uid'])[0]
     s, _ = site.login('ks01', '123')
-    url = site.url('User_ExamLog_UserReply.aspx?ExamReplyLogID=%d&ExamLogID=%d' % (rid, exam_id))
-    r = s.get(url, headers={'Referer': site.url('User_Index.aspx')})
+    # 从考生菜单的“查看答卷”打开这份答卷
+    menu = s.get(site.url('User_Left.aspx'), headers={'Referer': site.url('User_Index.aspx')})
+    link = html.unescape(re.search(r'<a [^>]*href="([^"]*)"[^>]*>查看答卷', menu.text).group(1))
+    assert link == 'User_ExamLog_UserReply.aspx?ExamReplyLogID=%d&ExamLogID=%d' % (rid, exam_id)
+    r = s.get(site.url(link), headers={'Referer': menu.url})
     assert '考生甲' in r.text and '<font color=red>%s</font>' % cycle['replies'][cycle['wrong_a']] in r.text
     assert cycle['key'][cycle['wrong_a']][1] in r.text
 
