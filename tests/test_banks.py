@@ -200,6 +200,8 @@ def test_check_test_main_and_image_export(site, admin):
     assert r.status_code == 200
     assert '看图题' in r.text and "ImgDir_YXJC/pic1.gif" in r.text
     assert '单选甲题干' not in r.text
+    # 批阅试题等按钮只运行页面的脚本，不回发表单
+    assert '批阅试题' in r.text and '<form' in r.text and 'onsubmit="return false;"' in r.text
     assert 'CheckTest_Main.aspx?TestStyle=ATest&amp;TKID=1' in admin.get(site.url('CheckTest_Left.aspx')).text
     # 单题预览同样从 ImgDir_YXJC/ 取图
     r = admin.get(site.url('Admin_ShowOneTest.aspx?AllTestid=900&StyleType=ATEST&TKID=1&dbName=fromdb'))
