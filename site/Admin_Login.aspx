@@ -17,7 +17,7 @@
 </head>
 <body>
     <form id="form1" runat="server">
-        <table align="center">
+        <table align="center" style="background-image:url(image/userlogin-background-image.gif)">
             <tr><td>用户编号：</td><td><asp:TextBox ID="tbxUserNo" runat="server" /> <span id="spanUserName"></span></td></tr>
             <tr><td>密码：</td><td><asp:TextBox ID="txtPassword" runat="server" TextMode="Password" /></td></tr>
             <tr><td></td><td><asp:Button ID="btnLogin" runat="server" Text="登录" /></td></tr>

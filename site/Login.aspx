@@ -19,7 +19,7 @@
     <form id="form1" runat="server">
         <div><asp:Image ID="imgLogo" runat="server" AlternateText="医学考试系统" /></div>
         <div><asp:Literal ID="Literal2" runat="server" /></div>
-        <table>
+        <table style="background-image:url(image/userlogin-background-image.gif)">
             <tr><td>用户编号：</td><td><asp:TextBox ID="tbxUserNo" runat="server" /> <asp:Label ID="lbUserName" runat="server" /></td></tr>
             <tr><td>密码：</td><td><asp:TextBox ID="txbUserPSW" runat="server" TextMode="Password" /></td></tr>
             <tr><td></td><td><asp:Button ID="btnLogin" runat="server" Text="登录" OnClick="btnLogin_Click" /></td></tr>

@@ -153,6 +153,11 @@ def test_setting_background_image_upload(site):
     assert alert(r) == '设置成功!'
     with open(site.path + '/image/userlogin-background-image.gif', 'rb') as f:
         assert f.read() == png
+    # 首页框中的登录框与 Login.aspx 以它为背景
+    box = re.search(r'<iframe src="([^"]*)"', site.session().get(site.url('index.aspx')).text).group(1)
+    for page in (box, 'Login.aspx'):
+        bg = re.search(r'background-image:url\(([^)]*)\)', site.session().get(site.url(page)).text).group(1)
+        assert site.session().get(site.url(bg)).content == png
     r = post_form(s, url, {}, 'btnBrowse', files={'FileUpload1': ('bg.txt', b'x', 'text/plain')})
     assert '文件类型有误' in alert(r)
     with open(site.path + '/image/userlogin-background-image.gif', 'rb') as f:
