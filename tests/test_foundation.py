@@ -1,5 +1,7 @@
 """基础：登录（后台与考生）、两个外壳、首页、退出。"""
 import hashlib
+import html
+import re
 
 from conftest import post_form
 
@@ -85,3 +87,20 @@ def test_index_shows_the_product_and_the_unlicensed_logo(site):
     r = site.session().get(site.url('index.aspx'))
     assert r.status_code == 200 and '医学考试系统' in r.text
     assert 'banner_13_reg.gif' in r.text
+    logo = re.search(r'<img id="imgLogo" src="([^"]*)"', r.text).group(1)
+    assert site.session().get(site.url(logo)).headers['Content-Type'] == 'image/gif'
+
+
+def test_every_menu_link_answers_without_a_parameter_refusal(site):
+    add_examinee(site, 'ks05', 'pw5')
+    admin, _ = site.login('admin', 'admin')
+    user, _ = site.login('ks05', 'pw5')
+    for s, menu in [(admin, 'Admin_Left.aspx'), (admin, 'Admin_Left_CT.aspx'), (admin, 'Admin_Left_KSCT.aspx'),
+                    (admin, 'Admin_Left_LD.aspx'), (user, 'User_Left.aspx')]:
+        page = s.get(site.url(menu), headers={'Referer': site.url(menu)})
+        links = re.findall(r'<a [^>]*href="(?!javascript:)([^"]+)"', page.text)
+        assert links, menu
+        for link in links:
+            r = s.get(site.url(html.unescape(link)), headers={'Referer': page.url})
+            assert r.status_code == 200 and '必须要有' not in r.text, (menu, link)
+    assert '查看答卷' not in page.text  # 没有已交卷的考试时不列出
