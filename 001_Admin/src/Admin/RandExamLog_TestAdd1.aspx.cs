@@ -265,15 +265,8 @@ public partial class Admin_RandExamLog_TestAdd1 : System.Web.UI.Page, ICallbackE
     /// </summary>
     private string GetRangeStyleIDs(int TKID)
     {
-        string IDs = "";
         DataTable dt = Userdb.CreateDataTable(string.Format("SELECT DISTINCT Styleid FROM RandExamRange WHERE RandExamLogID={0} AND TKID={1}", int.Parse(ViewState["RandExamLogID"].ToString()), TKID));
-        foreach (DataRow dr in dt.Rows)
-        {
-            IDs += dr["Styleid"].ToString() + ",";
-        }
-        if (IDs != "")
-            IDs = IDs.Substring(0, IDs.Length - 1);
-        return IDs;
+        return JoinIDs(dt, "Styleid");
     }
 
     private string GetTestCount(int TKID, int Sbjid, int Cptid, int Styleid)
@@ -297,17 +290,25 @@ public partial class Admin_RandExamLog_TestAdd1 : System.Web.UI.Page, ICallbackE
     /// </summary>
     private string GetOldAllTestIDs(int TKID)
     {
-        string OldIDs = "";
         RandExamLogTestdb rdb = new RandExamLogTestdb(-1, int.Parse(ViewState["RandExamLogID"].ToString()));
         DataTable dt = rdb.CreateDataTable("SELECT OldAllTestid FROM AllTest WHERE TKID = " + TKID);
         rdb.CloseConnection();
+        return JoinIDs(dt, "OldAllTestid");
+    }
+
+    /// <summary>
+    /// 一列编号连成以逗号分隔的列表（用于 IN (...)）
+    /// </summary>
+    private static string JoinIDs(DataTable dt, string Column)
+    {
+        string IDs = "";
         foreach (DataRow dr in dt.Rows)
         {
-            OldIDs += dr["OldAllTestid"].ToString() + ",";
+            IDs += dr[Column].ToString() + ",";
         }
-        if (OldIDs != "")
-            OldIDs = OldIDs.Substring(0, OldIDs.Length - 1);
-        return OldIDs;
+        if (IDs != "")
+            IDs = IDs.Substring(0, IDs.Length - 1);
+        return IDs;
     }
 
     private string GetTestType(int Styleid, int TKID)
