@@ -299,8 +299,12 @@ def test_retest_and_delete_candidate(site):
     assert (score, done) == (10.0, 'TRUE')
     answers = os.path.join(site.path, 'ExamLog', 'ExamLog_%d_%d.db' % (exam_id, rid))
     assert os.path.exists(answers)
-    r = admin.get(site.url('Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID=%d&page=1&ExamLogID=%d' % (rid, exam_id)))
+    # 用考生名单页给出的链接（带会话的操作令牌）
+    lst = admin.get(site.url('Admin_ExamLog_User.aspx?ExamLogID=%d' % exam_id)).text
+    link = "Admin_ExamLog_User.aspx?Action=%s&ExamReplyLogID={0}&page=1&ExamLogID={1}&Token=".format(rid, exam_id)
+    token = re.search(re.escape(link % 'retest') + r"(\w+)'", lst).group(1)
+    r = admin.get(site.url(link % 'retest' + token))
     assert r.status_code == 200
     assert reply_row(site, exam_id, uid)[1:] == (0.0, 'FALSE') and not os.path.exists(answers)
-    r = admin.get(site.url('Admin_ExamLog_User.aspx?Action=del&ExamReplyLogID=%d&page=1&ExamLogID=%d' % (rid, exam_id)))
+    r = admin.get(site.url(link % 'del' + token))
     assert reply_row(site, exam_id, uid) is None and '考生己' not in r.text

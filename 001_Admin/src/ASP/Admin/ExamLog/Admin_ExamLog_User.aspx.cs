@@ -78,6 +78,11 @@ public class Admin_ExamLog_User : System.Web.UI.Page
                 int ExamReplyLogID = -1;
                 if (action == "del" || action == "retest")
                 {
+                    if (Request.QueryString["Token"] != this.GetActionToken())
+                    {
+                        prg.WriteMSG(this.Page, "操作链接已失效，请刷新页面后重试！");
+                        Response.End();
+                    }
                     if (Request.QueryString["ExamReplyLogID"] != null)
                     {
                         ExamReplyLogID = int.Parse(Request.QueryString["ExamReplyLogID"].ToString());
@@ -121,6 +126,14 @@ public class Admin_ExamLog_User : System.Web.UI.Page
                 this.tblTest.Rows.Remove(htr);
             }
         }
+    }
+
+    // 取当前会话的操作链接令牌
+    private string GetActionToken()
+    {
+        if (Session["ExamLogUserActionToken"] == null)
+            Session["ExamLogUserActionToken"] = Guid.NewGuid().ToString("N");
+        return Session["ExamLogUserActionToken"].ToString();
     }
 
     //创建试题的显示.
@@ -280,9 +293,9 @@ public class Admin_ExamLog_User : System.Web.UI.Page
             trOne.Cells.Add(td9);
 
             // 指定ExamReplyLogID
-            string strOperate = String.Format("<a href='Admin_ExamLog_User.aspx?Action=del&ExamReplyLogID={0}&page={1}&ExamLogID={2}' onClick=\"return confirm('确定要删除此考生吗？');\">删除</a>",
-             AllTestid, Page, ExamLogID);
-            strOperate += String.Format("&nbsp;<a href='Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID={0}&page={1}&ExamLogID={2}' onClick=\"return confirm('确定要让此考生重新考试吗？');\">重新考试</a>", AllTestid, Page, ExamLogID);
+            string strOperate = String.Format("<a href='Admin_ExamLog_User.aspx?Action=del&ExamReplyLogID={0}&page={1}&ExamLogID={2}&Token={3}' onClick=\"return confirm('确定要删除此考生吗？');\">删除</a>",
+             AllTestid, Page, ExamLogID, this.GetActionToken());
+            strOperate += String.Format("&nbsp;<a href='Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID={0}&page={1}&ExamLogID={2}&Token={3}' onClick=\"return confirm('确定要让此考生重新考试吗？');\">重新考试</a>", AllTestid, Page, ExamLogID, this.GetActionToken());
 
             if (Convert.ToBoolean(dr["IsReplyEnd"].ToString()) == true)
             {
