@@ -137,7 +137,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
         conn.Open();
         SQLiteCommand cmd = new SQLiteCommand();
         cmd.Connection = conn;
-        string strsql = string.Format("SELECT ExamStartTime,ExamEndTime,IsExamEnd,ExamName FROM ExamLog WHERE ExamLogID={0}", ExamLogID);
+        string strsql = string.Format("SELECT ExamStartTime,ExamEndTime,IsExamEnd,ExamName FROM ExamLog WHERE ExamLogID={0} AND AddUserID={1}", ExamLogID, int.Parse(Session["UserID"].ToString()));
         DataTable dtbExamTime = EvviTro.Userdb.CreateDataTable(strsql);
         if (dtbExamTime.Rows.Count == 0)
         {
@@ -190,8 +190,8 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
         {
             return;
         }
-        string strsql = "UPDATE ExamLog SET IsExamEnd='FALSE' WHERE ExamLogID = {0}";
-        strsql = string.Format(strsql, parsedID);
+        string strsql = "UPDATE ExamLog SET IsExamEnd='FALSE' WHERE ExamLogID = {0} AND AddUserID = {1}";
+        strsql = string.Format(strsql, parsedID, int.Parse(Session["UserID"].ToString()));
         EvviTro.Userdb.ExecuteSQL(strsql);
     }
 
@@ -202,8 +202,8 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
         {
             return;
         }
-        string strsql = "UPDATE ExamLog SET IsExamEnd='TRUE' WHERE ExamLogID = {0}";
-        strsql = string.Format(strsql, parsedID);
+        string strsql = "UPDATE ExamLog SET IsExamEnd='TRUE' WHERE ExamLogID = {0} AND AddUserID = {1}";
+        strsql = string.Format(strsql, parsedID, int.Parse(Session["UserID"].ToString()));
         EvviTro.Userdb.ExecuteSQL(strsql);
     }
 
@@ -367,7 +367,7 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
             objCell2.InnerText = dr["ExamLogID"].ToString().Trim();
             objCell2.Align = "center";
             objRow.Cells.Add(objCell2);
-            objCell3.InnerHtml = dr["ExamName"].ToString().Trim() + "<br/>出题人：" + dr["UserName"].ToString().Trim();
+            objCell3.InnerHtml = HttpUtility.HtmlEncode(dr["ExamName"].ToString().Trim()) + "<br/>出题人：" + HttpUtility.HtmlEncode(dr["UserName"].ToString().Trim());
             objRow.Cells.Add(objCell3);
             objCell4.InnerText = dr["TestNum"].ToString().Trim();
             objCell4.Align = "center";
@@ -503,11 +503,11 @@ public partial class Admin_ExamLog_Manage : System.Web.UI.Page, IRequiresSession
     private string GetKeyUrl(string ExamName, string AddUser, string sYear, string sMonth, string sDay)
     {
         string key = "";
-        key += string.Format("ExamName={0}&", ExamName);
-        key += string.Format("AddUser={0}&", AddUser);
-        key += string.Format("sYear={0}&", sYear);
-        key += string.Format("sMonth={0}&", sMonth);
-        key += string.Format("sDay={0}&", sDay);
+        key += string.Format("ExamName={0}&", HttpUtility.UrlEncode(ExamName).Replace("'", "%27"));
+        key += string.Format("AddUser={0}&", HttpUtility.UrlEncode(AddUser).Replace("'", "%27"));
+        key += string.Format("sYear={0}&", HttpUtility.UrlEncode(sYear).Replace("'", "%27"));
+        key += string.Format("sMonth={0}&", HttpUtility.UrlEncode(sMonth).Replace("'", "%27"));
+        key += string.Format("sDay={0}&", HttpUtility.UrlEncode(sDay).Replace("'", "%27"));
         key += "Key=true";
         return key;
     }
