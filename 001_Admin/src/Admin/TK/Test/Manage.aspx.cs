@@ -29,16 +29,16 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
 
     protected void gvA3TestItem_RowEditing(object sender, GridViewEditEventArgs e)
     {
-        tbxOldOrder_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[2].Text.Trim(); //OldOrder
-        tbxOldNum_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[3].Text.Trim(); //OldNum
-        tbxA3Title_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[4].Text.Trim(); //A3Title
-        tbxA_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[5].Text.Trim(); // A
-        tbxB_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[6].Text.Trim(); //B
-        tbxC_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[7].Text.Trim(); //C
+        tbxOldOrder_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[2].Text.Trim()); //OldOrder
+        tbxOldNum_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[3].Text.Trim()); //OldNum
+        tbxA3Title_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[4].Text.Trim()); //A3Title
+        tbxA_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[5].Text.Trim()); // A
+        tbxB_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[6].Text.Trim()); //B
+        tbxC_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[7].Text.Trim()); //C
 
         if (gvA3TestItem.Rows[e.NewEditIndex].Cells[8].Text.Trim() != "&nbsp;")
         {
-            tbxD_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[8].Text.Trim(); //D
+            tbxD_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[8].Text.Trim()); //D
         }
         else
         {
@@ -47,7 +47,7 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
 
         if (gvA3TestItem.Rows[e.NewEditIndex].Cells[9].Text.Trim() != "&nbsp;")
         {
-            tbxE_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[9].Text.Trim(); //E
+            tbxE_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[9].Text.Trim()); //E
         }
         else
         {
@@ -56,7 +56,7 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
 
         if (gvA3TestItem.Rows[e.NewEditIndex].Cells[10].Text.Trim() != "&nbsp;")
         {
-            tbxF_A3TEST.Text = gvA3TestItem.Rows[e.NewEditIndex].Cells[10].Text.Trim(); //F
+            tbxF_A3TEST.Text = HttpUtility.HtmlDecode(gvA3TestItem.Rows[e.NewEditIndex].Cells[10].Text.Trim()); //F
         }
         else
         {
