@@ -47,7 +47,7 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                     TKID = int.Parse(ddr["TKID"].ToString());
                     if (Type == "ATEST" || Type == "XTEST")
                     {
-                        SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE B.MainTitle LIKE '%{3}%' OR B.A LIKE '%{4}%' OR B.B LIKE '%{5}%' OR B.C LIKE '%{6}%' OR B.D LIKE '%{7}%' OR B.E LIKE '%{8}%' OR B.F AND B.MainTitle LIKE '%{9}%'";
+                        SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE B.MainTitle LIKE '%{3}%' OR B.A LIKE '%{4}%' OR B.B LIKE '%{5}%' OR B.C LIKE '%{6}%' OR B.D LIKE '%{7}%' OR B.E LIKE '%{8}%' OR B.F LIKE '%{9}%'";
                         SQLExp = string.Format(SQLExp, Type, Type, Type, sWord, sWord, sWord, sWord, sWord, sWord, sWord);
                     }
                     else if (Type == "TKTEST" || Type == "JDTEST")
@@ -120,10 +120,10 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
             {
                 if (Type == "ATEST" || Type == "XTEST")
                 {
-                    SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE B.MainTitle LIKE '%{3}%' OR B.A LIKE '%{4}%' OR B.B LIKE '%{5}%' OR B.C LIKE '%{6}%' OR B.D LIKE '%{7}%' OR B.E LIKE '%{8}%' OR B.F AND B.MainTitle LIKE '%{9}%' LIMIT {10} OFFSET {11}";
+                    SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE B.MainTitle LIKE '%{3}%' OR B.A LIKE '%{4}%' OR B.B LIKE '%{5}%' OR B.C LIKE '%{6}%' OR B.D LIKE '%{7}%' OR B.E LIKE '%{8}%' OR B.F LIKE '%{9}%' LIMIT {10} OFFSET {11}";
                     SQLExp = string.Format(SQLExp, Type, Type, Type, sWord, sWord, sWord, sWord, sWord, sWord, sWord, pageSize, pageIndex * pageSize);
 
-                    SQLExp1 = "SELECT COUNT(AllTestid) AS Num FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE B.MainTitle LIKE '%{3}%' OR B.A LIKE '%{4}%' OR B.B LIKE '%{5}%' OR B.C LIKE '%{6}%' OR B.D LIKE '%{7}%' OR B.E LIKE '%{8}%' OR B.F AND B.MainTitle LIKE '%{9}%'";
+                    SQLExp1 = "SELECT COUNT(AllTestid) AS Num FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE B.MainTitle LIKE '%{3}%' OR B.A LIKE '%{4}%' OR B.B LIKE '%{5}%' OR B.C LIKE '%{6}%' OR B.D LIKE '%{7}%' OR B.E LIKE '%{8}%' OR B.F LIKE '%{9}%'";
                     SQLExp1 = string.Format(SQLExp1, Type, Type, Type, sWord, sWord, sWord, sWord, sWord, sWord, sWord);
                 }
                 else if (Type == "TKTEST" || Type == "JDTEST")
@@ -166,10 +166,10 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                 {
                     if (Type == "ATEST" || Type == "XTEST")
                     {
-                        SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND (B.MainTitle LIKE '%{4}%' OR B.A LIKE '%{5}%' OR B.B LIKE '%{6}%' OR B.C LIKE '%{7}%' OR B.D LIKE '%{8}%' OR B.E LIKE '%{9}%' OR B.F AND B.MainTitle LIKE '%{10}%') LIMIT {11} OFFSET {12}";
+                        SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND (B.MainTitle LIKE '%{4}%' OR B.A LIKE '%{5}%' OR B.B LIKE '%{6}%' OR B.C LIKE '%{7}%' OR B.D LIKE '%{8}%' OR B.E LIKE '%{9}%' OR B.F LIKE '%{10}%') LIMIT {11} OFFSET {12}";
                         SQLExp = string.Format(SQLExp, Type, Type, Type, Sbjid, sWord, sWord, sWord, sWord, sWord, sWord, sWord, pageSize, pageIndex * pageSize);
 
-                        SQLExp1 = "SELECT COUNT(AllTestid) AS Num FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND (B.MainTitle LIKE '%{4}%' OR B.A LIKE '%{5}%' OR B.B LIKE '%{6}%' OR B.C LIKE '%{7}%' OR B.D LIKE '%{8}%' OR B.E LIKE '%{9}%' OR B.F AND B.MainTitle LIKE '%{10}%')";
+                        SQLExp1 = "SELECT COUNT(AllTestid) AS Num FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND (B.MainTitle LIKE '%{4}%' OR B.A LIKE '%{5}%' OR B.B LIKE '%{6}%' OR B.C LIKE '%{7}%' OR B.D LIKE '%{8}%' OR B.E LIKE '%{9}%' OR B.F LIKE '%{10}%')";
                         SQLExp1 = string.Format(SQLExp1, Type, Type, Type, Sbjid, sWord, sWord, sWord, sWord, sWord, sWord, sWord);
                     }
                     else if (Type == "TKTEST" || Type == "JDTEST")
@@ -211,10 +211,10 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                 {
                     if (Type == "ATEST" || Type == "XTEST")
                     {
-                        SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND A.Cptid={4} AND (B.MainTitle LIKE '%{5}%' OR B.A LIKE '%{6}%' OR B.B LIKE '%{7}%' OR B.C LIKE '%{8}%' OR B.D LIKE '%{9}%' OR B.E LIKE '%{10}%' OR B.F AND B.MainTitle LIKE '%{11}%') LIMIT {12} OFFSET {13}";
+                        SQLExp = "SELECT A.AllTestid,A.IsFav,A.Sbjid,A.Cptid,B.MainTitle,C.Style,'1' AS TestNum FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND A.Cptid={4} AND (B.MainTitle LIKE '%{5}%' OR B.A LIKE '%{6}%' OR B.B LIKE '%{7}%' OR B.C LIKE '%{8}%' OR B.D LIKE '%{9}%' OR B.E LIKE '%{10}%' OR B.F LIKE '%{11}%') LIMIT {12} OFFSET {13}";
                         SQLExp = string.Format(SQLExp, Type, Type, Type, Sbjid, Cptid, sWord, sWord, sWord, sWord, sWord, sWord, sWord, pageSize, pageIndex * pageSize);
 
-                        SQLExp1 = "SELECT COUNT(AllTestid) AS Num FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND A.Cptid={4} AND (B.MainTitle LIKE '%{5}%' OR B.A LIKE '%{6}%' OR B.B LIKE '%{7}%' OR B.C LIKE '%{8}%' OR B.D LIKE '%{9}%' OR B.E LIKE '%{10}%' OR B.F AND B.MainTitle LIKE '%{11}%')";
+                        SQLExp1 = "SELECT COUNT(AllTestid) AS Num FROM AllTest A INNER JOIN {0} B ON A.TableID=B.{1}id AND A.TableName='{2}' INNER JOIN Style C ON A.Styleid=C.Styleid WHERE A.Sbjid={3} AND A.Cptid={4} AND (B.MainTitle LIKE '%{5}%' OR B.A LIKE '%{6}%' OR B.B LIKE '%{7}%' OR B.C LIKE '%{8}%' OR B.D LIKE '%{9}%' OR B.E LIKE '%{10}%' OR B.F LIKE '%{11}%')";
                         SQLExp1 = string.Format(SQLExp1, Type, Type, Type, Sbjid, Cptid, sWord, sWord, sWord, sWord, sWord, sWord, sWord);
                     }
                     else if (Type == "TKTEST" || Type == "JDTEST")
