@@ -26,7 +26,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
     protected HtmlTable tableAdd;
     protected HtmlForm form1;
 
-    private static string Operation; //操作类型
+    private string Operation { get { return (string)ViewState["Operation"]; } set { ViewState["Operation"] = value; } } //操作类型
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -268,6 +268,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
                     sqlUSE = string.Format("DELETE FROM [A3Test] WHERE A3TestID={0}", UserTableID);
                 }
                 EvviTro.db.ExecuteSQL(sql, TKID);
+                if (sqlUSE != "") EvviTro.UserTestdb.ExecuteSQL(sqlUSE);
 
                 //2、删除解析表（如果有）
                 if (EplID > -1)
