@@ -331,6 +331,20 @@ namespace EvviTro
             return false;
         }
 
+        //是否为本站的地址（不跳转到外部网站）
+        public static bool IsLocalUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url)) return false;
+            foreach (char c in url)
+            {
+                if (char.IsControl(c) || c == '\\') return false;
+            }
+            if (url.TrimStart().StartsWith("//")) return false;
+            int colon = url.IndexOf(':');
+            int end = url.IndexOfAny(new char[] { '/', '?', '#' });
+            return colon < 0 || (end >= 0 && colon > end);
+        }
+
 
         public static void User_CheckLogin(Page MyPage)
         {

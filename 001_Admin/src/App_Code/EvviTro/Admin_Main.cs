@@ -38,8 +38,11 @@ namespace EvviTro
                if (Request.QueryString["GoUrl"] != null)
                {
                    string Url = Request.QueryString["GoUrl"].ToString();
-                   Response.Redirect(Url);
-                   return;
+                   if (prg.IsLocalUrl(Url))
+                   {
+                       Response.Redirect(Url);
+                       return;
+                   }
                }
            }
        }
