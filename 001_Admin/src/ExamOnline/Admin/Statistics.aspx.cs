@@ -195,7 +195,7 @@ public partial class Admin_Statistics : System.Web.UI.Page
     {
         ClearTable();
 
-        DateTime dtStartTime = DateTime.Parse(tbxStartTime.Text.Trim()).AddDays(-1);
+        DateTime dtStartTime = DateTime.Parse(tbxStartTime.Text.Trim());
         DateTime dtEndTime = DateTime.Parse(tbxEndTime.Text.Trim()).AddDays(1);
 
         string strsql = "";
@@ -211,7 +211,7 @@ public partial class Admin_Statistics : System.Web.UI.Page
                 + "C.RandExamLogID as RandExamLogID,C.ExamStartTime as ExamStartTime,C.ExamEndTime as ExamEndTime,B.UserScore as UserScore,B.ReplyStartTime as ReplyStartTime,B.ReplyEndTime as ReplyEndTime "
                 + "from Testuser A inner join RandExamReplyLog B on A.UserID=B.UserID and B.ReplyStartTime <> '' inner join RandExamLog C on B.RandExamLogID=C.RandExamLogID ";
         }
-        strsql = strsql + " where B.ReplyStartTime > '" + prg.DateTimeToStr(dtStartTime) + "' and B.ReplyStartTime < '" + prg.DateTimeToStr(dtEndTime) + "'";
+        strsql = strsql + " where B.ReplyStartTime >= '" + prg.DateTimeToStr(dtStartTime) + "' and B.ReplyStartTime < '" + prg.DateTimeToStr(dtEndTime) + "'";
         //SearchClause
         if (OfficeID != 0 || UserNo != "" || UserNm != "" || AddUserName != "" || UserKindID != 0)
         {
@@ -314,7 +314,7 @@ public partial class Admin_Statistics : System.Web.UI.Page
                 td7.Align = "center";
 
                 // SetValue
-                td1.InnerHtml = ExamName;
+                td1.InnerHtml = HttpUtility.HtmlEncode(ExamName);
                 td2.InnerHtml = tmExtime.ToString();
                 td3.InnerHtml = rtime;
                 td4.InnerHtml = dr["Num"].ToString();
@@ -357,7 +357,7 @@ public partial class Admin_Statistics : System.Web.UI.Page
                     tdUser.Attributes.Add("class", "forumrow");
                     tdUser.Align = "center";
                     tdUser.RowSpan = 2;
-                    tdUser.InnerHtml = userName;
+                    tdUser.InnerHtml = HttpUtility.HtmlEncode(userName);
                     Order++;
                 }
                 else
@@ -439,6 +439,8 @@ public partial class Admin_Statistics : System.Web.UI.Page
             int bExam = int.Parse(rdBtnlExam.SelectedValue);
             AddOffice();
             AddUserKind();
+            ddlOffice.SelectedValue = OfficeID.ToString();
+            ddlUserKind.SelectedValue = UserKindID.ToString();
             // Create Table
             CreatePage(UserNo, UserName, AddUserName, OfficeID, startTime, endTime, bExam, UserKindID);
             tabbtn.Visible = true;
@@ -458,10 +460,14 @@ public partial class Admin_Statistics : System.Web.UI.Page
         for (int i_tr = 2; i_tr < tblUser.Rows.Count; i_tr++)
         {
             TDs = tblUser.Rows[i_tr].Cells;
+            for (int i_pad = TDs.Count; i_pad < 9; i_pad++)
+            {
+                cont = cont + "\t";
+            }
             for (int i_td = 0; i_td < tblUser.Rows[i_tr].Cells.Count; i_td++)
             {
                 //Set内容
-                cont = cont + string.Format("{0}\t\t", TDs[i_td].InnerText);
+                cont = cont + string.Format("{0}\t", TDs[i_td].InnerText);
             }
             cont = cont + "\r\n";
         }
@@ -535,14 +541,20 @@ public partial class Admin_Statistics : System.Web.UI.Page
 
         //SetExcel表
         HtmlTableCellCollection TDs;
-        for (int i_tr = 2; i_tr < tblUser.Rows.Count; i_tr = i_tr + 2)
+        for (int i_tr = 2; i_tr < tblUser.Rows.Count; i_tr++)
         {
+            //平均成绩行不导出
+            if (tblUser.Rows[i_tr].Cells.Count == 1)
+            {
+                continue;
+            }
             //writeData
             iRow++;
             TDs = tblUser.Rows[i_tr].Cells;
+            int iOffset = 9 - TDs.Count;
             for (int i_td = 0; i_td < tblUser.Rows[i_tr].Cells.Count; i_td++)
             {
-                excel.WriteValue(Valuestring, CellFont_title, alignLeft, CellHiddenLocked, iRow, i_td + 1, (object)TDs[i_td].InnerText, iCol);
+                excel.WriteValue(Valuestring, CellFont_title, alignLeft, CellHiddenLocked, iRow, i_td + 1 + iOffset, (object)TDs[i_td].InnerText, iCol);
             }
         }
         //CloseFile
