@@ -207,6 +207,11 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
             GridView1.DataSource = mydt;
             GridView1.DataBind();
         }
+        else
+        {
+            GridView1.DataSource = null;
+            GridView1.DataBind();
+        }
     }
 
     protected void GridView1_RowEditing(Object sender, GridViewEditEventArgs e)
