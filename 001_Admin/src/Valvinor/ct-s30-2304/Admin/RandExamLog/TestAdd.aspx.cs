@@ -811,13 +811,16 @@ public class Admin_RandExamLog_TestAdd : System.Web.UI.Page, System.Web.UI.ICall
         {
             int TKID = int.Parse(dt.Rows[0]["TKID"].ToString().Trim());
             ddlTK1.SelectedValue = TKID.ToString();
-            AddSubjectItems(TKID, "");
+            ddlSubject1.Items.Clear();
+            AddSubjectItems(TKID, "modi");
             int Sbjid = int.Parse(dt.Rows[0]["Sbjid"].ToString().Trim());
             ddlSubject1.SelectedValue = Sbjid.ToString();
-            AddChapterItems(Sbjid, TKID, "");
+            ddlChapter1.Items.Clear();
+            AddChapterItems(Sbjid, TKID, "modi");
             int CptID = int.Parse(dt.Rows[0]["Cptid"].ToString().Trim());
             ddlChapter1.SelectedValue = CptID.ToString();
-            AddStyleItems(Sbjid, CptID, TKID, "");
+            ddlStyle1.Items.Clear();
+            AddStyleItems(CptID, Sbjid, TKID, "modi");
             int StyleID = int.Parse(dt.Rows[0]["Styleid"].ToString().Trim());
             ddlStyle1.SelectedValue = StyleID.ToString();
 
@@ -951,6 +954,10 @@ public class Admin_RandExamLog_TestAdd : System.Web.UI.Page, System.Web.UI.ICall
         //试题总量是否超过500题
         int AllNum = GetAllTestNum(RandExamLogID);
         AllNum += TestNum;
+        if (this.ViewState["OldTestNum"] != null)
+        {
+            AllNum -= int.Parse(this.ViewState["OldTestNum"].ToString());
+        }
         if (AllNum > 500)
         {
             msg = "失败原因：试卷的最大试题量不能超过500题！后面的组也不再操作。\n";
