@@ -512,7 +512,7 @@ public partial class Admin_ExamLog_UserAdd : System.Web.UI.Page
               " SELECT {0},UserID,UserNo,UserName,'','','','',0,'','','FALSE' FROM TestUser WHERE";
         if (Session["UserPower"].ToString() == "4")
         {
-            sql += " [UserPower]=" + Session["UserPower"].ToString() + " AND";
+            sql += " [OfficeID]=(SELECT OfficeID FROM TestUser WHERE UserID=" + Session["UserID"].ToString() + ") AND";
         }
         sql += " UserID NOT IN (SELECT UserID FROM ExamReplyLog WHERE ExamLogID={1})";
 
@@ -536,7 +536,7 @@ public partial class Admin_ExamLog_UserAdd : System.Web.UI.Page
         string Duty = ddlDuty.SelectedItem.Text;
         string Office = ddlOffice.SelectedItem.Text;
         string UserKind = ddlUserKind.SelectedItem.Text;
-        string sValue = UserNO + UserName + Duty + Office + UserKind;
+        string sValue = UserNO + UserName + (Duty == "全部" ? "" : Duty) + (Office == "全部" ? "" : Office) + (UserKind == "全部" ? "" : UserKind);
 
         if (sValue == "")
         {
