@@ -220,6 +220,19 @@ public partial class Admin_ShowTKStyleTestCount : System.Web.UI.Page
                             RowSpanClass++;
                             StyleSortid++;
                         }
+                    else
+                    {
+                        HtmlTableCell tdStyle = new HtmlTableCell();
+                        HtmlTableCell tdStyleNum = new HtmlTableCell();
+                        tdStyle.Attributes.Add("class", "forumrow");
+                        tr.Cells.Add(tdStyle);
+                        tdStyleNum.Attributes.Add("class", "forumrow");
+                        tr.Cells.Add(tdStyleNum);
+                        tableTestCount.Rows.Add(tr);
+                        RowSpanSbj++;
+                        RowSpanTK++;
+                        RowSpanClass++;
+                    }
                     td.InnerText = SbjSortid + "." + Subject + " (" + SbjCount + "题)";
                     td.RowSpan = RowSpanSbj;
                     tdSbjCount.InnerText = SbjCount.ToString();
