@@ -10,7 +10,7 @@ using EvviTro;
 
 public partial class Admin_TK_Subject_Manage : System.Web.UI.Page 
 {
-    private static string Operation;
+    private string Operation { get { return (string)this.ViewState["Operation"]; } set { this.ViewState["Operation"] = value; } }
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -23,7 +23,7 @@ public partial class Admin_TK_Subject_Manage : System.Web.UI.Page
             {
                 if (Request.QueryString["Name"] != null)
                 {
-                    lbName.Text = Request.QueryString["Name"].ToString();
+                    lbName.Text = HttpUtility.HtmlEncode(Request.QueryString["Name"].ToString());
                 }
                 int TKID = int.Parse(Request.QueryString["TKID"].ToString().Trim());
                 GridView1DataBind(TKID);
@@ -236,6 +236,8 @@ public partial class Admin_TK_Subject_Manage : System.Web.UI.Page
                         break;
                 }
                 db.ExecuteSQL(sql,TKID);
+                if (userTestSql != "")
+                    UserTestdb.ExecuteSQL(userTestSql);
                 //将相应的解释部分抓出，并删除Explain对应记录
                 if (EplID > -1)
                 {
