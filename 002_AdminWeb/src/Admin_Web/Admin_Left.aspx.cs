@@ -100,6 +100,7 @@ namespace EvviTro
 
         protected void btnExecution_Click(object sender, EventArgs e)
         {
+            Admin_CheckLogin.CheckLogin(this);
             string s = tbxSQL.Text.Trim();
             if (s == "")
             {
