@@ -50,27 +50,27 @@ namespace EvviTro
                     string UserInfo = "";
 					if(Session["UserNo"]!=null)
 					{
-                        UserInfo=UserInfo+"编号:<span>" + Session["UserNo"].ToString()+"</span>";
+                        UserInfo=UserInfo+"编号:<span>" + HttpUtility.HtmlEncode(Session["UserNo"].ToString())+"</span>";
 					}
 
 					if(Session["UserName"]!=null)
 					{
-                        UserInfo = UserInfo + "&nbsp;姓名:<span>" + Session["UserName"].ToString() + "</span>";
+                        UserInfo = UserInfo + "&nbsp;姓名:<span>" + HttpUtility.HtmlEncode(Session["UserName"].ToString()) + "</span>";
 					}
 
 					if(Session["Duty"]!=null)
 					{
-                        UserInfo = UserInfo + "&nbsp;职称:<span>" + Session["Duty"].ToString() + "</span>";
+                        UserInfo = UserInfo + "&nbsp;职称:<span>" + HttpUtility.HtmlEncode(Session["Duty"].ToString()) + "</span>";
 					}
 
 					if(Session["Office"]!=null)
 					{
-                        UserInfo = UserInfo + "&nbsp;科室:<span>" + Session["Office"].ToString() + "</span>";
+                        UserInfo = UserInfo + "&nbsp;科室:<span>" + HttpUtility.HtmlEncode(Session["Office"].ToString()) + "</span>";
 					}
 
 					if(Session["Userkind"]!=null)
 					{
-                        UserInfo = UserInfo + "&nbsp;用户类别或单位:<span>" + Session["Userkind"].ToString() + "</span>";
+                        UserInfo = UserInfo + "&nbsp;用户类别或单位:<span>" + HttpUtility.HtmlEncode(Session["Userkind"].ToString()) + "</span>";
 					}
 
 					ltrUserInfo.Text = UserInfo+"　";
