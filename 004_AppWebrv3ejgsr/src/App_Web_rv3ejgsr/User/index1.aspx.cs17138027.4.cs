@@ -32,28 +32,28 @@ namespace EvviTro
                 string str = "";
                 if (Session["UserNo"] != null)
                 {
-                    str += "编号:<span>" + Session["UserNo"].ToString() + "</span></li>";
+                    str += "编号:<span>" + Server.HtmlEncode(Session["UserNo"].ToString()) + "</span></li>";
                    
                 }
                
                 if (Session["UserName"] != null)
                 {
-                    str += "<li>姓名:<span>" + Session["UserName"].ToString() + "</span></li>";
+                    str += "<li>姓名:<span>" + Server.HtmlEncode(Session["UserName"].ToString()) + "</span></li>";
                 }
                 
                 if (Session["Duty"] != null)
                 {
-                     str += "<li>职称:<span>" + Session["Duty"].ToString() + "</span></li>";
+                     str += "<li>职称:<span>" + Server.HtmlEncode(Session["Duty"].ToString()) + "</span></li>";
                 }
                
                 if (Session["Office"] != null)
                 {
-                   str += "<li>科室:<span>" + Session["Office"].ToString() + "</span>";
+                   str += "<li>科室:<span>" + Server.HtmlEncode(Session["Office"].ToString()) + "</span>";
                 }
                
                 if (Session["Userkind"] != null)
                 {
-                     str += "<li>用户类别或单位:<span>" + Session["Userkind"].ToString() + "</span>";
+                     str += "<li>用户类别或单位:<span>" + Server.HtmlEncode(Session["Userkind"].ToString()) + "</span>";
                 }
               str += "\u3000";
 
