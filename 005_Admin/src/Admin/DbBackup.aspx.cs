@@ -40,7 +40,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
         string[] files = Directory.GetFiles(ServerPath + "/ExamMaindb");
         foreach (string MainPath in files)
         {
-            string str = MainPath.Substring(MainPath.LastIndexOf("/") + 1);
+            string str = Path.GetFileName(MainPath);
             string desfile = ServerPath + "/DbBackup/ExamMaindb/" + str;
             if (!File.Exists(desfile))
             {
@@ -56,7 +56,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
         files = Directory.GetFiles(ServerPath + "/ExamLog");
         foreach (string LogPath in files)
         {
-            string str = LogPath.Substring(LogPath.LastIndexOf("/"));
+            string str = Path.GetFileName(LogPath);
             string desfile = ServerPath + "/DbBackup/ExamLog/" + str;
             if (!File.Exists(desfile))
             {
@@ -157,7 +157,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
                 string[] files = Directory.GetFiles(ServerPath + "/DbBackup/ExamLog");
                 foreach (string PathLog in files)
                 {
-                    string str = PathLog.Substring(PathLog.LastIndexOf("/"));
+                    string str = Path.GetFileName(PathLog);
                     string desfile = ServerPath + "/ExamLog/" + str;
                     if (!File.Exists(desfile))
                     {
@@ -177,7 +177,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
                     string[] files = Directory.GetFiles(ServerPath + "/DbBackup/ExamMaindb");
                     foreach (string PathMain in files)
                     {
-                        string str = PathMain.Substring(PathMain.LastIndexOf("/"));
+                        string str = Path.GetFileName(PathMain);
                         string desfile = ServerPath + "/ExamMaindb/" + str;
                         if (!File.Exists(desfile))
                         {
@@ -341,6 +341,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
         {
             trans.Rollback();   //事务回滚
             prg.ShowMSG(this.Page, "操作失败! 原因：" + ex);
+            throw;
         }
         finally
         {
@@ -370,7 +371,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
                 strSql = "select * from Style where Styleid=" + Styleid;
                 DataTable tb = EvviTro.db.CreateDataTable(strSql, TKID);
                 if (tb.Rows.Count == 0)
-                    return;
+                    continue;
                 string Style = tb.Rows[0]["Style"].ToString().Replace("'", "''");
                 string Explain = tb.Rows[0]["Explain"].ToString().Replace("'", "''");
                 string Type = tb.Rows[0]["Type"].ToString().Replace("'", "''");
