@@ -311,7 +311,7 @@ public partial class Admin_ExamLog_UserGrade : System.Web.UI.Page
         //更新考卷表
         EvviTro.ExamLogdb.ExecuteSQL(strsql, strdbName);
         //更新试卷表 UserScore
-        strsql = "SELECT SUM(UserScore) FROM ExamReplyDetailLog";
+        strsql = string.Format("SELECT SUM(UserScore) FROM ExamReplyDetailLog WHERE ExamReplyLogID={0}", ExamReplyLogID);
         DataTable dt = EvviTro.ExamLogdb.CreateDataTable(strsql, strdbName);
         double allscore = 0;
         if (dt.Rows[0][0].ToString().Trim() != "")
