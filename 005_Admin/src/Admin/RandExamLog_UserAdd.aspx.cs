@@ -485,7 +485,7 @@ public partial class Admin_RandExamLog_UserAdd : System.Web.UI.Page
         String sQuery = "SELECT UserID FROM TestUser WHERE";
         if (Session["UserPower"].ToString() == "4")
         {
-            sQuery = sQuery + " [UserPower]=" + Session["UserPower"].ToString() + " AND";
+            sQuery = sQuery + " [OfficeID]=(SELECT OfficeID FROM TestUser WHERE UserID=" + Session["UserID"].ToString() + ") AND";
         }
         sQuery += "  UserID NOT IN (SELECT UserID FROM RandExamReplyLog WHERE RandExamLogID={0})";
         sQuery = String.Format(sQuery, iRandExamLogID);
