@@ -9,7 +9,11 @@ using System.Web.UI.HtmlControls;
 
 public partial class Admin_SelectTK : System.Web.UI.Page
 {
-    static int OldTKClassID;
+    int OldTKClassID
+    {
+        get { return ViewState["OldTKClassID"] == null ? -1 : (int)ViewState["OldTKClassID"]; }
+        set { ViewState["OldTKClassID"] = value; }
+    }
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -19,7 +23,7 @@ public partial class Admin_SelectTK : System.Web.UI.Page
         DataTable dt;
         if (!IsPostBack)
         {
-            if (Request.QueryString["GoUrl"] != null)
+            if (Request.QueryString["GoUrl"] != null && EvviTro.prg.IsLocalUrl(Request.QueryString["GoUrl"].ToString().Trim()))
             {
                 this.ViewState["GoUrl"] = Request.QueryString["GoUrl"].ToString().Trim();
             }
