@@ -12,7 +12,7 @@ using EvviTro;
 
 public partial class Admin_TK_Chapter_Manage : System.Web.UI.Page
 {
-    private static string Operation;
+    private string Operation { get { return ViewState["Operation"] as string; } set { ViewState["Operation"] = value; } }
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -269,6 +269,7 @@ public partial class Admin_TK_Chapter_Manage : System.Web.UI.Page
                     strTest = string.Format("DELETE FROM [A3Test] WHERE A3TestID={0}", TestTableID);
                 }
                 db.ExecuteSQL(strSql, TKID);
+                if (strTest != "") EvviTro.UserTestdb.ExecuteSQL(strTest);
                 //判断EplID=-1与distinct取结果数来完成
                 if (EplID > -1)
                 {
