@@ -11,8 +11,8 @@ namespace EvviTro
 {
     public partial class Admin_User : System.Web.UI.Page
     {
-        static string pAction;
-        static int pUserID;
+        string pAction { get { return (string)ViewState["pAction"]; } set { ViewState["pAction"] = value; } }
+        int pUserID { get { return ViewState["pUserID"] == null ? 0 : (int)ViewState["pUserID"]; } set { ViewState["pUserID"] = value; } }
         
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -202,7 +202,13 @@ namespace EvviTro
             sBirthday = this.GetBirthday();
             if (sBirthday != "")
             {
-                DateTime d = System.Convert.ToDateTime(sBirthday);
+                DateTime d;
+                if (!DateTime.TryParse(sBirthday, out d))
+                {
+                    prg.ShowMSG(this.Page, "出生日期无效");
+                    tbxYear.Focus();
+                    return;
+                }
                 if (d > DateTime.Now)
                 {
                     prg.ShowMSG(this.Page, "出生日期不能大于当前日期");
@@ -254,7 +260,13 @@ namespace EvviTro
             sBirthday = this.GetBirthday();
             if (sBirthday != "")
             {
-                DateTime d = System.Convert.ToDateTime(sBirthday);
+                DateTime d;
+                if (!DateTime.TryParse(sBirthday, out d))
+                {
+                    prg.ShowMSG(this.Page, "出生日期无效");
+                    tbxYear.Focus();
+                    return;
+                }
                 if (d > DateTime.Now)
                 {
                     prg.ShowMSG(this.Page, "出生日期不能大于当前日期");
