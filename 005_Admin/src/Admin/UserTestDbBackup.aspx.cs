@@ -35,7 +35,7 @@ public partial class Admin_UserTestDbBackup : System.Web.UI.Page
             prg.ShowMSG(this, "请选择要还原的文件。");
             return;
         }
-        _fileName = _mapPath1 + "/" + _fileName;
+        _fileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetRandomFileName() + ".zip");
         fileAll.SaveAs(_fileName);
 
         try
@@ -335,9 +335,8 @@ public partial class Admin_UserTestDbBackup : System.Web.UI.Page
             sql = "INSERT INTO [AllTest](AllTestid,TableName,TableID,StyleID,Cptid,EplID,Imgid,New,OrderID,TestedNum,IsFav,Star,UserNoteID,IsRight,Sbjid,SrcID,BookInfoID,OldTestNum,BeginPageNum,Difficulty,BaseCptID) VALUES({0},'{1}',{2},{3},{4},{5},{6},{7},{8},{9},'{10}',{11},{12},'{13}',{14},{15},{16},{17},{18},'{19}',{20})";
             sql = string.Format(sql, _oldAllTestid, SqlText(_TableName), _Tableid, _Styleid, _Cptid, _EplID, _Imgid, _New, _OrderID, _TestedNum, _IsFav, _Star, _UserNoteID, _IsRight, _Sbjid, _SrcID, _BookInfoID, _OldTestNum, _BeginPageNum, SqlText(_Difficulty), _BaseCptID);
             db.ExecuteSQL(sql, _TKID);
-
-            prg.ShowMSG(this, "还原成功！");
         }
+        prg.ShowMSG(this, "还原成功！");
     }
 
     /// <summary>
