@@ -41,7 +41,8 @@ public partial class Admin_TK_Index : System.Web.UI.Page
 
                 string sVale = "<frame name='leftFrame' scrolling='auto' style='overflow-y:hidden;' noresize src='Admin_TK_Left.aspx?GoUrl={0}' marginwidth='0' marginheight='0'>" +
                     "<frame name='right' src='Admin_Main.aspx?GoUrl={1}' scrolling='AUTO' NORESIZE frameborder='0' marginwidth='10' marginheight='10' border='no'>";
-                frame.InnerHtml = string.Format(sVale, sGoUrl, sGoUrl);
+                string sSafeGoUrl = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(sGoUrl));
+                frame.InnerHtml = string.Format(sVale, sSafeGoUrl, sSafeGoUrl);
             }
             EvviTro.AppInfo.InitTheSelect();
             //程序初始化
