@@ -18,10 +18,10 @@ public partial class Admin_ExamLog_ShowTest : System.Web.UI.Page
     #region 变量区
     private string m_ExamLogDbName;
     private string m_ExamTestDbName;
-    private static bool m_IsExist = false;
+    private bool m_IsExist = true;
 
     //选项是否让它在同一行显示
-    private static bool IsOneLine = false;
+    private bool IsOneLine = false;
     #endregion
 
     #region 事件区
@@ -117,7 +117,7 @@ public partial class Admin_ExamLog_ShowTest : System.Web.UI.Page
             return "本试题在答题卷中不存在";
         }
         
-        return strReturn;
+        return HttpUtility.HtmlEncode(strReturn);
     }
     //计算全部考生的得分合计
     private double GetAllUserScore()
@@ -171,9 +171,9 @@ public partial class Admin_ExamLog_ShowTest : System.Web.UI.Page
             throw new Exception("表中数据不存在，可能已被删除，还要检查表：UserName");
         }
 
-        ltName.Text += string.Format("<br><br><b>编号：<U>&nbsp;{0}&nbsp;</U><b><br>", sNO);
-        ltName.Text += string.Format("<br><br><b>姓名：<U>&nbsp;{0}&nbsp;</U><b><br>", sName);
-        ltName.Text += string.Format("<br><br><b>科室：<U>&nbsp;{0}&nbsp;</U><b><br>", sOffice);
+        ltName.Text += string.Format("<br><br><b>编号：<U>&nbsp;{0}&nbsp;</U><b><br>", HttpUtility.HtmlEncode(sNO));
+        ltName.Text += string.Format("<br><br><b>姓名：<U>&nbsp;{0}&nbsp;</U><b><br>", HttpUtility.HtmlEncode(sName));
+        ltName.Text += string.Format("<br><br><b>科室：<U>&nbsp;{0}&nbsp;</U><b><br>", HttpUtility.HtmlEncode(sOffice));
         ltName.Text += string.Format("<br><br><b>得分：<U>&nbsp;{0}&nbsp;</U><b><br>", GetAllUserScore());
         
     }
