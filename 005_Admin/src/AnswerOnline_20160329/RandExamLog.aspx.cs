@@ -21,7 +21,7 @@ public partial class Admin_RandExamLog : System.Web.UI.Page
                 ViewState["Action"] = Request.QueryString["Action"].ToLower().Trim();
             }
             ViewState["GoUrl"] = "Admin_RandExamLog_Manage.aspx";
-            if (Request.QueryString["GoUrl"] != null && Request.QueryString["GoUrl"].Trim() != "")
+            if (Request.QueryString["GoUrl"] != null && Request.QueryString["GoUrl"].Trim() != "" && prg.IsLocalUrl(Request.QueryString["GoUrl"].Trim()))
             {
                 ViewState["GoUrl"] = Request.QueryString["GoUrl"].Trim();
             }
@@ -134,7 +134,7 @@ public partial class Admin_RandExamLog : System.Web.UI.Page
 
     private void GoBack(string Msg)
     {
-        Response.Write(string.Format("<script language=javascript>alert('{0}');location.href='{1}';</script>", Msg, ViewState["GoUrl"].ToString().Replace("'", "")));
+        Response.Write(string.Format("<script language=javascript>alert('{0}');location.href='{1}';</script>", Msg, HttpUtility.JavaScriptStringEncode(ViewState["GoUrl"].ToString().Replace("'", ""))));
         Response.End();
     }
 
