@@ -152,7 +152,7 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
         SQLiteCommand cmdd = new SQLiteCommand();
         cmdd.Connection = conn;
 
-        string SQL0 = string.Format("SELECT ExamStartTime,ExamEndTime,IsExamEnd,ExamName FROM RandExamLog WHERE RandExamLogID ={0}",RandExamLogID);
+        string SQL0 = string.Format("SELECT ExamStartTime,ExamEndTime,IsExamEnd,ExamName FROM RandExamLog WHERE RandExamLogID ={0} AND AddUserID={1}",RandExamLogID, int.Parse(Session["UserID"].ToString()));
         DataTable tblRandExamLog = Userdb.CreateDataTable(SQL0);
         if (tblRandExamLog.Rows.Count <= 0)
         {
@@ -232,8 +232,8 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
         {
             return;
         }
-        string sql = "UPDATE RandExamLog SET IsExamEnd='FALSE' WHERE RandExamLogID = {0}";
-        sql = string.Format(sql, RandExamLogID);
+        string sql = "UPDATE RandExamLog SET IsExamEnd='FALSE' WHERE RandExamLogID = {0} AND AddUserID = {1}";
+        sql = string.Format(sql, RandExamLogID, int.Parse(Session["UserID"].ToString()));
         Userdb.ExecuteSQL(sql);
     }
 
@@ -244,8 +244,8 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
         {
             return;
         }
-       string sql = "UPDATE RandExamLog SET IsExamEnd='TRUE' WHERE RandExamLogID = {0}";
-        sql = string.Format(sql, RandExamLogID);
+       string sql = "UPDATE RandExamLog SET IsExamEnd='TRUE' WHERE RandExamLogID = {0} AND AddUserID = {1}";
+        sql = string.Format(sql, RandExamLogID, int.Parse(Session["UserID"].ToString()));
         Userdb.ExecuteSQL(sql);
     }
 
@@ -427,7 +427,7 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
             Tc2.Align = "center";
             Trow.Cells.Add(Tc2);
 
-            Tc3.InnerHtml = row["ExamName"].ToString().Trim()+"<br/>出题人："+row["UserName"].ToString().Trim();
+            Tc3.InnerHtml = HttpUtility.HtmlEncode(row["ExamName"].ToString().Trim())+"<br/>出题人："+HttpUtility.HtmlEncode(row["UserName"].ToString().Trim());
             Trow.Cells.Add(Tc3);
 
 
@@ -600,11 +600,11 @@ public partial class Admin_RandExamLog_Manage : System.Web.UI.Page
     private string GetKeyUrl(string ExamName, string AddUser, string sYear, string sMonth, string sDay)
     {
         string KeyUrl = "";            
-        KeyUrl += string.Format("ExamName={0}&", ExamName);
-		KeyUrl += string.Format("AddUser={0}&", AddUser);
-        KeyUrl += string.Format("sYear={0}&", sYear);
-        KeyUrl += string.Format("sMonth={0}&", sMonth);
-        KeyUrl += string.Format("sDay={0}&", sDay);
+        KeyUrl += string.Format("ExamName={0}&", HttpUtility.UrlEncode(ExamName).Replace("'", "%27"));
+		KeyUrl += string.Format("AddUser={0}&", HttpUtility.UrlEncode(AddUser).Replace("'", "%27"));
+        KeyUrl += string.Format("sYear={0}&", HttpUtility.UrlEncode(sYear).Replace("'", "%27"));
+        KeyUrl += string.Format("sMonth={0}&", HttpUtility.UrlEncode(sMonth).Replace("'", "%27"));
+        KeyUrl += string.Format("sDay={0}&", HttpUtility.UrlEncode(sDay).Replace("'", "%27"));
         KeyUrl += "Key=true";   
         return KeyUrl;
     }
