@@ -115,7 +115,7 @@ public partial class Admin_Statistics_Avg : System.Web.UI.Page
         int iExaminationStyle = int.Parse(rdBtnlExam.SelectedValue);
         DateTime dStartTime = DateTime.Parse(tbxStartTime.Text.Trim());
         DateTime dEndTime = DateTime.Parse(tbxEndTime.Text.Trim());
-        dStartTime = dStartTime.AddDays(-1);
+        dStartTime = dStartTime.Date;
         dEndTime = dEndTime.AddDays(1);        
         string sSelect = "";
         //计算该科室开始考试到结束考试的平均分,笔试
@@ -129,7 +129,7 @@ public partial class Admin_Statistics_Avg : System.Web.UI.Page
             sSelect = "select avg(B.UserScore) as avgScore from Testuser A inner join RandExamReplyLog B on A.UserID=B.UserID and B.ReplyStartTime <> '' inner join RandExamLog C on B.RandExamLogID=C.RandExamLogID ";
         }
 
-        sSelect += " where B.ReplyStartTime > '" + prg.DateTimeToStr(dStartTime) + "' and B.ReplyStartTime < '" + prg.DateTimeToStr(dEndTime) + "'";
+        sSelect += " where B.ReplyStartTime >= '" + prg.DateTimeToStr(dStartTime) + "' and B.ReplyStartTime < '" + prg.DateTimeToStr(dEndTime) + "'";
 
         if (OfficeID > 0)
         {
