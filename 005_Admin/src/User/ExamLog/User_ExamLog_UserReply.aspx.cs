@@ -250,7 +250,7 @@ public partial class User_ExamLog_UserReply : System.Web.UI.Page
                 }
                 else
                 {
-                    tc5.InnerHtml = "<font color=red>" + dr2["Reply"].ToString().Trim() + "</font>";
+                    tc5.InnerHtml = "<font color=red>" + Server.HtmlEncode(dr2["Reply"].ToString().Trim()) + "</font>";
                 }
                 tc5.Align = "center";
                 tr.Cells.Add(tc5);
