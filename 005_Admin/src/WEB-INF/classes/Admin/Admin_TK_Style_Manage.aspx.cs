@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class Admin_TK_Style_Manage : System.Web.UI.Page
 {
-    private static string Operation;
+    private string Operation { get { return this.ViewState["Operation"] as string; } set { this.ViewState["Operation"] = value; } }
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -159,11 +159,11 @@ public partial class Admin_TK_Style_Manage : System.Web.UI.Page
         Operation = "change";
         this.lblCaption.Text = "修改题型";
         this.ViewState["Styleid"] = this.GridView1.Rows[e.NewEditIndex].Cells[1].Text.Trim();
-        this.tbxStyle.Text = this.GridView1.Rows[e.NewEditIndex].Cells[2].Text.Trim();
-        this.tbxExplain.Text = this.GridView1.Rows[e.NewEditIndex].Cells[3].Text.Trim();
-        this.ddlType.SelectedValue = this.GridView1.Rows[e.NewEditIndex].Cells[4].Text.Trim();
-        this.tbxScore.Text = this.GridView1.Rows[e.NewEditIndex].Cells[5].Text.Trim();
-        this.tbxSort.Text = this.GridView1.Rows[e.NewEditIndex].Cells[6].Text.Trim();
+        this.tbxStyle.Text = HttpUtility.HtmlDecode(this.GridView1.Rows[e.NewEditIndex].Cells[2].Text).Trim();
+        this.tbxExplain.Text = HttpUtility.HtmlDecode(this.GridView1.Rows[e.NewEditIndex].Cells[3].Text).Trim();
+        this.ddlType.SelectedValue = HttpUtility.HtmlDecode(this.GridView1.Rows[e.NewEditIndex].Cells[4].Text).Trim();
+        this.tbxScore.Text = HttpUtility.HtmlDecode(this.GridView1.Rows[e.NewEditIndex].Cells[5].Text).Trim();
+        this.tbxSort.Text = HttpUtility.HtmlDecode(this.GridView1.Rows[e.NewEditIndex].Cells[6].Text).Trim();
 
         this.tableAdd.Style.Add("display", "");
     }
