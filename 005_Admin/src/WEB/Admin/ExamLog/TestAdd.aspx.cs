@@ -30,7 +30,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
         }
     }
     string result;
-    static DataTable dtList;
+    DataTable dtList;
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -129,7 +129,11 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
             dtList.Columns.Add(new DataColumn("Styleid", typeof(string)));
             dtList.Columns.Add(new DataColumn("Style", typeof(string)));
             dtList.Columns.Add(new DataColumn("Score", typeof(string)));
+            ViewState["ListKey"] = Guid.NewGuid().ToString();
+            Session[ViewState["ListKey"].ToString()] = dtList;
         }
+        else if (ViewState["ListKey"] != null)
+            dtList = (DataTable)Session[ViewState["ListKey"].ToString()];
 
         if (dtList != null)
         {
@@ -840,6 +844,9 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
             }
         }
 
+        if (KeyWord2 != "" && (sType == "A3TEST" || sType == "BTEST"))
+            sQuery += string.Format(" AND A.StyleID={0}", Styleid);
+
         if (OldIDs != "")
         {
             sQuery += string.Format(" AND A.AllTestid not in ({0})", OldIDs);
@@ -1100,6 +1107,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
         ExamLogTestdb db = new ExamLogTestdb(-1, ExamLogID);
         db.BeginTransaction();
         int TestCount = 0;
+        bool committed = false;
         
         try
         {
@@ -1126,6 +1134,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
             if (TestCount > 0)
             {
                 db.Commit();
+                committed = true;
                 //日志处理
                 EvviTro.prg.AddOperateLog(Page, "添加试题，试卷ID：" + ExamLogID.ToString(), "添加题量：" + TestCount.ToString());
                
@@ -1148,7 +1157,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
         finally
         {
             //如果是替换题目
-            if (ViewState["AllTestid"] != null)
+            if (ViewState["AllTestid"] != null && committed)
             {
                 db.DeleteTest(ViewState["AllTestid"].ToString());
                 UpdateAllTestIDs(ExamLogID);
@@ -1169,6 +1178,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
         //更改
         ExamLogTestdb db = new ExamLogTestdb(-1, ExamLogID);
         db.BeginTransaction();
+        bool committed = false;
         try
         {
             //添加所有的试题
@@ -1183,6 +1193,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
             }
 
             db.Commit();
+            committed = true;
             //日志处理
             EvviTro.prg.AddOperateLog(Page, "添加试题，试卷ID：" + ExamLogID.ToString(), "添加题量：" + gvTest.Rows.Count.ToString()); 
             //处理试卷的总试题量
@@ -1202,7 +1213,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
         finally
         {
             //如果是替换题目
-            if (ViewState["AllTestid"] != null)
+            if (ViewState["AllTestid"] != null && committed)
             {
                 db.DeleteTest(ViewState["AllTestid"].ToString());
                 UpdateAllTestIDs(ExamLogID);
