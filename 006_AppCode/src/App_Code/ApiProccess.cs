@@ -286,8 +286,8 @@ public class ApiProccess : Page
         Encoding gb = Encoding.GetEncoding("gb2312");
         Encoding utf8 = Encoding.UTF8;
         byte[] gb_bytes = gb.GetBytes(strGBK);
-        char[] utf8_chars = new char[utf8.GetCharCount(gb_bytes, 0, gb_bytes.Length)];
-        utf8.GetChars(gb_bytes, 0, gb_bytes.Length, utf8_chars, 0);
+        char[] utf8_chars = new char[gb.GetCharCount(gb_bytes, 0, gb_bytes.Length)];
+        gb.GetChars(gb_bytes, 0, gb_bytes.Length, utf8_chars, 0);
         string utf8_str = new string(utf8_chars);
         return utf8_str;
     }
