@@ -116,7 +116,7 @@ public class CreateExamLogTest
 			int EP = NewStr.IndexOf(EStr1, BP);
 			if (EP != -1)
 			{
-				return Source.Substring(BP + 1, EP - BP - 1) + ".gif";
+				return Source.Substring(BP + 1, EP - BP + 3);
 			}
 			else
 			{
