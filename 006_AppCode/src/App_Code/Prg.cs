@@ -680,6 +680,7 @@ namespace EvviTro
 
             RandExamLogTestdb edb = new RandExamLogTestdb(TKID, RandExamLogID);
             DataTable dt = edb.CreateDataTable(SQLCommand);
+            edb.CloseConnection();
 
             TestNum = 0;
             AllScore = 0;
@@ -934,7 +935,7 @@ namespace EvviTro
             Response.ClearHeaders();
             Response.Buffer = false;
             Response.ContentType = "application/octet-stream";
-            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.FullName, Encoding.UTF8));
+            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.Name, Encoding.UTF8));
             Response.AppendHeader("Content-Length", fi.Length.ToString());
             Response.WriteFile(fi.FullName);
             Response.Flush();
@@ -953,7 +954,7 @@ namespace EvviTro
             Response.ClearHeaders();
             Response.Buffer = false;
             Response.ContentType = "application/octet-stream";
-            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.FullName, Encoding.UTF8));
+            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.Name, Encoding.UTF8));
             Response.AppendHeader("Content-Length", fi.Length.ToString());
             Response.AddHeader("Content-Transfer-Encoding", "binary");
             Response.WriteFile(fi.FullName);
