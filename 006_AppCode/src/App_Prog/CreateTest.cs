@@ -735,6 +735,7 @@ namespace EvviTro
 
         public Table CreateATEST(string sSQL, int Styleid, string Style, int TKID, bool bExam,int nowNum,string RandExamLogID)
         {
+            Style = ExamHelper.ReplaceMarkChar(Style);
             string ImgDir = GetImgDir(TKID);
             Table testTable = new Table();
             //模板
