@@ -232,6 +232,7 @@ namespace EvviTro
             String cStr;         //报存该子类型的SQL语句
             string ChineseNum = "";//装换后的数字
             string OldType = "";//上次的题型
+            string allTestIDsValue = "";//所有分组的题目编号
 
             string SQLnowtest = "SELECT * FROM AllTest A,ATest B WHERE A.TableID=B.ATestid AND A.StyleID={0} AND {1}  in ({2})";
             string SQLnowtest1 = "SELECT * FROM AllTest A,BTest B WHERE A.TableID=B.BTestid AND A.StyleID={0} AND {1} in ({2})";
@@ -321,7 +322,11 @@ namespace EvviTro
                     sRandExamLogID = "";
                     sqlStr = GetAllTestIDs(RandExamLogID, TKID, Sbjid, Styleid, TestNum, Cptid, Style, Type);
                 }
-                ltAllTestIDs.Text = string.Format("<input type='hidden' name='AllTestIDs' id='AllTestIDs' value='{0}' />", sqlStr);
+                if (sqlStr != "")
+                {
+                    allTestIDsValue = allTestIDsValue == "" ? sqlStr : allTestIDsValue + "," + sqlStr;
+                }
+                ltAllTestIDs.Text = string.Format("<input type='hidden' name='AllTestIDs' id='AllTestIDs' value='{0}' />", allTestIDsValue);
                 ChineseNum = MyCreateTest.GetChineseNum(StyleTableCount);
                 switch (StyleName)
                 {
