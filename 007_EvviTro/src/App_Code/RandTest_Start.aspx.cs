@@ -33,6 +33,7 @@ namespace EvviTro {
                     string strWarn = "<script language=javascript>alert('您正在进行正式考试，不能进行模拟考试。');"
                         + "location.href='index.aspx';</script>";
                     Response.Write(strWarn);
+                    return;
                 }
 
                 MyCreateTest = new CreateTest();
