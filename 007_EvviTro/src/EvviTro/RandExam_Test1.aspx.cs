@@ -252,6 +252,7 @@ namespace EvviTro
 
             TableCell tc = new TableCell();
             string TestIDField = "";
+            string allTestIDs = "";
             string Style = "";
             int RidNum = 1;
             string ChsStyleNum = "", Explain = "", TypeName = "";
@@ -349,7 +350,9 @@ namespace EvviTro
                     alltestid = GetAllTestIDs(RandExamLogID, TKID, Sbjid, Styleid, TestNum, Cptid, Style, TypeName);
                 }
 
-                ltAllTestIDs.Text = string.Format(@"<input type='hidden' name='AllTestIDs' id='AllTestIDs' value='{0}' />", alltestid);
+                if (alltestid != "")
+                    allTestIDs = allTestIDs == "" ? alltestid : allTestIDs + "," + alltestid;
+                ltAllTestIDs.Text = string.Format(@"<input type='hidden' name='AllTestIDs' id='AllTestIDs' value='{0}' />", allTestIDs);
 
 
                 ChsStyleNum = MyCreateTest.GetChineseNum(RidNum);
