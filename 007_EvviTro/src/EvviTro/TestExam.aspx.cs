@@ -47,6 +47,10 @@ namespace EvviTro
                 ViewState["RandExamLogID"] = Request["RandExamLogID"].ToString();
                 int RandExamLogID = Convert.ToInt32(ViewState["RandExamLogID"].ToString());
                 int UserID = Convert.ToInt32(Request["UserID"].ToString());
+                if (!IsExamUser(RandExamLogID, UserID))
+                {
+                    return;
+                }
 
                 GetPostData();			//得到用户提交的数据
                 SetAnswer(TKID);		//设置arrPostList中的标准答案
@@ -586,6 +590,7 @@ namespace EvviTro
 				{
 					strError="<script language=javascript>alert('您正在进行正式考试，不能进行章节练习。');location.href='index.aspx';</script>";
 					Response.Write(strError);
+					return;
 				}
 				MyCreateTest=new CreateTest();
 				string Srcid=Request.QueryString["Srcid"].ToString();
