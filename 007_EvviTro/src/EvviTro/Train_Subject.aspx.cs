@@ -33,7 +33,7 @@ namespace EvviTro
                 Top oTop = (Top)this.FindControl("Top");
                 oTop.SetTK("返回首页", "index.aspx");
                 oTop.SetTrain("主菜单", string.Format("Menu.aspx?TKID={0}&TKName={1}", TKID, TKName));
-                oTop.SetSubject(Source, string.Format("SourceMenu.aspx?TKID={0}&TKName={1}", TKID,TKName));
+                oTop.SetSubject(HttpUtility.HtmlEncode(Source), string.Format("SourceMenu.aspx?TKID={0}&TKName={1}", TKID,TKName));
             }
         }
 
@@ -65,6 +65,9 @@ namespace EvviTro
             long SrcidValue;
             sql = string.Format(sql, long.TryParse(Srcid, out SrcidValue) ? SrcidValue.ToString() : "NULL");
             DataTable dtSbjid = db.CreateDataTable(sql, TKID);
+            Srcid = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(Srcid));
+            Source = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(Source));
+            TKName = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(TKName));
 
             string sUrl1 = "<a href='Train_ChapterMenu.aspx?Srcid={0}&Source={1}&Sbjid={2}&Subject={3}&TKID={4}&TKName={5}'><img src='image/Subject.jpg' width='42' height='39' border='0' /></a>";
             string sUrl2 = "<a href='Train_ChapterMenu.aspx?Srcid={0}&Source={1}&Sbjid={2}&Subject={3}&TKID={4}&TKName={5}'>{6}</a>";
