@@ -261,6 +261,7 @@ namespace EvviTro
                                 tc.Font.Size = 18;
                                 tr.Cells.Add(tc);
                                 tblAllTest.Rows.Add(tr);
+                                tbl = new Table();
                                 break;
                         }
                         tr = new TableRow();
