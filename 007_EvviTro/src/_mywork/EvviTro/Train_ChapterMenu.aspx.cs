@@ -26,8 +26,8 @@ namespace EvviTro
                 Top Top1 = (Top)this.FindControl("Top");
                 Top1.SetTK("返回首页", "index.aspx");
                 Top1.SetTrain("主菜单", "Menu.aspx?TKID=" + TKID + "&TKName=" + TKName);
-                Top1.SetSubject(Source, "SourceMenu.aspx?TKID=" + TKID + "&TKName=" + TKName);
-                Top1.SetChapter(Subject, "Train_Subject.aspx?Srcid=" + Srcid + "&Source=" + Source + "&TKID=" + TKID + "&TKNAME=" + TKName);
+                Top1.SetSubject(HttpUtility.HtmlEncode(Source), "SourceMenu.aspx?TKID=" + TKID + "&TKName=" + TKName);
+                Top1.SetChapter(HttpUtility.HtmlEncode(Subject), "Train_Subject.aspx?Srcid=" + Srcid + "&Source=" + Source + "&TKID=" + TKID + "&TKNAME=" + TKName);
             }
         }
 
@@ -46,6 +46,9 @@ namespace EvviTro
             string SQL = "SELECT Cptid,Chapter FROM Chapter WHERE Sbjid={0} AND Srcid={1}";
             SQL = string.Format(SQL, Convert.ToInt32(Sbjid), Convert.ToInt32(Srcid));
             DataTable dt = db.CreateDataTable(SQL, TKID);
+            Source = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(Source));
+            Subject = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(Subject));
+            TKName = HttpUtility.HtmlAttributeEncode(HttpUtility.UrlEncode(TKName));
             string p1 = "<a href='Train_Test.aspx?Srcid={0}&Source={1}&Sbjid={2}&Subject={3}&Cptid={4}&Chapter={5}&TKID={6}&TKName={7}'><img src='image/Chapter.jpg' width='42' height='39' border='0' /></a>";
             string p2 = "<a href='Train_Test.aspx?Srcid={0}&Source={1}&Sbjid={2}&Subject={3}&Cptid={4}&Chapter={5}&TKID={6}&TKName={7}'>{8}</a>";
             int I = dt.Rows.Count;
