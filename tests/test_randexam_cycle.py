@@ -250,7 +250,10 @@ def test_export_all_papers_zipped(site, exam):
 
 def test_retest_and_delete_a_candidate(site, exam):
     admin, eid, rid = exam['admin'], exam['id'], exam['rid']
-    base = 'Admin_RandExamLog_User.aspx?RandExamLogID=%d&RandExamReplyLogID=%d&Action=' % (eid, rid)
+    # 用考生名单页给出的链接（带会话的操作令牌）
+    lst = admin.get(site.url('Admin_RandExamLog_User.aspx?RandExamLogID=%d' % eid)).text
+    token = re.search(r"Action=retest&RandExamReplyLogID=%d&page=\d+&RandExamLogID=%d&Token=(\w+)'" % (rid, eid), lst).group(1)
+    base = 'Admin_RandExamLog_User.aspx?RandExamLogID=%d&RandExamReplyLogID=%d&Token=%s&Action=' % (eid, rid, token)
     admin.get(site.url(base + 'retest'))
     assert reply_row(site, exam, 'ks01')[1:] == (0, 0, 0, 'FALSE')
     assert not os.path.exists(os.path.join(site.path, 'ExamLog', 'RandExamLog_%d_%d.db' % (eid, rid)))
