@@ -487,7 +487,7 @@ namespace EvviTro
             string UserKind = ddlUserKind.SelectedItem.Text;
             string LoginIP = txbLoginIP.Text.Trim();
 
-            string sKey = UserNO + UserName + Duty + Office + UserKind + LoginIP;
+            string sKey = UserNO + UserName + (Duty == "全部" ? "" : Duty) + (Office == "全部" ? "" : Office) + (UserKind == "全部" ? "" : UserKind) + LoginIP;
             if (sKey == "")
             {
                 prg.ShowMSG(this.Page,"请填写查询条件");

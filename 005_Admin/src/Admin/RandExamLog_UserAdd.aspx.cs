@@ -520,7 +520,7 @@ public partial class Admin_RandExamLog_UserAdd : System.Web.UI.Page
         String sDuty = this.ddlDuty.SelectedItem.Text;
         String sOffice = this.ddlOffice.SelectedItem.Text;
         String sUserKind = this.ddlUserKind.SelectedItem.Text;
-        String sKeys = sUserNO+sUserName+sDuty+sOffice+sUserKind;
+        String sKeys = sUserNO+sUserName+(sDuty == "全部" ? "" : sDuty)+(sOffice == "全部" ? "" : sOffice)+(sUserKind == "全部" ? "" : sUserKind);
         if (sKeys == "")
         {
             prg.ShowMSG(this.Page, "请填写查询条件");

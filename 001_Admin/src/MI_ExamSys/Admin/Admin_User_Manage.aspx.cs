@@ -531,7 +531,7 @@
             string Duty = this.ddlDuty.SelectedItem.Text;
             string Office = this.ddlOffice.SelectedItem.Text;
             string UserKind = this.ddlUserKind.SelectedItem.Text;
-            string strFind = (UserNO + (UserName + (Duty + (Office + UserKind))));
+            string strFind = (UserNO + (UserName + ((Duty == "全部" ? "" : Duty) + ((Office == "全部" ? "" : Office) + (UserKind == "全部" ? "" : UserKind)))));
             if ((strFind == "")) {
                 prg.ShowMSG(this.Page, "请填写查询条件");
                 return;
