@@ -308,3 +308,23 @@ def test_retest_and_delete_candidate(site):
     assert reply_row(site, exam_id, uid)[1:] == (0.0, 'FALSE') and not os.path.exists(answers)
     r = admin.get(site.url(link % 'del' + token))
     assert reply_row(site, exam_id, uid) is None and '考生己' not in r.text
+
+
+def test_office_admin_adds_all_users_of_own_office(site):
+    """权限为 4 的科室管理员“添加所有考生”：加入本科室的用户，不加入别的科室的用户。"""
+    con = site.db()
+    con.execute("INSERT INTO Office (OfficeID, Office, SortID) VALUES (2, '外科', 1)")
+    con.commit()
+    con.close()
+    head = add_examinee(site, 'kz04', '科主任')
+    near, far = add_examinee(site, 'kz01', '本科室考生'), add_examinee(site, 'kz02', '别科室考生')
+    con = site.db()
+    con.execute("UPDATE TestUser SET UserPower=4 WHERE UserID=?", (head,))
+    con.execute("UPDATE TestUser SET OfficeID=2 WHERE UserID IN (?, ?)", (head, near))
+    con.commit()
+    con.close()
+    s, _ = site.login('kz04', '123')
+    exam_id = make_exam(site, s, '科室考试')
+    r = post_form(s, site.url('Admin_ExamLog_UserAdd.aspx?ExamLogID=%d' % exam_id), {}, 'btnAddAllUser')
+    assert '成功添加所有考生' in r.text
+    assert reply_row(site, exam_id, near) is not None and reply_row(site, exam_id, far) is None

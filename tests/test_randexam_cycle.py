@@ -263,3 +263,25 @@ def test_retest_and_delete_a_candidate(site, exam):
     assert 'var Seconds=' in s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % eid)).text
     admin.get(site.url(base + 'del'))
     assert reply_row(site, exam, 'ks01') is None
+
+
+def test_office_admin_adds_all_users_of_own_office(site, exam):
+    """权限为 4 的科室管理员（内科）“添加所有考生”：加入本科室的 ks01、ks02，不加入别的科室的用户。"""
+    con = site.db()
+    head = add_user(con, 'kz04', office_id=2)
+    con.execute("UPDATE TestUser SET UserPower=4 WHERE UserID=?", (head,))
+    eid = con.execute("INSERT INTO RandExamLog (ExamName,ExamStartTime,ExamEndTime,ExamMinutes,IsExamEnd,AddUserID,AddTime,IsOpenScore) "
+                      "VALUES ('科室随机测验',?,?,60,'FALSE',?,?,'TRUE')", (now(-60), now(120), head, now())).lastrowid
+    con.commit()
+    con.close()
+    write_mandatory_file(site, eid)
+    s, _ = site.login('kz04', '123')
+    r = post_form(s, site.url('Admin_RandExamLog_UserAdd.aspx?RandExamLogID=%d' % eid), {}, 'btnAddAllUser')
+    assert '成功添加所有考生' in r.text
+    con = site.db()
+    offices = [o for (o,) in con.execute("SELECT U.OfficeID FROM RandExamReplyLog R JOIN TestUser U ON R.UserID=U.UserID "
+                                         "WHERE R.RandExamLogID=? AND R.UserID IN (?,?)", (eid, exam['users']['ks01'], exam['users']['ks02']))]
+    others = con.execute("SELECT COUNT(*) FROM RandExamReplyLog R JOIN TestUser U ON R.UserID=U.UserID "
+                         "WHERE R.RandExamLogID=? AND U.OfficeID<>2", (eid,)).fetchone()[0]
+    con.close()
+    assert offices == [2, 2] and others == 0
