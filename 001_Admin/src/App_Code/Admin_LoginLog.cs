@@ -150,7 +150,7 @@ public class Admin_LoginLog : System.Web.UI.Page
         //--生成翻页导航条----开始
         int mpagesize = 20;                              //每页记录数默认为20,可自行更改
         string url = "Admin_LoginLog.aspx?UserCount={0}&" + sKeyUrl + "&BeginTime=" + BeginTime + "&EndTime=" +EndTime+ "&"; //导航条URL地址
-        url = string.Format(url, iCount);
+        url = HttpUtility.HtmlAttributeEncode(string.Format(url, iCount));
 
         int counts = iCount; //结果集记录数
         string pagename = "";//翻页按钮名
