@@ -237,3 +237,22 @@ def test_excel_import_without_jet_fails_and_the_site_keeps_serving(site):
     assert r.status_code == 500 and 'OleDb' in r.text
     time.sleep(3)
     assert s.get(site.url('Admin_UserKind_Manage.aspx')).status_code == 200
+
+
+def test_user_edit_saves_while_another_add_page_is_open(site):
+    s, _ = site.login()
+    add_user(s, site, {'txbUserNO': '5401', 'txbUserName': '孙原名'})
+    uid = user_row(site, '5401')[0][0]
+    url = site.url('Admin_User.aspx?Action=modi&UserID=%d' % uid)
+    edit = s.get(url)
+    s.get(site.url('Admin_User.aspx'))  # 另一窗口打开添加用户
+    r = post_form(s, url, {'txbUserName': '孙新名', 'tbxUserPSW': ''}, 'btnOK', page=edit)
+    assert '操作成功完成！' in alerts(r)
+    assert user_row(site, '5401')[0][1] == '孙新名'
+
+
+def test_user_add_with_an_impossible_birthday_is_refused(site):
+    s, _ = site.login()
+    r = add_user(s, site, {'txbUserNO': '5402', 'txbUserName': '孙生日', 'tbxYear': '1990', 'ddlMonth': '2', 'ddlDay': '30'})
+    assert r.status_code == 200 and '出生日期无效' in alerts(r)
+    assert not user_row(site, '5402')
