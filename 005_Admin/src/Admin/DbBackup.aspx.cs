@@ -116,8 +116,8 @@ public partial class Admin_DbBackup : System.Web.UI.Page
             prg.ShowMSG(this, "请选择要还原的文件。");
             return;
         }
-        //拷贝文件到网站目录下。
-        saveFile = ServerPath + "/" + saveFile;
+        //拷贝文件到临时目录下。
+        saveFile = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".zip");
         fileAll.SaveAs(saveFile);
         try
         {
