@@ -255,6 +255,40 @@ def test_backup_zip_holds_databases_and_restore_brings_back_user(site):
     assert user_exists(site, 'bf001') and not os.path.exists(site.path + '/image/old.db')
 
 
+def test_restore_fills_each_random_exam_range_from_its_bank(site):
+    # 一条范围的题型已不在题库中，其后的范围仍要从题库取回题型与分数
+    con = site.db()
+    con.execute("INSERT INTO RandExamRange(RandExamRangeID,RandExamLogID,Styleid,TestNum,TKID) VALUES(51,9,99,1,1)")
+    con.execute("INSERT INTO RandExamRange(RandExamRangeID,RandExamLogID,Styleid,TestNum,TKID) VALUES(52,9,5,1,1)")
+    con.commit()
+    con.close()
+    s, _ = site.login()
+    url = site.url('Admin_DbBackup.aspx')
+    backup = post_form(s, url, {}, 'btnAll').content
+    r = post_form(s, url, {}, 'btnReAll', files={'fileAll': ('DbBackup.zip', backup, 'application/zip')})
+    assert '还原成功' in r.text
+    con = site.db()
+    row = con.execute('SELECT Style,Type,Score FROM RandExamRange WHERE RandExamRangeID=52').fetchone()
+    con.close()
+    assert row == ('简答题', 'JDTEST', 5.0)
+
+
+def test_failed_restore_keeps_exam_files(site):
+    # 旧版用户库缺少 AdminLogin 等表，导入回滚：不报还原成功，现有的考试记录文件不删
+    s, _ = site.login()
+    url = site.url('Admin_DbBackup.aspx')
+    z = zipfile.ZipFile(io.BytesIO(post_form(s, url, {}, 'btnAll').content))
+    buf = io.BytesIO()
+    with zipfile.ZipFile(buf, 'w') as out:
+        out.writestr('DbBackup/Userdb/Userdb.db', old_userdb(site, z.read('DbBackup/Userdb/Userdb.db')))
+    with open(site.path + '/ExamLog/ExamLog_8.db', 'wb') as f:
+        f.write(b'exam-data-8')
+    r = post_form(s, url, {}, 'btnReAll', files={'fileAll': ('DbBackup.zip', buf.getvalue(), 'application/zip')})
+    assert '还原成功' not in r.text
+    with open(site.path + '/ExamLog/ExamLog_8.db', 'rb') as f:
+        assert f.read() == b'exam-data-8'
+
+
 def old_userdb(site, userdb):
     """由备份中的 Userdb.db 做一个旧版用户库（小页面，上传体积小）。"""
     src = site.path + '/old-src.db'

@@ -2,6 +2,7 @@
 用户自己改密码，以及 XML 接口 ApiProccess。"""
 import hashlib
 import re
+import urllib.parse
 
 from conftest import hidden_fields, post_form
 
@@ -227,6 +228,16 @@ def test_api_answers_user_data(site):
     assert user_row(site, '7002')[0][1] == '郑导入'
     r = s.get(api, params=dict(API, method='GetUserInfo', UserID=str(uid)))
     assert '<UserName>郑接口</UserName>' in r.content.decode('gb2312')
+
+
+def test_api_adds_user_sent_in_gb2312(site):
+    body = urllib.parse.urlencode(dict(API, method='AddUser', UserNO='7003', UserName='郑国标', UserPwd='p7003',
+                                       Sex='男', Office='默认科室', Duty='默认职务'), encoding='gb2312')
+    r = site.session().post(site.url('ApiProccess.aspx'), data=body,
+                            headers={'Content-Type': 'application/x-www-form-urlencoded; charset=gb2312'})
+    assert '添加用户成功！' in r.content.decode('gb2312')
+    (_, name, _, _, o, d, _, _), = user_row(site, '7003')
+    assert (name, o, d) == ('郑国标', 1, 1)
 
 
 def test_excel_import_without_jet_fails_and_the_site_keeps_serving(site):
