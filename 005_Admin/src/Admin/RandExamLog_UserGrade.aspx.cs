@@ -371,7 +371,8 @@ public partial class Admin_RandExamLog_UserGrade : System.Web.UI.Page
         ExamLogdb.ExecuteSQL(sqlUser, dbNameUser);
 
         //更新返回数据库的得分值 UserScore
-        sqlUser = "SELECT SUM(UserScore) FROM RandExamReplyDetailLog";
+        sqlUser = "SELECT SUM(UserScore) FROM RandExamReplyDetailLog WHERE RandExamReplyLogID={0}";
+        sqlUser = string.Format(sqlUser, RandExamReplyLogID);
         DataTable dt = ExamLogdb.CreateDataTable(sqlUser, dbNameUser);
         double ScoreUserTotal = 0;
         if (dt.Rows[0][0].ToString().Trim() != "")
