@@ -118,6 +118,40 @@ def test_statistics_avg_by_office_and_kind(site, exam_results):
     assert alert(r) == '请设置日期'
 
 
+def test_statistics_exports_every_exam_in_its_column_and_keeps_the_filter(site, exam_results):
+    s, _ = site.login()
+    url = site.url('Admin_Statistics.aspx')
+    # 张统计有两次考试：其后李统计的考试行也要导出到 Excel
+    r = post_form(s, url, stat_values(), 'btnExcel')
+    assert '李统计'.encode('utf-16-le') in r.content and '平均成绩'.encode('utf-16-le') not in r.content
+    # TXT：每次考试的试卷名、成绩都在表头的“试卷名”“成绩”列
+    body = post_form(s, url, stat_values(), 'btnexpr').content.decode('utf-8')
+    rows = [line.split('\t') for line in body.split('\r\n') if '内科月考' in line]
+    assert [(row[2], row[8]) for row in rows] == [('内科月考', '80'), ('内科月考', '90'), ('内科月考', '70')]
+    # 统计后页面仍选着所选科室，随后的导出按它筛选
+    r = post_form(s, url, stat_values(ddlOffice='2'), 'btnSearch')
+    body = post_form(s, url, {}, 'btnexpr', page=r).content.decode('utf-8')
+    assert '李统计' in body and '张统计' not in body
+
+
+def test_statistics_leave_out_the_day_before_the_start(site, exam_results):
+    yesterday = (datetime.date.today() - datetime.timedelta(days=1)).strftime('%Y-%m-%d')
+    add_user(site, 13, 'tj003', '王昨日', office=1)
+    con = site.db()
+    con.execute("INSERT INTO ExamReplyLog(ExamReplyLogID,ExamLogID,UserID,ReplyStartTime,ReplyEndTime,UserScore) "
+                "VALUES(5,1,13,?,?,40)", (yesterday + ' 09:00:00', yesterday + ' 09:30:00'))
+    con.commit()
+    con.close()
+    s, _ = site.login()
+    r = post_form(s, site.url('Admin_Statistics.aspx'), stat_values(), 'btnSearch')
+    assert '王昨日' not in text(r)
+    r = post_form(s, site.url('Admin_Statistics.aspx'), stat_values(tbxStartTime=yesterday), 'btnSearch')
+    assert '王昨日' in text(r)
+    # 平均分：今天只有张 (80, 90)
+    r = post_form(s, site.url('Admin_Statistics_Avg.aspx'), stat_values(), 'btnSearch')
+    assert re.search(r'默认科室 管理员 %s 00:00:00 至[\d: -]+ 85(\.0)?\b' % TODAY, text(r))
+
+
 # ---------- 系统设置 ----------
 
 def test_setting_saved_read_back_and_index_asks_login(site):
