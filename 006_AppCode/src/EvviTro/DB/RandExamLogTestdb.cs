@@ -405,6 +405,7 @@ public class RandExamLogTestdb : BaseDbClass
                 D = dr["D"].ToString().Replace("'", "''");
                 E = dr["E"].ToString().Replace("'", "''");
                 F = dr["F"].ToString().Replace("'", "''");
+                G = H = I = J = K = L = M = N = O = "";
                 if (ItemNum > 6)
                 {
                     G = dr["G"].ToString().Replace("'", "''");
