@@ -297,3 +297,100 @@ def test_add_rules_and_search(site):
     # 未登录不能进入
     r = site.session().get(site.url('Admin_ExamLog.aspx?Action=add'))
     assert "window.top.location='Admin_Login.aspx'" in r.text and 'txbExamName' not in r.text
+
+
+def test_drawn_list_belongs_to_its_own_page(site):
+    s, _ = site.login()
+    seed_bank(site)
+    add_exam(site, s, '各自抽题试卷')
+    examlogid = exam_id(site, '各自抽题试卷')
+    url = site.url('Admin_ExamLog_TestAdd.aspx?ExamLogID=%d' % examlogid)
+    page = s.get(url)
+    assert callback(s, url, page, 'button#1@1@1000@%d@5@' % ATEST) == 'button_OK'
+    # 另一位管理员此时打开抽题页，不影响这一页抽出的试题
+    other, _ = site.login()
+    assert other.get(url).status_code == 200
+    shown = post_form(s, url, {}, 'btnCreatTest', page=page)
+    assert '从题库中抽取了5道试题' in shown.text
+    post_form(s, url, {}, 'btnAddAll', page=shown)
+    assert exam_row(site, examlogid, 'TestNum')[0] == 5
+
+
+def test_replace_without_a_selected_question_keeps_the_original(site):
+    s, _ = site.login()
+    examlogid = make_exam(site, s, '替换未选试卷')
+    con = paper(site, examlogid)
+    aid = con.execute("SELECT AllTestid FROM AllTest WHERE TableName='ATEST' ORDER BY AllTestid").fetchone()[0]
+    con.close()
+    url = site.url('Admin_ExamLog_TestAdd.aspx?ExamLogID=%d&TKID=1&StyleID=%d&AllTestid=%d' % (examlogid, ATEST, aid))
+    page = s.get(url)
+    assert callback(s, url, page, 'button#1@1@1000@%d@1@' % ATEST) == 'button_OK'
+    shown = post_form(s, url, {}, 'btnCreatTest', page=page)
+    assert 'cbbAllTestid_' in shown.text
+    post_form(s, url, {}, 'btnAddSelect', page=shown)  # 没有勾选任何试题
+    con = paper(site, examlogid)
+    assert con.execute("SELECT COUNT(*) FROM AllTest WHERE AllTestid=?", (aid,)).fetchone()[0] == 1
+    con.close()
+    assert exam_row(site, examlogid, 'TestNum,Score') == (10, 10)
+
+
+def seed_a3(site):
+    """在题库文件中放入两道含“甲亢”的病例组型题：A3/A4型题（StyleID 3）与另设的同类型题型“A4型题”（StyleID 8）各一道；
+    第一小题 7 个选项，第二小题 5 个。只放一次，返回 {StyleID: 题库中的 AllTestid}。"""
+    con = site.db('TKdb/YXJC.dll')
+    if con.execute("SELECT COUNT(*) FROM Style WHERE StyleID=8").fetchone()[0] == 0:
+        con.execute("INSERT INTO Style (StyleID, Style, Explain, Score, Type, Sortid, Enabled) VALUES (8, 'A4型题', '', 1, 'A3TEST', 8, 'TRUE')")
+        for style in (3, 8):
+            tid = con.execute("SELECT IFNULL(MAX(A3Testid),0)+1 FROM A3Test").fetchone()[0]
+            con.execute("INSERT INTO A3Test (A3Testid, FrontTitle) VALUES (?,?)", (tid, '甲亢病例%d' % style))
+            con.execute("INSERT INTO A3TestItem (A3TestID, MainTitle, ItemOrder, A, B, C, D, E, F, G, Answer, ItemNum) "
+                        "VALUES (?,'第一问',1,'甲','乙','丙','丁','戊','己','庚','G',7)", (tid,))
+            con.execute("INSERT INTO A3TestItem (A3TestID, MainTitle, ItemOrder, A, B, C, D, E, F, G, Answer, ItemNum) "
+                        "VALUES (?,'第二问',2,'甲','乙','丙','丁','戊','','','A',5)", (tid,))
+            con.execute("INSERT INTO AllTest (TableName, TableID, StyleID, Cptid, Sbjid, SrcID) VALUES ('A3TEST',?,?,1000,1,1)", (tid, style))
+        con.commit()
+    ids = dict(con.execute("SELECT StyleID, AllTestid FROM AllTest WHERE TableName='A3TEST'").fetchall())
+    con.close()
+    return ids
+
+
+def test_keyword_draw_of_case_groups_keeps_to_the_chosen_style(site):
+    s, _ = site.login()
+    ids = seed_a3(site)
+    add_exam(site, s, '病例组关键字试卷')
+    examlogid = exam_id(site, '病例组关键字试卷')
+    url = site.url('Admin_ExamLog_TestAdd.aspx?ExamLogID=%d' % examlogid)
+    page = s.get(url)
+    assert callback(s, url, page, 'button#1@1@1000@3@5@甲亢') == 'button_OK'
+    shown = post_form(s, url, {}, 'btnCreatTest', page=page)
+    assert sorted(int(i) for i in re.findall(r'name="gvTest\$\w+\$cbbAllTestid_(\d+)"', shown.text)) == [ids[3]]
+
+
+def test_case_group_items_keep_their_own_options_in_the_paper(site):
+    s, _ = site.login()
+    ids = seed_a3(site)
+    add_exam(site, s, '病例组选项试卷')
+    examlogid = exam_id(site, '病例组选项试卷')
+    url = site.url('Admin_ExamLog_TestAdd.aspx?ExamLogID=%d' % examlogid)
+    page = s.get(url)
+    assert callback(s, url, page, 'button#1@1@1000@3@1@') == 'button_OK'
+    shown = post_form(s, url, {}, 'btnCreatTest', page=page)
+    assert 'cbbAllTestid_%d' % ids[3] in shown.text
+    post_form(s, url, {}, 'btnAddAll', page=shown)
+    con = paper(site, examlogid)
+    rows = con.execute("SELECT MainTitle, G, ItemNum FROM A3TestItem ORDER BY ItemOrder").fetchall()
+    con.close()
+    assert rows == [('第一问', '庚', 7), ('第二问', '', 5)]
+
+
+def test_print_question_with_upper_case_image_name(site):
+    s, _ = site.login()
+    examlogid = make_exam(site, s, '大写图名试卷', styles=(ATEST,))
+    con = paper(site, examlogid)
+    aid, tid = con.execute("SELECT AllTestid, TableID FROM AllTest WHERE TableName='ATEST' ORDER BY AllTestid").fetchone()
+    con.execute("UPDATE ATest SET MainTitle='看图作答[P1.GIF]' WHERE ATestid=?", (tid,))
+    con.execute("UPDATE AllTest SET Imgid=1 WHERE AllTestid=?", (aid,))
+    con.commit()
+    con.close()
+    r = s.get(site.url('Admin_ExamLog_ShowAllTest.aspx?ExamLogID=%d' % examlogid), timeout=30)
+    assert r.status_code == 200 and "ImgDir_YXJC/P1.GIF'" in r.text and '[P1.GIF]' not in r.text

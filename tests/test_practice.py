@@ -237,3 +237,11 @@ def test_practice_and_mock_refused_during_official_exam(bank):
         con.execute("DELETE FROM ExamLog WHERE ExamLogID=900")
         con.commit()
         con.close()
+
+
+def test_a_type_questions_use_script_safe_ids(bank):
+    s = bank.session()
+    r = s.get(bank.url('Train_Test.aspx?Srcid=1&Sbjid=1&Cptid=1000&TKID=1'))
+    args = re.findall(r"SetTestIcon\((color_[^,]*),", r.text)
+    assert any('_ATEST_' in a for a in args)
+    assert all(re.fullmatch(r'\w+', a) for a in args), args  # “稍后再做”的脚本参数是合法的标识符（A1/A2 中的 / 已替换）

@@ -3,6 +3,7 @@
 create_rand_exam(site, s) 经这些页面建立一份带两条抽题规则与一道必选题的随机试卷，供考试流程的测试导入使用。"""
 import os
 import re
+import shutil
 
 from conftest import hidden_fields, post_form
 
@@ -345,3 +346,66 @@ def test_exam_set_up_here_is_drawn_for_an_enrolled_examinee(site):
     assert len([t for t in titles if t.startswith('单选题干')]) == 2 + 1
     assert len([t for t in titles if t.startswith('判断题干')]) == 3
     assert '（共6分，每题2分）' in paper
+
+
+def test_modify_rule_near_the_500_cap_and_of_a_later_bank(site):
+    s, _ = site.login()
+    add_bank_questions(site)
+    _, exam_id = add_rand_exam(site, s, '修改规则试卷')
+    add_rules(site, s, exam_id, [(1, 1, 1000, PDTEST_STYLE, 300)])
+    con = site.db()
+    range_id = con.execute('SELECT RandExamRangeID FROM RandExamRange WHERE RandExamLogID=?', (exam_id,)).fetchone()[0]
+    con.close()
+    url = site.url('Admin_RandExamLog_TestAdd.aspx?Action=modi&RandExamRangeID=%d&TKID=1&ExamLogID=%d' % (range_id, exam_id))
+    # 改小题量：旧的 300 题不再计入总量，不应被拒为超过 500 题
+    r = post_form(s, url, {'tbxTestNum1': '299'}, 'btnOK')
+    assert 'Admin_RandExamLog_Test.aspx' in r.url, r.text[:2000]
+    assert ranges(site, exam_id) == [(1, 1000, PDTEST_STYLE, 299, 1.0)]
+    # 另登记一个排在前面的题库（其科目编号不同）：修改页仍按规则的题库列出科目、章节与题型
+    shutil.copy(os.path.join(site.path, 'TKdb', 'YXJC.dll'), os.path.join(site.path, 'TKdb', 'YXJC2.dll'))
+    bank = site.db('TKdb/YXJC2.dll')
+    bank.execute('UPDATE Subject SET Sbjid=2')
+    bank.execute('UPDATE Chapter SET Cptid=2000, Sbjid=2')
+    bank.commit()
+    bank.close()
+    con = site.db()
+    con.execute("INSERT INTO TK (TKID, TKName, TKClassID, Sortid, AppEName, Version, DbKind) VALUES (2, '第二题库', 1, 0, 'YXJC2', '', 1)")
+    con.commit()
+    con.close()
+    try:
+        con = site.db()
+        range_id = con.execute('SELECT RandExamRangeID FROM RandExamRange WHERE RandExamLogID=?', (exam_id,)).fetchone()[0]
+        con.close()
+        url = site.url('Admin_RandExamLog_TestAdd.aspx?Action=modi&RandExamRangeID=%d&TKID=1&ExamLogID=%d' % (range_id, exam_id))
+        page = s.get(url)
+        assert page.status_code == 200 and 'value="299"' in page.text, page.text[:2000]
+        fields = hidden_fields(page.text)
+        assert (fields['ddlTK1'], fields['ddlSubject1'], fields['ddlChapter1'], fields['ddlStyle1']) == ('1', '1', '1000', str(PDTEST_STYLE))
+        r = post_form(s, url, {'tbxTestNum1': '2'}, 'btnOK', page=page)
+        assert 'Admin_RandExamLog_Test.aspx' in r.url
+        assert ranges(site, exam_id) == [(1, 1000, PDTEST_STYLE, 2, 1.0)]
+    finally:
+        con = site.db()
+        con.execute('DELETE FROM TK WHERE TKID=2')
+        con.commit()
+        con.close()
+
+
+def test_mandatory_case_group_items_keep_their_own_options(site):
+    s, _ = site.login()
+    con = site.db('TKdb/YXJC.dll')
+    con.execute("INSERT INTO A3Test (A3Testid, FrontTitle) VALUES (1, '甲亢病例')")
+    con.execute("INSERT INTO A3TestItem (A3TestID, MainTitle, ItemOrder, A, B, C, D, E, F, G, Answer, ItemNum) "
+                "VALUES (1,'第一问',1,'甲','乙','丙','丁','戊','己','庚','G',7)")
+    con.execute("INSERT INTO A3TestItem (A3TestID, MainTitle, ItemOrder, A, B, C, D, E, F, G, Answer, ItemNum) "
+                "VALUES (1,'第二问',2,'甲','乙','丙','丁','戊','','','A',5)")
+    con.execute("INSERT INTO AllTest (TableName, TableID, StyleID, Cptid, Sbjid, SrcID) VALUES ('A3TEST',1,3,1000,1,1)")
+    con.commit()
+    con.close()
+    _, exam_id = add_rand_exam(site, s, '病例组必选题试卷')
+    _, drawn = add_mandatory(site, s, exam_id, styleid=3)
+    assert drawn
+    con = site.db(paper_file(site, exam_id))
+    rows = con.execute("SELECT MainTitle, G, ItemNum FROM A3TestItem ORDER BY ItemOrder").fetchall()
+    con.close()
+    assert rows == [('第一问', '庚', 7), ('第二问', '', 5)]
