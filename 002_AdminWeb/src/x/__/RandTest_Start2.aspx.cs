@@ -230,6 +230,7 @@ public class RandTest_Start2 : System.Web.UI.Page
             {
                 string setScript = "<script language=javascript>alert('您正在进行正式考试，不能进行模拟考试。');location.href='index.aspx';</script>";
                 Response.Write(setScript);
+                return;
             }
 
             //初始化考试总时间
