@@ -229,9 +229,14 @@ def test_practice_and_mock_refused_during_official_exam(bank):
         s = bank.session()
         r = s.get(bank.url('Train_Test.aspx?Srcid=1&Sbjid=1&Cptid=1000&TKID=1'))
         assert '不能进行章节练习' in r.text and "location.href='index.aspx'" in r.text
+        assert 'Reply_' not in r.text                    # 不再出题
         s.get(bank.url('RandTest.aspx?TKID=1'))
         r = s.post(bank.url('RandTest_Start.aspx'), data=[('Sbjid', '1'), ('Style1', '3')])
         assert '不能进行模拟考试' in r.text and "location.href='index.aspx'" in r.text
+        assert 'Reply_' not in r.text
+        s.get(bank.url('RandTest.aspx?TKID=1&TestType=3'))
+        r = s.post(bank.url('RandTest_Start2.aspx'), data=[('Sbjid', '1'), ('Style1', '10')])
+        assert '不能进行模拟考试' in r.text and 'var allTime' not in r.text
         assert s.get(bank.url('index.aspx')).status_code == 200
     finally:
         con.execute("DELETE FROM ExamLog WHERE ExamLogID=900")

@@ -146,6 +146,7 @@ def test_examinee_sits_the_drawn_paper_and_hands_in(site, exam):
     wrong = pd_titles[0]
     form = {k: v for k, v in re.findall(r"<input name='((?:Score|Answer)_[^']*)' type='hidden' id='[^']*' value='([^']*)'", paper.text)}
     form['AllTestIDs'] = re.search(r"name='AllTestIDs' id='AllTestIDs' value='([^']*)'", paper.text).group(1)
+    assert len(set(form['AllTestIDs'].split(','))) == A_NUM + 1 + PD_NUM     # 各组的题都在交卷的题目编号中
     for title, name in qs.items():
         form[name] = ('B' if keys[title] == 'A' else 'A') if title == wrong else keys[title]
     deal = site.url('RandExam_Test_Deal.aspx?RandExamLogID=%d&UserID=%d' % (exam['id'], exam['users']['ks01']))
@@ -173,6 +174,11 @@ def test_second_hand_in_is_refused(site, exam):
     s = examinee(site)
     assert '你已经交卷，不能再进行考试' in s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % exam['id'])).text
     r = s.post(exam['deal'], data=dict(exam['form'], **{k: 'B' for k in exam['form'] if k.startswith('Reply_')}))
+    assert '你已经交卷，不能再进行考试' in r.text
+    assert reply_row(site, exam, 'ks01') == before
+    # 调试用的交卷页 TestExam 同样拒收，成绩不变
+    r = s.post(site.url('TestExam.aspx?RandExamLogID=%d&UserID=%d' % (exam['id'], exam['users']['ks01'])),
+               data=dict(exam['form'], **{k: 'B' for k in exam['form'] if k.startswith('Reply_')}))
     assert '你已经交卷，不能再进行考试' in r.text
     assert reply_row(site, exam, 'ks01') == before
 
