@@ -9,7 +9,7 @@ using System.Web.UI.HtmlControls;
 
 public partial class Admin_TK_Test_Manage : System.Web.UI.Page
 {
-    private static String Operation = null;
+    private String Operation { get { return ViewState["OperationMode"] as String; } set { ViewState["OperationMode"] = value; } }
     protected void Page_Load(object sender, EventArgs e)
     {
         Admin_CheckLogin.CheckLogin(this);//检测是否已经登陆，没有登陆的话，直接返回到登陆界面
