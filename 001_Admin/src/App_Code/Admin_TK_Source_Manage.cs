@@ -38,7 +38,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
             {
                 if ((Request.QueryString["Name"]) != null)
                 {
-                    lbName.Text = Request.QueryString["Name"].ToString();
+                    lbName.Text = HttpUtility.HtmlEncode(Request.QueryString["Name"].ToString());
                 }
                 int TKID = int.Parse(Request.QueryString["TKID"].ToString().Trim());
                 GridView1DataBind(TKID);

@@ -18,7 +18,7 @@ public partial class Admin_TK_Style_Manage : System.Web.UI.Page
         {
             if (Request.QueryString["Name"] != null)
             {
-                this.lbName.Text = Request.QueryString["Name"].ToString();
+                this.lbName.Text = HttpUtility.HtmlEncode(Request.QueryString["Name"].ToString());
             }
             int intTKID = int.Parse(Request.QueryString["TKID"].ToString().Trim());
             GridView1DataBind(intTKID);
