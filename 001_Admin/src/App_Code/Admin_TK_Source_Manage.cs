@@ -192,7 +192,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
 
         ViewState["Srcid"] = GridView1.Rows[e.NewEditIndex].Cells[1].Text.Trim();
 
-        tbxSource.Text = GridView1.Rows[e.NewEditIndex].Cells[2].Text.Trim();
+        tbxSource.Text = HttpUtility.HtmlDecode(GridView1.Rows[e.NewEditIndex].Cells[2].Text).Trim();
         tbxSort.Text = GridView1.Rows[e.NewEditIndex].Cells[3].Text.Trim();
 
         //弹出添加设置对话框

@@ -168,7 +168,7 @@ public partial class Admin_TK_Subject_Manage : System.Web.UI.Page
         lblCaption.Text = "修改科目";
         this.ViewState["Sbjid"] = GridView1.Rows[e.NewEditIndex].Cells[1].Text.Trim();
 
-        tbxSubject.Text = GridView1.Rows[e.NewEditIndex].Cells[2].Text.Trim();
+        tbxSubject.Text = HttpUtility.HtmlDecode(GridView1.Rows[e.NewEditIndex].Cells[2].Text).Trim();
         tbxSort.Text = GridView1.Rows[e.NewEditIndex].Cells[3].Text.Trim();
 
         tableAdd.Style.Add("display", "");

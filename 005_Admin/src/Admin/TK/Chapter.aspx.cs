@@ -189,7 +189,7 @@ public partial class Admin_TK_Chapter_Manage : System.Web.UI.Page
         lblCaption.Text = "修改章节";
         ViewState["Cptid"] = GridView1.Rows[e.NewEditIndex].Cells[1].Text.Trim();
         ddlSource.SelectedValue = GridView1.Rows[e.NewEditIndex].Cells[2].Text.Trim();
-        tbxChapter.Text = GridView1.Rows[e.NewEditIndex].Cells[3].Text.Trim();
+        tbxChapter.Text = HttpUtility.HtmlDecode(GridView1.Rows[e.NewEditIndex].Cells[3].Text).Trim();
         tbxSort.Text = GridView1.Rows[e.NewEditIndex].Cells[6].Text.Trim();
         tableAdd.Style.Add("display", "");
     }
