@@ -619,7 +619,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
                 }
                 else
                 {
-                    sQuery = " WHERE A.StyleID={0} AND (B.MainTitle LIKE '%{1}%' OR B.A LIKE '%{2}%' OR B.B LIKE '%{3}%' OR B.C LIKE '%{4}%' OR B.D LIKE '%{5}%' OR B.E LIKE '%{6}%' OR B.F AND B.MainTitle LIKE '%{7}%') AND B.Answer<>'?'";
+                    sQuery = " WHERE A.StyleID={0} AND (B.MainTitle LIKE '%{1}%' OR B.A LIKE '%{2}%' OR B.B LIKE '%{3}%' OR B.C LIKE '%{4}%' OR B.D LIKE '%{5}%' OR B.E LIKE '%{6}%' OR B.F LIKE '%{7}%') AND B.Answer<>'?'";
                     sQuery = string.Format(sQuery,  Styleid, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2);
                 }
             }
@@ -698,7 +698,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
                 }
                 else
                 {
-                    sQuery = " WHERE A.StyleID={0} AND (B.MainTitle LIKE '%{1}%' OR B.A LIKE '%{2}%' OR B.B LIKE '%{3}%' OR B.C LIKE '%{4}%' OR B.D LIKE '%{5}%' OR B.E LIKE '%{6}%' OR B.F AND B.MainTitle LIKE '%{7}%') AND A.Sbjid={8} AND B.Answer<>'?'";
+                    sQuery = " WHERE A.StyleID={0} AND (B.MainTitle LIKE '%{1}%' OR B.A LIKE '%{2}%' OR B.B LIKE '%{3}%' OR B.C LIKE '%{4}%' OR B.D LIKE '%{5}%' OR B.E LIKE '%{6}%' OR B.F LIKE '%{7}%') AND A.Sbjid={8} AND B.Answer<>'?'";
                     sQuery = string.Format(sQuery, Styleid, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, Sbjid);
                 }
             }
@@ -777,7 +777,7 @@ public partial class Admin_ExamLog_TestAdd : System.Web.UI.Page, ICallbackEventH
                 }
                 else
                 {
-                    sQuery = " WHERE A.StyleID={0} AND (B.MainTitle LIKE '%{1}%' OR B.A LIKE '%{2}%' OR B.B LIKE '%{3}%' OR B.C LIKE '%{4}%' OR B.D LIKE '%{5}%' OR B.E LIKE '%{6}%' OR B.F AND B.MainTitle LIKE '%{7}%') AND A.Cptid={8} AND B.Answer<>'?'";
+                    sQuery = " WHERE A.StyleID={0} AND (B.MainTitle LIKE '%{1}%' OR B.A LIKE '%{2}%' OR B.B LIKE '%{3}%' OR B.C LIKE '%{4}%' OR B.D LIKE '%{5}%' OR B.E LIKE '%{6}%' OR B.F LIKE '%{7}%') AND A.Cptid={8} AND B.Answer<>'?'";
                     sQuery = string.Format(sQuery, Styleid, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, KeyWord2, Cptid);
                 }
             }
