@@ -106,6 +106,8 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
                 }
                 else
                 {
+                    GridView1.DataSource = null;
+                    GridView1.DataBind();
                     prg.ShowMSG(this.Page, "没有搜索到试题，请重新设置！");
                 }
             }
@@ -308,6 +310,8 @@ public partial class Admin_TK_Test_Manage : System.Web.UI.Page
             }
             else
             {
+                GridView1.DataSource = null;
+                GridView1.DataBind();
                 prg.ShowMSG(this.Page, "没有搜索到试题，请重新设置！");
             }
             #endregion
