@@ -215,3 +215,52 @@ def test_check_test_main_and_image_export(site, admin):
     assert admin.get(site.url('ImgDir_YXJC/pic1.gif')).content == GIF
     p = click(admin, url, p, 'btnPrg')
     assert '医学基础题库：导出图片 1 张' in p.text
+
+
+@pytest.mark.parametrize('page, values, row', [
+    ('Source', {'tbxSource': '人卫教材', 'tbxSort': '2'}, '默认来源'),
+    ('Subject', {'tbxSubject': '内科学', 'tbxSort': '3'}, '默认科目'),
+    ('Style', {'tbxStyle': '论述题', 'ddlType': 'JDTEST', 'tbxExplain': '', 'tbxScore': '10', 'tbxSort': '8'}, '简答题'),
+])
+def test_two_admins_add_and_edit_at_once(site, admin, page, values, row):
+    # 一位管理员点“添加”，另一位同时点某行的“修改”；前者点“确定”仍是添加
+    url = site.url('Admin_TK_%s_Manage.aspx?TKID=1&Name=YXJC' % page)
+    other, _ = site.login()
+    p = click(admin, url, admin.get(url), 'btnAdd')
+    q = other.get(url)
+    click(other, url, q, row_button(q, row, '修改'))
+    p = click(admin, url, p, 'btnOK', values)
+    assert p.status_code == 200
+    name = list(values.values())[0]
+    assert site.db('TKdb/YXJC.dll').execute(
+        "SELECT COUNT(*) FROM %s WHERE %s=?" % (page, page), (name,)).fetchone()[0] == 1
+
+
+def test_style_edited_keeps_empty_explanation(site, admin):
+    url = site.url('Admin_TK_Style_Manage.aspx?TKID=1&Name=YXJC')
+    p = admin.get(url)
+    p = click(admin, url, p, row_button(p, '填空题', '修改'))
+    click(admin, url, p, 'btnOK', {'tbxScore': '2'})
+    assert site.db('TKdb/YXJC.dll').execute("SELECT Explain, Score FROM Style WHERE StyleID=6").fetchone() == ('', 2)
+
+
+def test_a3_subquestion_edited_keeps_its_text(site, admin):
+    url = site.url(TEST_URL)
+    p = admin.get(url)
+    p = click(admin, url, p, 'btnAdd_A3TEST')
+    p = click(admin, url, p, 'btnOK_A3TEST', {'tbxMainTitle_A3TEST': '发热病例'})
+    p = click(admin, url, p, 'LinkBtnAddA3TestItem')
+    p = click(admin, url, p, 'btnOK_A3TestItem', {'tbxA3Title_A3TEST': '体温39°C & 寒战', 'tbxA_A3TEST': '<38°C', 'tbxB_A3TEST': '乙',
+                                                   'tbxC_A3TEST': '丙', 'tbxD_A3TEST': '>40°C', 'ddlAnswer_A3TEST': 'A'})
+    p = click(admin, url, p, row_button(p, '寒战', '修改'))
+    click(admin, url, p, 'btnOK_A3TestItem', {'ddlAnswer_A3TEST': 'D'})
+    assert site.db('TKdb/YXJC.dll').execute("SELECT MainTitle, A, D, Answer FROM A3TestItem WHERE A3TestID="
+                                            "(SELECT A3TestID FROM A3Test WHERE FrontTitle='发热病例')").fetchone() == \
+        ('体温39°C & 寒战', '<38°C', '>40°C', 'D')
+
+
+def test_choice_question_found_by_option_f(site, admin):
+    add_simple(site, admin, 'ATEST', {'tbxTitle_ATEST': '六项单选', 'tbxA_ATEST': '一', 'tbxB_ATEST': '二', 'tbxC_ATEST': '三',
+                                      'tbxD_ATEST': '四', 'tbxE_ATEST': '五', 'tbxF_ATEST': '末项独有', 'ddlAnswer_ATEST': 'F'})
+    r = search(site, admin, 'ATEST', '末项独有')
+    assert '没有搜索到试题' not in r.text and '六项单选' in r.text
