@@ -146,6 +146,7 @@ def test_examinee_sits_the_drawn_paper_and_hands_in(site, exam):
     wrong = pd_titles[0]
     form = {k: v for k, v in re.findall(r"<input name='((?:Score|Answer)_[^']*)' type='hidden' id='[^']*' value='([^']*)'", paper.text)}
     form['AllTestIDs'] = re.search(r"name='AllTestIDs' id='AllTestIDs' value='([^']*)'", paper.text).group(1)
+    assert len(set(form['AllTestIDs'].split(','))) == A_NUM + 1 + PD_NUM     # 各组的题都在交卷的题目编号中
     for title, name in qs.items():
         form[name] = ('B' if keys[title] == 'A' else 'A') if title == wrong else keys[title]
     deal = site.url('RandExam_Test_Deal.aspx?RandExamLogID=%d&UserID=%d' % (exam['id'], exam['users']['ks01']))
@@ -173,6 +174,11 @@ def test_second_hand_in_is_refused(site, exam):
     s = examinee(site)
     assert '你已经交卷，不能再进行考试' in s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % exam['id'])).text
     r = s.post(exam['deal'], data=dict(exam['form'], **{k: 'B' for k in exam['form'] if k.startswith('Reply_')}))
+    assert '你已经交卷，不能再进行考试' in r.text
+    assert reply_row(site, exam, 'ks01') == before
+    # 调试用的交卷页 TestExam 同样拒收，成绩不变
+    r = s.post(site.url('TestExam.aspx?RandExamLogID=%d&UserID=%d' % (exam['id'], exam['users']['ks01'])),
+               data=dict(exam['form'], **{k: 'B' for k in exam['form'] if k.startswith('Reply_')}))
     assert '你已经交卷，不能再进行考试' in r.text
     assert reply_row(site, exam, 'ks01') == before
 
@@ -250,7 +256,10 @@ def test_export_all_papers_zipped(site, exam):
 
 def test_retest_and_delete_a_candidate(site, exam):
     admin, eid, rid = exam['admin'], exam['id'], exam['rid']
-    base = 'Admin_RandExamLog_User.aspx?RandExamLogID=%d&RandExamReplyLogID=%d&Action=' % (eid, rid)
+    # 用考生名单页给出的链接（带会话的操作令牌）
+    lst = admin.get(site.url('Admin_RandExamLog_User.aspx?RandExamLogID=%d' % eid)).text
+    token = re.search(r"Action=retest&RandExamReplyLogID=%d&page=\d+&RandExamLogID=%d&Token=(\w+)'" % (rid, eid), lst).group(1)
+    base = 'Admin_RandExamLog_User.aspx?RandExamLogID=%d&RandExamReplyLogID=%d&Token=%s&Action=' % (eid, rid, token)
     admin.get(site.url(base + 'retest'))
     assert reply_row(site, exam, 'ks01')[1:] == (0, 0, 0, 'FALSE')
     assert not os.path.exists(os.path.join(site.path, 'ExamLog', 'RandExamLog_%d_%d.db' % (eid, rid)))
@@ -260,3 +269,25 @@ def test_retest_and_delete_a_candidate(site, exam):
     assert 'var Seconds=' in s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % eid)).text
     admin.get(site.url(base + 'del'))
     assert reply_row(site, exam, 'ks01') is None
+
+
+def test_office_admin_adds_all_users_of_own_office(site, exam):
+    """权限为 4 的科室管理员（内科）“添加所有考生”：加入本科室的 ks01、ks02，不加入别的科室的用户。"""
+    con = site.db()
+    head = add_user(con, 'kz04', office_id=2)
+    con.execute("UPDATE TestUser SET UserPower=4 WHERE UserID=?", (head,))
+    eid = con.execute("INSERT INTO RandExamLog (ExamName,ExamStartTime,ExamEndTime,ExamMinutes,IsExamEnd,AddUserID,AddTime,IsOpenScore) "
+                      "VALUES ('科室随机测验',?,?,60,'FALSE',?,?,'TRUE')", (now(-60), now(120), head, now())).lastrowid
+    con.commit()
+    con.close()
+    write_mandatory_file(site, eid)
+    s, _ = site.login('kz04', '123')
+    r = post_form(s, site.url('Admin_RandExamLog_UserAdd.aspx?RandExamLogID=%d' % eid), {}, 'btnAddAllUser')
+    assert '成功添加所有考生' in r.text
+    con = site.db()
+    offices = [o for (o,) in con.execute("SELECT U.OfficeID FROM RandExamReplyLog R JOIN TestUser U ON R.UserID=U.UserID "
+                                         "WHERE R.RandExamLogID=? AND R.UserID IN (?,?)", (eid, exam['users']['ks01'], exam['users']['ks02']))]
+    others = con.execute("SELECT COUNT(*) FROM RandExamReplyLog R JOIN TestUser U ON R.UserID=U.UserID "
+                         "WHERE R.RandExamLogID=? AND U.OfficeID<>2", (eid,)).fetchone()[0]
+    con.close()
+    assert offices == [2, 2] and others == 0

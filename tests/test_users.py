@@ -2,6 +2,7 @@
 用户自己改密码，以及 XML 接口 ApiProccess。"""
 import hashlib
 import re
+import urllib.parse
 
 from conftest import hidden_fields, post_form
 
@@ -229,6 +230,16 @@ def test_api_answers_user_data(site):
     assert '<UserName>郑接口</UserName>' in r.content.decode('gb2312')
 
 
+def test_api_adds_user_sent_in_gb2312(site):
+    body = urllib.parse.urlencode(dict(API, method='AddUser', UserNO='7003', UserName='郑国标', UserPwd='p7003',
+                                       Sex='男', Office='默认科室', Duty='默认职务'), encoding='gb2312')
+    r = site.session().post(site.url('ApiProccess.aspx'), data=body,
+                            headers={'Content-Type': 'application/x-www-form-urlencoded; charset=gb2312'})
+    assert '添加用户成功！' in r.content.decode('gb2312')
+    (_, name, _, _, o, d, _, _), = user_row(site, '7003')
+    assert (name, o, d) == ('郑国标', 1, 1)
+
+
 def test_excel_import_without_jet_fails_and_the_site_keeps_serving(site):
     # Linux 上没有 Jet：导入按原样报错，但 OleDbConnection 的终结器异常不能结束站点进程
     import time
@@ -237,3 +248,22 @@ def test_excel_import_without_jet_fails_and_the_site_keeps_serving(site):
     assert r.status_code == 500 and 'OleDb' in r.text
     time.sleep(3)
     assert s.get(site.url('Admin_UserKind_Manage.aspx')).status_code == 200
+
+
+def test_user_edit_saves_while_another_add_page_is_open(site):
+    s, _ = site.login()
+    add_user(s, site, {'txbUserNO': '5401', 'txbUserName': '孙原名'})
+    uid = user_row(site, '5401')[0][0]
+    url = site.url('Admin_User.aspx?Action=modi&UserID=%d' % uid)
+    edit = s.get(url)
+    s.get(site.url('Admin_User.aspx'))  # 另一窗口打开添加用户
+    r = post_form(s, url, {'txbUserName': '孙新名', 'tbxUserPSW': ''}, 'btnOK', page=edit)
+    assert '操作成功完成！' in alerts(r)
+    assert user_row(site, '5401')[0][1] == '孙新名'
+
+
+def test_user_add_with_an_impossible_birthday_is_refused(site):
+    s, _ = site.login()
+    r = add_user(s, site, {'txbUserNO': '5402', 'txbUserName': '孙生日', 'tbxYear': '1990', 'ddlMonth': '2', 'ddlDay': '30'})
+    assert r.status_code == 200 and '出生日期无效' in alerts(r)
+    assert not user_row(site, '5402')

@@ -26,7 +26,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
     protected HtmlTable tableAdd;
     protected HtmlForm form1;
 
-    private static string Operation; //操作类型
+    private string Operation { get { return (string)ViewState["Operation"]; } set { ViewState["Operation"] = value; } } //操作类型
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -38,7 +38,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
             {
                 if ((Request.QueryString["Name"]) != null)
                 {
-                    lbName.Text = Request.QueryString["Name"].ToString();
+                    lbName.Text = HttpUtility.HtmlEncode(Request.QueryString["Name"].ToString());
                 }
                 int TKID = int.Parse(Request.QueryString["TKID"].ToString().Trim());
                 GridView1DataBind(TKID);
@@ -192,7 +192,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
 
         ViewState["Srcid"] = GridView1.Rows[e.NewEditIndex].Cells[1].Text.Trim();
 
-        tbxSource.Text = GridView1.Rows[e.NewEditIndex].Cells[2].Text.Trim();
+        tbxSource.Text = HttpUtility.HtmlDecode(GridView1.Rows[e.NewEditIndex].Cells[2].Text).Trim();
         tbxSort.Text = GridView1.Rows[e.NewEditIndex].Cells[3].Text.Trim();
 
         //弹出添加设置对话框
@@ -268,6 +268,7 @@ public class Admin_TK_Source_Manage : System.Web.UI.Page
                     sqlUSE = string.Format("DELETE FROM [A3Test] WHERE A3TestID={0}", UserTableID);
                 }
                 EvviTro.db.ExecuteSQL(sql, TKID);
+                if (sqlUSE != "") EvviTro.UserTestdb.ExecuteSQL(sqlUSE);
 
                 //2、删除解析表（如果有）
                 if (EplID > -1)

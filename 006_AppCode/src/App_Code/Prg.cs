@@ -331,6 +331,20 @@ namespace EvviTro
             return false;
         }
 
+        //是否为本站的地址（不跳转到外部网站）
+        public static bool IsLocalUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url)) return false;
+            foreach (char c in url)
+            {
+                if (char.IsControl(c) || c == '\\') return false;
+            }
+            if (url.TrimStart().StartsWith("//")) return false;
+            int colon = url.IndexOf(':');
+            int end = url.IndexOfAny(new char[] { '/', '?', '#' });
+            return colon < 0 || (end >= 0 && colon > end);
+        }
+
 
         public static void User_CheckLogin(Page MyPage)
         {
@@ -666,6 +680,7 @@ namespace EvviTro
 
             RandExamLogTestdb edb = new RandExamLogTestdb(TKID, RandExamLogID);
             DataTable dt = edb.CreateDataTable(SQLCommand);
+            edb.CloseConnection();
 
             TestNum = 0;
             AllScore = 0;
@@ -920,7 +935,7 @@ namespace EvviTro
             Response.ClearHeaders();
             Response.Buffer = false;
             Response.ContentType = "application/octet-stream";
-            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.FullName, Encoding.UTF8));
+            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.Name, Encoding.UTF8));
             Response.AppendHeader("Content-Length", fi.Length.ToString());
             Response.WriteFile(fi.FullName);
             Response.Flush();
@@ -939,7 +954,7 @@ namespace EvviTro
             Response.ClearHeaders();
             Response.Buffer = false;
             Response.ContentType = "application/octet-stream";
-            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.FullName, Encoding.UTF8));
+            Response.AppendHeader("Content-Disposition", "attachment;filename=" + HttpUtility.UrlEncode(fi.Name, Encoding.UTF8));
             Response.AppendHeader("Content-Length", fi.Length.ToString());
             Response.AddHeader("Content-Transfer-Encoding", "binary");
             Response.WriteFile(fi.FullName);
