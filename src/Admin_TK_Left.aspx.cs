@@ -58,7 +58,7 @@ public partial class Admin_TK_Left : System.Web.UI.Page
                 }
                 else
                 {
-                    sb.AppendFormat("<li><a href='{0}?TKID={1}&Name={2}' target='right'>{3}</a></li>", HttpUtility.HtmlEncode(sGoUrl).Replace("'", "&#39;"), TKID, sName, HttpUtility.HtmlEncode(TKName));
+                    sb.AppendFormat("<li><a href='{0}?TKID={1}&Name={2}' target='right'>{3}</a></li>", HttpUtility.HtmlEncode(sGoUrl), TKID, sName, HttpUtility.HtmlEncode(TKName));
                 }
             }
             sb.Append("</ul>");

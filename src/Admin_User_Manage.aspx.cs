@@ -467,7 +467,7 @@
                 }
                 else
                 {
-                    tc8.InnerHtml = string.Format("<a href='Admin_User.aspx?Action=modi&UserID={0}'>修改</a>&nbsp;<a href='Admin_User_Manage.aspx?Action=del&UserID={0}&page={1}&{2}' onClick=\"return confirm('确定要删除此用户吗？');\">删除</a>&nbsp;<a href='Admin_User_Manage.aspx?Action=lock&UserID={0}&page={1}&{2}'onClick=\"return confirm('确定要锁定此用户吗？');\">锁定</a>&nbsp;<a href='Admin_User_Manage.aspx?Action=unlock&UserID={0}&page={1}&{2}'onClick=\"return confirm('确定要解锁此用户吗？');\">解锁</a>", userid, Curpage, HttpUtility.HtmlAttributeEncode(sKeyUrl).Replace("'", "&#39;").Replace(">", "&gt;"));
+                    tc8.InnerHtml = string.Format("<a href='Admin_User.aspx?Action=modi&UserID={0}'>修改</a>&nbsp;<a href='Admin_User_Manage.aspx?Action=del&UserID={0}&page={1}&{2}' onClick=\"return confirm('确定要删除此用户吗？');\">删除</a>&nbsp;<a href='Admin_User_Manage.aspx?Action=lock&UserID={0}&page={1}&{2}'onClick=\"return confirm('确定要锁定此用户吗？');\">锁定</a>&nbsp;<a href='Admin_User_Manage.aspx?Action=unlock&UserID={0}&page={1}&{2}'onClick=\"return confirm('确定要解锁此用户吗？');\">解锁</a>", userid, Curpage, HttpUtility.HtmlAttributeEncode(sKeyUrl).Replace(">", "&gt;"));
                 }
                 tr.Cells.Add(tc8);
                 this.tableUser.Rows.Add(tr);

@@ -438,7 +438,7 @@ namespace EvviTro
                 HtmlTableCell HtmlTableCell11 = new HtmlTableCell();
                 HtmlTableCell11.Attributes.Add("class", "forumrow");
                 
-                HtmlTableCell11.InnerHtml = string.Format("<a href='UserOnline.aspx?Action=Del&UserID={0}&page={1}&{2}' onClick=\"return confirm('确定要注销此用户的登录吗？');\">注销登录</a>",row["UserID"].ToString().Trim(),Curpage,HttpUtility.HtmlEncode(sKeyUrl).Replace("'", "&#39;"));
+                HtmlTableCell11.InnerHtml = string.Format("<a href='UserOnline.aspx?Action=Del&UserID={0}&page={1}&{2}' onClick=\"return confirm('确定要注销此用户的登录吗？');\">注销登录</a>",row["UserID"].ToString().Trim(),Curpage,HttpUtility.HtmlEncode(sKeyUrl));
                 oRow.Cells.Add(HtmlTableCell11);
                 this.tableUser.Rows.Add(oRow);
                 
