@@ -78,7 +78,7 @@ public class Admin_ExamLog_User : System.Web.UI.Page
                 int ExamReplyLogID = -1;
                 if (action == "del" || action == "retest")
                 {
-                    if (Request.QueryString["Token"] != this.GetActionToken())
+                    if (Request.QueryString["Token"] != prg.GetActionToken(this))
                     {
                         prg.WriteMSG(this.Page, "操作链接已失效，请刷新页面后重试！");
                         Response.End();
@@ -126,14 +126,6 @@ public class Admin_ExamLog_User : System.Web.UI.Page
                 this.tblTest.Rows.Remove(htr);
             }
         }
-    }
-
-    // 取当前会话的操作链接令牌
-    private string GetActionToken()
-    {
-        if (Session["ExamLogUserActionToken"] == null)
-            Session["ExamLogUserActionToken"] = Guid.NewGuid().ToString("N");
-        return Session["ExamLogUserActionToken"].ToString();
     }
 
     //创建试题的显示.
@@ -294,8 +286,8 @@ public class Admin_ExamLog_User : System.Web.UI.Page
 
             // 指定ExamReplyLogID
             string strOperate = String.Format("<a href='Admin_ExamLog_User.aspx?Action=del&ExamReplyLogID={0}&page={1}&ExamLogID={2}&Token={3}' onClick=\"return confirm('确定要删除此考生吗？');\">删除</a>",
-             AllTestid, Page, ExamLogID, this.GetActionToken());
-            strOperate += String.Format("&nbsp;<a href='Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID={0}&page={1}&ExamLogID={2}&Token={3}' onClick=\"return confirm('确定要让此考生重新考试吗？');\">重新考试</a>", AllTestid, Page, ExamLogID, this.GetActionToken());
+             AllTestid, Page, ExamLogID, prg.GetActionToken(this));
+            strOperate += String.Format("&nbsp;<a href='Admin_ExamLog_User.aspx?Action=retest&ExamReplyLogID={0}&page={1}&ExamLogID={2}&Token={3}' onClick=\"return confirm('确定要让此考生重新考试吗？');\">重新考试</a>", AllTestid, Page, ExamLogID, prg.GetActionToken(this));
 
             if (Convert.ToBoolean(dr["IsReplyEnd"].ToString()) == true)
             {

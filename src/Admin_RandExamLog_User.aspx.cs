@@ -62,7 +62,7 @@ public partial class Admin_RandExamLog_User : System.Web.UI.Page
                 int nRandExamReplyLogID = -1;
                 if (strAction == "del" || strAction == "retest")
                 {
-                    if (Request.QueryString["Token"] != GetActionToken())
+                    if (Request.QueryString["Token"] != EvviTro.prg.GetActionToken(this))
                     {
                         EvviTro.prg.WriteMSG(Page, "操作链接已失效，请刷新页面后重试！");
                         Response.End();
@@ -96,14 +96,6 @@ public partial class Admin_RandExamLog_User : System.Web.UI.Page
             int nRandExamLogID1 = int.Parse(ViewState["RandExamLogID"].ToString());
             CreatePage(nRandExamLogID1);
         }
-    }
-
-    //取当前会话的操作链接令牌
-    private string GetActionToken()
-    {
-        if (Session["RandExamLogUserActionToken"] == null)
-            Session["RandExamLogUserActionToken"] = Guid.NewGuid().ToString("N");
-        return Session["RandExamLogUserActionToken"].ToString();
     }
 
     private void ClearTable()
@@ -258,8 +250,8 @@ public partial class Admin_RandExamLog_User : System.Web.UI.Page
             xCell10.InnerText = dr["NOExamReason"].ToString().Trim();
             xRow.Cells.Add(xCell10);
 
-            string strLinks = String.Format("<a href='Admin_RandExamLog_User.aspx?Action=del&RandExamReplyLogID={0}&page={1}&RandExamLogID={2}&Token={3}' onClick=\"return confirm('确定要删除此考生吗？');\">删除</a>", nRandExamReplyLogID, nCurrentPage, RandExamLogID, GetActionToken());
-            strLinks += String.Format("&nbsp;<a href='Admin_RandExamLog_User.aspx?Action=retest&RandExamReplyLogID={0}&page={1}&RandExamLogID={2}&Token={3}' onClick=\"return confirm('确定要让此考生重新考试吗？');\">重新考试</a>", nRandExamReplyLogID, nCurrentPage, RandExamLogID, GetActionToken());
+            string strLinks = String.Format("<a href='Admin_RandExamLog_User.aspx?Action=del&RandExamReplyLogID={0}&page={1}&RandExamLogID={2}&Token={3}' onClick=\"return confirm('确定要删除此考生吗？');\">删除</a>", nRandExamReplyLogID, nCurrentPage, RandExamLogID, EvviTro.prg.GetActionToken(this));
+            strLinks += String.Format("&nbsp;<a href='Admin_RandExamLog_User.aspx?Action=retest&RandExamReplyLogID={0}&page={1}&RandExamLogID={2}&Token={3}' onClick=\"return confirm('确定要让此考生重新考试吗？');\">重新考试</a>", nRandExamReplyLogID, nCurrentPage, RandExamLogID, EvviTro.prg.GetActionToken(this));
             if (Convert.ToBoolean(dr["IsReplyEnd"].ToString()))
             {
                 strLinks += String.Format("&nbsp;<a href='Admin_RandExamLog_UserReply.aspx?RandExamReplyLogID={0}&RandExamLogID={1}'>答题情况</a><br />", nRandExamReplyLogID, ViewState["RandExamLogID"].ToString());

@@ -345,6 +345,14 @@ namespace EvviTro
             return colon < 0 || (end >= 0 && colon > end);
         }
 
+        //取当前会话的操作链接令牌（删除、重新考试等链接带上它）
+        public static string GetActionToken(Page MyPage)
+        {
+            if (MyPage.Session["ActionToken"] == null)
+                MyPage.Session["ActionToken"] = Guid.NewGuid().ToString("N");
+            return MyPage.Session["ActionToken"].ToString();
+        }
+
 
         public static void User_CheckLogin(Page MyPage)
         {
