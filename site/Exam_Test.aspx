@@ -27,6 +27,8 @@
             setTimeout(Tick, 1000);
         }
         window.onload = Tick;
+        // 答题期间定时访问 IamOnline，保持登录（交卷按登录的考生记成绩）
+        setInterval(function () { new Image().src = 'IamOnline.aspx?' + new Date().getTime(); }, 600000);
     </script>
 </head>
 <body>

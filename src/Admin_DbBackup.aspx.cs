@@ -15,6 +15,7 @@ public partial class Admin_DbBackup : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
+        Admin_CheckLogin.CheckLogin(this);
         if (!IsPostBack)
         {
             btnReAll.Attributes.Add("onclick", "return showConfirm()");

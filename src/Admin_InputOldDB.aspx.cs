@@ -14,7 +14,7 @@ public partial class Admin_InputOldDB : System.Web.UI.Page
 {
     protected void Page_Load(object sender, EventArgs e)
     {
-
+        Admin_CheckLogin.CheckLogin(this);
     }
     protected void btnCover_Click(object sender, EventArgs e)
     {

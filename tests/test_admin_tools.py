@@ -270,6 +270,9 @@ def test_backup_zip_holds_databases_and_restore_brings_back_user(site):
     delete_user(site, 'bf001')
     os.remove(site.path + '/ExamLog/ExamLog_7.db')
     os.remove(site.path + '/ExamMaindb/ExamLogTest_7.db')
+    # 未登录的访问者不能还原
+    r = post_form(site.session(), url, {}, 'btnReAll', page=s.get(url), files={'fileAll': ('DbBackup.zip', backup, 'application/zip')})
+    assert 'Admin_Login.aspx' in r.text and not user_exists(site, 'bf001')
     r = post_form(s, url, {}, 'btnReAll', files={'fileAll': ('DbBackup.zip', backup, 'application/zip')})
     assert '还原成功' in r.text, text(r)[-500:]
     assert user_exists(site, 'bf001')
@@ -282,6 +285,8 @@ def test_backup_zip_holds_databases_and_restore_brings_back_user(site):
     delete_user(site, 'bf001')
     old = old_userdb(site, userdb)
     url = site.url('Admin_InputOldDB.aspx')
+    r = post_form(site.session(), url, {}, 'btnCover', page=s.get(url), files={'FileUpload2': ('old.db', old, 'application/octet-stream')})
+    assert 'Admin_Login.aspx' in r.text and not user_exists(site, 'bf001')     # 未登录的访问者不能导入
     r = post_form(s, url, {}, 'btnCover', files={'FileUpload2': ('old.txt', old, 'text/plain')})
     assert '文件类型有误' in alert(r) and not user_exists(site, 'bf001')
     r = post_form(s, url, {}, 'btnCover', files={'FileUpload2': ('old.db', old, 'application/octet-stream')})

@@ -61,7 +61,7 @@ def reply_row(site, exam_id, uid):
     return row
 
 
-def hand_in(site, s, exam_id, uid, replies):
+def hand_in(site, s, exam_id, uid, replies, score=None):
     """打开 Exam_Test，按页面给出的表单字段作答（replies: AllTestid -> 选项），提交到表单的 action。"""
     page = s.get(site.url('Exam_Test.aspx?ExamLogID=%d' % exam_id), headers={'Referer': site.url('AllExam.aspx')})
     assert page.status_code == 200, page.text
@@ -70,7 +70,7 @@ def hand_in(site, s, exam_id, uid, replies):
     action = html.unescape(m.group(1))
     data = {}
     for name, value in re.findall(r"<input name='(Score_[^']*)' type='hidden' id='[^']*' value='([^']*)'", page.text):
-        data[name] = value
+        data[name] = score or value
     for all_id, choice in replies.items():
         names = set(re.findall(r"name='(Reply_%d_[^']*)'" % all_id, page.text))
         assert len(names) == 1, page.text
@@ -293,7 +293,10 @@ def test_retest_and_delete_candidate(site):
     uid = add_examinee(site, 'ks06', '考生己')
     enrol(site, admin, exam_id, uid)
     s, _ = site.login('ks06', '123')
-    _, r = hand_in(site, s, exam_id, uid, {i: key[i][2] for i in key})
+    # 未登录的请求不能替考生交卷；改高的每题分数不算
+    r = site.session().post(site.url('Exam_Test_Deal.aspx?ExamLogID=%d&UserID=%d' % (exam_id, uid)), data={})
+    assert '请登录后再进行答题' in r.text and reply_row(site, exam_id, uid)[2] == 'FALSE'
+    _, r = hand_in(site, s, exam_id, uid, {i: key[i][2] for i in key}, score='100')
     assert '考试结束，您的考试成绩提交成功。' in r.text and '合计' not in r.text  # 不公开成绩
     rid, score, done = reply_row(site, exam_id, uid)
     assert (score, done) == (10.0, 'TRUE')

@@ -150,6 +150,10 @@ def test_examinee_sits_the_drawn_paper_and_hands_in(site, exam):
     for title, name in qs.items():
         form[name] = ('B' if keys[title] == 'A' else 'A') if title == wrong else keys[title]
     deal = site.url('RandExam_Test_Deal.aspx?RandExamLogID=%d&UserID=%d' % (exam['id'], exam['users']['ks01']))
+    # 未登录的请求不能替考生交卷；改高的每题分数不算，按本次考试的题型分数计
+    assert '请登录后再进行答题' in site.session().post(deal, data=form).text
+    assert reply_row(site, exam, 'ks01')[4] == 'FALSE'
+    form[next(k for k in form if k.startswith('Score_'))] = '100'
     r = s.post(deal, data=form)
     assert '恭喜，您的考试成绩如下' in r.text and '合计' in r.text
     exam['form'], exam['deal'] = form, deal
@@ -190,6 +194,8 @@ def test_examinee_not_enrolled_is_refused(site, exam):
     con.close()
     s = examinee(site, 'ks09')
     assert '您不在此次考试的允许名单中' in s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % exam['id'])).text
+    # 调试用的考试页不再代为登录
+    assert '请登录后再进行答题' in site.session().get(site.url('RandExam_Test1.aspx')).text
 
 
 def test_reply_and_manual_marking_change_the_total(site, exam):
@@ -267,6 +273,9 @@ def test_retest_and_delete_a_candidate(site, exam):
     # 重新考试后考生又能进入考试
     s = examinee(site)
     assert 'var Seconds=' in s.get(site.url('RandExam_Test.aspx?RandExamLogID=%d' % eid)).text
+    # 调试用的交卷页 TestExam 同样按题型分数计分
+    s.post(site.url('TestExam.aspx?RandExamLogID=%d&UserID=%d' % (eid, exam['users']['ks01'])), data=exam['form'])
+    assert reply_row(site, exam, 'ks01')[2] == (A_NUM + 1) * A_SCORE + PD_NUM * PD_SCORE
     admin.get(site.url(base + 'del'))
     assert reply_row(site, exam, 'ks01') is None
 

@@ -47,7 +47,12 @@ namespace EvviTro
 
                 int TKID = -1;
                 int ExamLogID = Convert.ToInt32(Request["ExamLogID"].ToString());
-                int UserID = Convert.ToInt32(Request["UserID"].ToString());
+                if (Session["UserID"] == null)
+                {
+                    Response.Write("<script language=javascript>alert('请登录后再进行答题！');location.href='index.aspx?ComeUrl=index1.aspx?TestType=指定考试';</script>");
+                    return;
+                }
+                int UserID = Convert.ToInt32(Session["UserID"].ToString());
 
                 if (IsExamUser(ExamLogID, UserID))
                 {
@@ -179,10 +184,13 @@ namespace EvviTro
                 int ExamLogID = int.Parse(this.ViewState["ExamLogID"].ToString());
                 ExamLogTestdb dbTk = new ExamLogTestdb(TKID, ExamLogID);
                 DataTable dt = dbTk.CreateDataTable(QueryUserSQL);
+                // 每题分数取试卷中该题题型的分数
+                DataTable dtScore = dbTk.CreateDataTable(string.Format("SELECT S.Score FROM AllTest A,Style S WHERE A.StyleID=S.StyleID AND A.AllTestid={0}", arrTkData.AllTestID));
                 dbTk.CloseConnection();
 
                 // 已经得到了正确答案(回填arrPostData)
                 arrTkData.Answer = dt.Rows[0]["Answer"].ToString();
+                arrTkData.Score = Convert.ToDouble(dtScore.Rows[0]["Score"].ToString());
                 arrPostData[i] = arrTkData;
                 i++;
             }
@@ -425,7 +433,7 @@ namespace EvviTro
             }
             Table1.Rows.Add(GetOneRow("合计", SumTestCount, SumTestRightCount, SumTestScore, SumTestRightScore));      
             // 修改考试记录表，用户分数
-            int UserID = Convert.ToInt32(Request["UserID"].ToString());
+            int UserID = Convert.ToInt32(Session["UserID"].ToString());
 
             QueryUserSQL = "SELECT IsOpenScore FROM ExamLog WHERE ExamLogID={0}";
             QueryUserSQL = string.Format(QueryUserSQL, ExamLogID);

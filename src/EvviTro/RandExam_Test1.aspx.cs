@@ -35,9 +35,6 @@ namespace EvviTro
 				int RandExamLogID = 48;
                 this.connStr = "RandExamLogTest_" + Convert.ToInt32("48") + ".db";
 
-                Session["UserName"] = "测试考生";
-                Session["UserID"] = "1141";
-
                 #region 校验登录
                 if (Session["UserName"] == null || Session["UserID"] == null)
                 {
@@ -47,6 +44,8 @@ namespace EvviTro
                 }
                 int UserID = System.Convert.ToInt32(Session["UserID"].ToString());
                 #endregion
+                if (!IsExamUser(RandExamLogID, UserID))
+                    return;
 
                 this.dstable = getDataset();
 

@@ -25,7 +25,12 @@ namespace EvviTro
                 ViewState["RandExamLogID"] = Request["RandExamLogID"].ToString();
 
                 int RandExamLogID = Convert.ToInt32(ViewState["RandExamLogID"].ToString());
-                int UserID = Convert.ToInt32( Request["UserID"].ToString());
+                if (Session["UserID"] == null)
+                {
+                    Response.Write("<script language=javascript>alert('请登录后再进行答题！');location.href='index.aspx?ComeUrl=index1.aspx?TestType=指定考试';</script>");
+                    return;
+                }
+                int UserID = Convert.ToInt32(Session["UserID"].ToString());
 
                 //判断是否是考试用户
                 if (IsExamUser(RandExamLogID,UserID))
@@ -139,6 +144,10 @@ namespace EvviTro
                 }
                 DataTable dt = db.CreateDataTable(sql,TKID);
                 curPostData.Answer = dt.Rows[0]["Answer"].ToString();
+                //每题分数取本次考试该题型的分数
+                sql = string.Format("SELECT Score FROM RandExamRange WHERE RandExamLogID={0} AND Style='{1}'", ViewState["RandExamLogID"], EscapeSql(curPostData.Style));
+                dt = Userdb.CreateDataTable(sql);
+                curPostData.Score = dt.Rows.Count > 0 ? Convert.ToDouble(dt.Rows[0]["Score"].ToString()) : 0;
                 arrPostData[i] = curPostData;                
             }
         }
@@ -422,7 +431,7 @@ namespace EvviTro
             
             int RandExamLogID = Convert.ToInt32(Request["RandExamLogID"].ToString());
             
-            int UserID = Convert.ToInt32(Request["UserID"].ToString());
+            int UserID = Convert.ToInt32(Session["UserID"].ToString());
             
             string sql = "SELECT IsOpenScore FROM RandExamLog WHERE RandExamLogID={0}";
             sql = string.Format(sql,RandExamLogID);

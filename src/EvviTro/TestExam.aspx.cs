@@ -46,7 +46,12 @@ namespace EvviTro
                 int TKID = -1;
                 ViewState["RandExamLogID"] = Request["RandExamLogID"].ToString();
                 int RandExamLogID = Convert.ToInt32(ViewState["RandExamLogID"].ToString());
-                int UserID = Convert.ToInt32(Request["UserID"].ToString());
+                if (Session["UserID"] == null)
+                {
+                    Response.Write("<script language=javascript>alert('请登录后再进行答题！');location.href='index.aspx?ComeUrl=index1.aspx?TestType=指定考试';</script>");
+                    return;
+                }
+                int UserID = Convert.ToInt32(Session["UserID"].ToString());
                 if (!IsExamUser(RandExamLogID, UserID))
                 {
                     return;
@@ -155,6 +160,10 @@ namespace EvviTro
 				}
 				DataTable dt=db.CreateDataTable(strSql,TKID);
 				MyPostData.Answer=dt.Rows[0]["Answer"].ToString();
+				//每题分数取本次考试该题型的分数
+				strSql=string.Format("SELECT Score FROM RandExamRange WHERE RandExamLogID={0} AND Style='{1}'",ViewState["RandExamLogID"],(MyPostData.Style ?? "").Replace("'","''"));
+				dt=Userdb.CreateDataTable(strSql);
+				MyPostData.Score=dt.Rows.Count>0 ? Convert.ToDouble(dt.Rows[0]["Score"].ToString()) : 0;
 				arrPostData[i]=MyPostData;
 			}
 		}
@@ -434,7 +443,7 @@ namespace EvviTro
 			
 			//保存此次考试成绩到数据库
 			int RandExamLogID=Convert.ToInt32(Request["RandExamLogID"].ToString());
-			int UserID=Convert.ToInt32(Request["UserID"].ToString());
+			int UserID=Convert.ToInt32(Session["UserID"].ToString());
 			string strSql;
 			strSql="SELECT IsOpenScore FROM RandExamLog WHERE RandExamLogID={0}";
 			strSql=string.Format(strSql,RandExamLogID);
